@@ -1,0 +1,81 @@
+using NLog;
+
+namespace DalneLia.Diagnostics
+{
+    public class DotNetProcess : IProcess
+    {
+        private readonly ILogger _logger = LogManager.GetCurrentClassLogger();
+
+        public bool CheckProcessExistence(string processName)
+        {
+            var processes = System.Diagnostics.Process.GetProcessesByName(processName);
+
+            return processes.Length > 0;
+        }
+
+        public void CloseProcessesIfExist(string processName)
+        {
+            var processes = System.Diagnostics.Process.GetProcessesByName(processName);
+            _logger.Debug("Try to kill process.");
+
+            foreach (var process in processes)
+            {
+                _logger.Debug("Ready to kill the target process " + process.ProcessName);
+                process.Kill();
+            }
+        }
+
+        public int StartProcess(System.Diagnostics.ProcessStartInfo startInfo, out string result)
+        {
+            result = "";
+            var process = new System.Diagnostics.Process
+            {
+                StartInfo = startInfo
+            };
+
+            if (process.Start())
+            {
+                var outputStr = process.StandardOutput.ReadToEnd();
+                var errorStr = process.StandardError.ReadToEnd();
+
+                process.WaitForExit();
+
+                result = $"\nStandard Output: {outputStr}\nStandard Error: {errorStr}";
+            }
+
+            return process.ExitCode;
+        }
+
+
+        /// <summary>
+        /// Start the seated process
+        /// </summary>
+        /// <param name="startInfo">The process start information</param>
+        /// <param name="needWaiting">determine if this process needs to wait. After started, call waitForExit method when setting needWaiting=true.</param>
+        /// <remarks>
+        /// Get Raw data from StandardOutput Stream to the EOF without losing data without losing data see http://stackoverflow.com/questions/17668514/process-waitforexit-does-not-wait-for-process-to-finish
+        /// </remarks>
+        public void StartProcess(System.Diagnostics.ProcessStartInfo startInfo, bool needWaiting = true)
+        {
+            var process = new System.Diagnostics.Process
+            {
+                StartInfo = startInfo
+            };
+
+            // Start the process with the info we specified.
+            var isProcessStart = process.Start();
+            var canWaitForExit = isProcessStart && needWaiting;
+            if (canWaitForExit)
+            {
+                //until EOF StandardOutput, which prevents deadlocking through StandardOutput stream operation.
+                var outputString = process.StandardOutput.ReadToEnd();
+
+                //until EOF StandardOutput, which prevents deadlocking through StandardError stream operation.
+                var errorString = process.StandardError.ReadToEnd();
+
+                // after invoking ReadToEnd on each StandardOutput & StandardOutput, politely wait for the process to end
+                process.WaitForExit();
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Security.Cryptography;
+
+namespace DalneLia.Security.Cryptography
+{
+    public class RSAEncryptor : IEncryptor
+    {
+        #region Based Constructor
+
+        public RSAEncryptor(string xmlPublicKey)
+        {
+            RSA = new RSACryptoServiceProvider();
+            RSA.FromXmlString(xmlPublicKey);
+        }
+
+        protected RSAEncryptor() { }
+
+        #endregion
+
+        #region Based Field/Property
+
+        protected RSACryptoServiceProvider RSA { get; set; }
+
+        #endregion
+
+        #region IRSAEcryptor Implement
+
+        public string Sign(string plainText)
+        {
+            // Create an ASCIIEncoder to encode the plain text string into a byte array.
+            var ByteConverter = new System.Text.ASCIIEncoding();
+            var dataToEncrypt = ByteConverter.GetBytes(plainText);
+
+            SHA256 mySHA256 = SHA256Managed.Create();
+            byte[] signedBuffer = RSA.SignData(dataToEncrypt, mySHA256);
+
+            return Convert.ToBase64String(signedBuffer);
+        }
+
+        public bool Verify(string plainText, string cipher)
+        {
+            // Create an ASCIIEncoder to encode the plain text string into a byte array.
+            var ByteConverter = new System.Text.ASCIIEncoding();
+            var dataToEncrypt = ByteConverter.GetBytes(plainText);
+            
+            var valueHash = Convert.FromBase64String(cipher);
+
+            SHA256 mySHA256 = SHA256Managed.Create();
+            return RSA.VerifyData(dataToEncrypt, mySHA256, valueHash);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxveTix.Enumeration
+{
+    public enum CreateTaskSequenceType
+    {
+        None,
+        New,
+        AddExist,
+    }
+}

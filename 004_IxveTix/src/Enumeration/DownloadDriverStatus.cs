@@ -1,0 +1,12 @@
+namespace IxveTix.Enumeration
+{
+    public enum DownloadDriverStatus
+    {
+        Downloading,
+        DownloadFailed,
+        GeneratingNothing,
+        GeneratingPackage,
+        GeneratingPackageFailed,
+        GeneratingPackageComplete,
+    }
+}

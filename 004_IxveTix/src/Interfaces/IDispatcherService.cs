@@ -1,0 +1,9 @@
+using System;
+
+namespace IxveTix.Interfaces
+{
+    public interface IDispatcherService
+    {
+        bool Dispatch(Action action);
+    }
+}

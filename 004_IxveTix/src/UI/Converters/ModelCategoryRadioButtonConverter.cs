@@ -1,0 +1,30 @@
+using IxveTix.Enumeration;
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using TalreRia.Enums;
+
+namespace IxveTix.UI.Converters
+{
+    public class ModelCategoryRadioButtonConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var c = (ModelCategory) value;
+
+            Enum.TryParse((string)parameter, out ModelCategory target);
+
+            return c.Equals(target);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var check = (bool) value;
+
+            Enum.TryParse((string)parameter, out ModelCategory c);
+
+            return check == false ? Binding.DoNothing : c;
+        }
+    }
+}

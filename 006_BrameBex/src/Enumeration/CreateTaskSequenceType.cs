@@ -1,0 +1,8 @@
+namespace BrameBex.Enumeration
+{
+    public enum CreateTaskSequenceType
+    {
+        New,
+        AddExist
+    }
+}

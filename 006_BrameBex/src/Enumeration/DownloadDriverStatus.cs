@@ -1,0 +1,11 @@
+namespace BrameBex.Enumeration
+{
+    public enum DownloadDriverStatus
+    {
+        Downloading,
+        DownloadFailed,
+        GeneratingPackage,
+        GeneratingPackageFailed,
+        GeneratingPackageComplete
+    }
+}

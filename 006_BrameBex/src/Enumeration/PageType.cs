@@ -1,0 +1,13 @@
+namespace BrameBex.Enumeration
+{
+    public enum PageType
+    {
+        SelectModelPage,
+        InputBiosPasswordPage,
+        GenerateTaskSequencePage,
+        DeployTaskSequencePage,
+        InformationConfirmPage,
+        DownloadPage,
+        CompletedPage
+    }
+}

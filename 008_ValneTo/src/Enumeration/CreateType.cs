@@ -1,0 +1,8 @@
+namespace ValneTo.Enumeration
+{
+    public enum CreateType
+    {
+        New,
+		UseExist,
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValneTo.Enumeration
+{
+    public enum GeneratingStatus
+    {
+        Generating,
+        GeneratingFailed,
+		GeneratingComplete
+	}
+}

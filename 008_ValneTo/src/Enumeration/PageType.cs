@@ -1,0 +1,14 @@
+namespace ValneTo.Enumeration
+{
+    public enum PageType
+    {
+        SelectBaselinesPage,
+        ManageBIOSPasswordPage,
+        EditBIOSPasswordPage,
+        ManageBIOSSigningKeyPage,
+        EditBIOSSigningKeyPage,
+        DeployPage,
+        InformationConfirmPage,
+        CompletePage
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ValneTo.Interfaces
+{
+    public interface IDispatcherService
+    {
+        bool Dispatch(Action action);
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelnoLio.Enumeration
+{
+    /// <summary>
+    /// Whether a new item is made or an existing one is reused.
+    /// </summary>
+    public enum CreateType
+    {
+        New,
+        UseExist
+    }
+}

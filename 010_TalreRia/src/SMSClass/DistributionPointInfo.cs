@@ -1,0 +1,8 @@
+namespace TalreRia.SMSClass
+{
+    public class DistributionPointInfo
+    {
+        public string SiteCode { get; set; } = "";
+        public string ServerName { get; set; } = "";
+    }
+}
