@@ -1,0 +1,7 @@
+namespace DalneLia.Environment
+{
+    public interface IEnvironment
+    {
+        void Exit(int exitCode);
+    }
+}

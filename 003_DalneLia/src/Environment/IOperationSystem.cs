@@ -1,0 +1,9 @@
+namespace DalneLia.Environment
+{
+    public interface IOperationSystem
+    {
+        void Reboot();
+
+        void ShutDown();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace DalneLia.Installer
+{
+    public interface IMsiInfoProvider
+    {
+        List<string> GetProductCodes();
+    }
+}

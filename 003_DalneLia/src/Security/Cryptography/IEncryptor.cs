@@ -1,0 +1,9 @@
+namespace DalneLia.Security.Cryptography
+{
+    public interface IEncryptor
+    {
+        string Sign(string plainText);
+
+        bool Verify(string plainText, string cipher);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Security.Tests.Libraries
+{
+    public class SmokeTest
+    {
+        [Xunit.Fact]
+        public void Builds() { }
+    }
+}
