@@ -95,6 +95,8 @@ namespace TalreRia.Managers
             GetAPIVersion(new CurrentUserRegistry());
 
             serverUrl = updateMode == UpdateMode.debug ? @"https://internal-test.example/" : @"https://commercialservice.example/";
+            // TALRERIA_CATALOG_URL, when set, replaces the catalog's base URL (ending in '/').
+            serverUrl = Environment.GetEnvironmentVariable("TALRERIA_CATALOG_URL") is string catalogUrl && catalogUrl != "" ? catalogUrl : serverUrl;
             dataSCCM = updateMode == UpdateMode.debug ? testdataSCCM : dataSCCM;
             dataWCTS = updateMode == UpdateMode.debug ? testdataWCTS : dataWCTS;
         }
