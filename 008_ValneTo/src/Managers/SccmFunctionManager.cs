@@ -1,5 +1,6 @@
 using ValneTo.Interfaces;
 using TalreRia;
+using TalreRia.Helper;
 using TalreRia.Model;
 using TalreRia.SMSClass;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
@@ -41,7 +42,7 @@ namespace ValneTo.Managers
 
         public bool DeployTaskSequence(string taskSequencePackageName, string collectionId)
         {
-            return _basicSnippets.DeployTaskSequence(taskSequencePackageName, collectionId);
+            return _basicSnippets.DeployTaskSequence(taskSequencePackageName, collectionId, true);
         }
 
         public List<DistributionPointInfo> GetDistributionPoints()

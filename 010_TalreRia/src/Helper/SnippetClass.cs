@@ -25,9 +25,9 @@ using TalreRia.Model;
 using TalreRia.SMSClass;
 using System.Threading.Tasks;
 
-namespace ValneTo.Managers
+namespace TalreRia.Helper
 {
-    class SnippetClass
+    public class SnippetClass
     {
 
         private WqlConnectionManager _wmiConnection;
@@ -1176,7 +1176,7 @@ namespace ValneTo.Managers
             return dps;
         }
 
-        public bool DeployTaskSequence(string taskSequencePackageName, string collectionId)
+        public bool DeployTaskSequence(string taskSequencePackageName, string collectionId, bool isHideInstallProcess)
         {
             bool bSucc = false;
             try
@@ -1198,7 +1198,7 @@ namespace ValneTo.Managers
                 advertisement["Comment"].StringValue = "Deploying task sequence";
                 advertisement["PresentTime"].DateTimeValue = DateTime.Now.AddMinutes(1);
                 advertisement["RemoteClientFlags"].IntegerValue = 41728;
-                advertisement["AdvertFlags"].IntegerValue = 35192864;
+                advertisement["AdvertFlags"].IntegerValue = isHideInstallProcess ? 35192864 : 43581472;
                 advertisement["AssignedScheduleEnabled"].BooleanValue = true;
 
                 advertisement.Put();
