@@ -164,7 +164,7 @@ namespace DalneLia.Network {
                     long totalDownBytes = 0;
                     byte[] buffer = new byte[1024];
 
-                    localFileStream = File.OpenWrite(destFileName);
+                    localFileStream = File.Create(destFileName);
                     if (File.Exists(destFileName)) {
                         long fLenth = localFileStream.Length;
                         hwreq.AddRange(fLenth);

@@ -31,8 +31,8 @@ namespace DalneLia.Logging {
         public static void SetupLoggingTxtConfiguration()
         {
             LoggingConfiguration config = new LoggingConfiguration();
-            var logfile = new FileTarget("logfile") { FileName = "file.txt", Layout = "${longdate} ; [${level:uppercase=true}] ; ${callsite:className=true:includeNamespace=false:includeSourcePath=false:methodName=true} [${message}] ;" };
-            var logfileErr = new FileTarget("logfile") { FileName = "file.txt", Layout = "${longdate} ; [${level:uppercase=true}] ; ${callsite:className=true:includeNamespace=false:includeSourcePath=false:methodName=true} [${message}] ; ${exception:format=tostring} ;" };
+            var logfile = new FileTarget("logfile") { FileName = "file.txt", KeepFileOpen = false, Layout = "${longdate} ; [${level:uppercase=true}] ; ${callsite:className=true:includeNamespace=false:includeSourcePath=false:methodName=true} [${message}] ;" };
+            var logfileErr = new FileTarget("logfile") { FileName = "file.txt", KeepFileOpen = false, Layout = "${longdate} ; [${level:uppercase=true}] ; ${callsite:className=true:includeNamespace=false:includeSourcePath=false:methodName=true} [${message}] ; ${exception:format=tostring} ;" };
 
             config.AddRule(LogLevel.Trace, LogLevel.Info, logfile, "*");
             config.AddRule(LogLevel.Warn, LogLevel.Fatal, logfileErr, "*");

@@ -8,7 +8,7 @@ namespace DalneLia.ExceptionHelper
         private static readonly List<string> _diskIsFullErrorCode = new List<string>
         {
             "80070070",
-            "80070078"
+            "80070027"
         };
 
         private static readonly string _blockOperation = "80131620";

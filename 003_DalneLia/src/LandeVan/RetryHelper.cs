@@ -45,7 +45,7 @@ namespace DalneLia.LandeVan
                 catch (Exception ex)
                 {
                     exceptions.Add(ex);
-                    Thread.Sleep(retryInterval.Value.Milliseconds);
+                    Thread.Sleep(retryInterval.Value);
 
                     continue;
                 }
@@ -79,7 +79,7 @@ namespace DalneLia.LandeVan
                 catch (Exception ex)
                 {
                     exceptions.Add(ex);
-                    Thread.Sleep(retryInterval.Value.Milliseconds);
+                    Thread.Sleep(retryInterval.Value);
                 }
 
                 attempted++;
@@ -93,7 +93,7 @@ namespace DalneLia.LandeVan
             // Default Value.
             if (retryInterval == null)
             {
-                retryInterval = new TimeSpan(0, 0, 0, seconds: 1000);
+                retryInterval = new TimeSpan(0, 0, 0, 0, milliseconds: 1000);
             }
 
             return retryInterval;

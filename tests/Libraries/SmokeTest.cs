@@ -1,8 +1,0 @@
-namespace Security.Tests.Libraries
-{
-    public class SmokeTest
-    {
-        [Xunit.Fact]
-        public void Builds() { }
-    }
-}
