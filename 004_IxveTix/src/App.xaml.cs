@@ -5,6 +5,7 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using TalreRia;
 using IxveTix.Parameter;
+using IxveTix.ViewModel;
 
 namespace IxveTix
 {
@@ -73,6 +74,9 @@ namespace IxveTix
 
                 LogTool.Log("ExeFolder: " + GlobalVariable.AppFolder);
             }
+
+            // The locator reads IsFake when it is built, so it is made only now.
+            Resources["Locator"] = new ViewModelLocator();
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace IxveTix.Fake
             Thread.Sleep(3000);
             return new Dictionary<TalreRia.Enums.SupportedOS, bool>()
             {
-                {TalreRia.Enums.SupportedOS.Win10 ,true},{TalreRia.Enums.SupportedOS.Win11 ,false}
+                {TalreRia.Enums.SupportedOS.Windows_10 ,true},{TalreRia.Enums.SupportedOS.Windows_11 ,false}
             };
         }
 
@@ -40,8 +40,8 @@ namespace IxveTix.Fake
             Thread.Sleep(3000);
             return new Dictionary<TalreRia.Enums.DriverCategory, int>()
             {
-                {TalreRia.Enums.DriverCategory.BIOS ,3 },{TalreRia.Enums.DriverCategory.Wireless ,5 },
-                {TalreRia.Enums.DriverCategory.BRIVERIAAppSoftware ,1 }
+                {TalreRia.Enums.DriverCategory.Chipset ,3 },{TalreRia.Enums.DriverCategory.Networking ,5 },
+                {TalreRia.Enums.DriverCategory.Software_and_Utility ,1 }
             };
         }
 
@@ -79,37 +79,37 @@ namespace IxveTix.Fake
                 new ModelDetailResponse()
                 {
                     Name = "B9403CBA" ,
-                    Category = ModelCategory.Brand1,
+                    Category = ModelCategory.Notebook,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B9403CVA" ,
-                    Category = ModelCategory.Brand1,
+                    Category = ModelCategory.Notebook,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B1402CGA" ,
-                    Category = ModelCategory.Brand1,
+                    Category = ModelCategory.Notebook,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "AAAAAAAA" ,
-                    Category = ModelCategory.Brand2,
+                    Category = ModelCategory.Desktop,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "BBBBBBBB" ,
-                    Category = ModelCategory.Brand2,
+                    Category = ModelCategory.Desktop,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "CCCCCCC" ,
-                    Category = ModelCategory.Brand2,
+                    Category = ModelCategory.Desktop,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "TestModel1" ,
-                    Category = ModelCategory.Brand3,
+                    Category = ModelCategory.AllInOnePcs,
                 },
             };
         }
@@ -129,37 +129,37 @@ namespace IxveTix.Fake
                 new ModelDetailResponse()
                 {
                     Name = "B9403CBA" ,
-                    Category = ModelCategory.Brand1,
+                    Category = ModelCategory.Notebook,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B9403CVA" ,
-                    Category = ModelCategory.Brand1,
+                    Category = ModelCategory.Notebook,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B1402CGA" ,
-                    Category = ModelCategory.Brand1,
+                    Category = ModelCategory.Notebook,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "AAAAAAAA" ,
-                    Category = ModelCategory.Brand2,
+                    Category = ModelCategory.Desktop,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "BBBBBBBB" ,
-                    Category = ModelCategory.Brand2,
+                    Category = ModelCategory.Desktop,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "CCCCCCC" ,
-                    Category = ModelCategory.Brand2,
+                    Category = ModelCategory.Desktop,
                 },
                 new ModelDetailResponse()
                 {
                     Name = "TestModel1" ,
-                    Category = ModelCategory.Brand3,
+                    Category = ModelCategory.AllInOnePcs,
                 },
             };
         }

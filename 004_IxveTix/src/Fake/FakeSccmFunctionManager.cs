@@ -61,6 +61,7 @@ namespace IxveTix.Fake
             string packageID;
             string programName;
             CreateInstallPackage(packageName, packageDescription, packageSourcePath, programCommentLine, distributionPointInfos, out packageID, out programName);
+            this._fakeTaskSequence.Add(taskSequenceName);
             return true;
         }
 
@@ -69,7 +70,6 @@ namespace IxveTix.Fake
             string packageID;
             string programName;
             CreateInstallPackage(packageName, packageDescription, packageSourcePath, programCommentLine, distributionPointInfos, out packageID, out programName);
-            this._fakeTaskSequence.Add(taskSequenceName);
             return true;
         }
 
@@ -87,7 +87,7 @@ namespace IxveTix.Fake
 
         public List<SMSCollection> GetGroups(CollectionType ct)
         {
-            if (ct == CollectionType.DEVICE_COLLECTION)
+            if (ct == CollectionType.Device)
             {
                 return new List<SMSCollection>()
                 {

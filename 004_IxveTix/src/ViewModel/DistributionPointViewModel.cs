@@ -62,6 +62,7 @@ namespace IxveTix.ViewModel
                 }
                 DistributionPointCollections.Add(new DistributionPointItemViewModel(item) { IsSelected = check });
             }
+            DistributionPointResult = DistributionPointCollections;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using TalreRia.SMSClass;
 using IxveTix.Parameter;
 using IxveTix.Enumeration;
 using IxveTix.Interfaces;
-using IxveTix.Properties;
 using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Collections.Generic;
@@ -78,7 +77,7 @@ namespace IxveTix.ViewModel
             }
         }
 
-        public bool IsSelectedModel => true;
+        public bool IsSelectedModel => (SelectedModel != null);
 
         private bool _isGettingDriverClassComplete;
         public bool IsGettingDriverClassComplete
@@ -486,7 +485,7 @@ namespace IxveTix.ViewModel
             set
             {
                 SetProperty(ref _selectedModelCategory, value);
-                if (_selectedModelCategory == ModelCategory.AllModels)
+                if (_selectedModelCategory == ModelCategory.All)
                 {
                     this.CategorizedModelList = new ObservableCollection<ModelItemViewModel>(this.OriginalModelList);
                 }
@@ -887,7 +886,7 @@ namespace IxveTix.ViewModel
             try
             {
                 this.SearchModelText = "";
-                this.SelectedModelCategory = ModelCategory.AllModels;
+                this.SelectedModelCategory = ModelCategory.All;
                 SelectedModel = null;
                 IsModelListLoaded = false;
 
@@ -925,7 +924,7 @@ namespace IxveTix.ViewModel
             List<DriverCategory> selectDriverCategory = new List<DriverCategory>();
             foreach (var item in AllDriverCategories.ToList())
             {
-                if (SelectedDriverCategoryType == DriverCategoryType.Favorite)
+                if (SelectedDriverCategoryType == DriverCategoryType.Full)
                 {
                     selectDriverCategory.Add(item.Category);
                 }

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using IxveTix.View;
 using IxveTix.ViewModel;
 
-namespace ObvoZa.View
+namespace IxveTix.View
 {
     public partial class DeployTaskSequencePage : Page
     {
