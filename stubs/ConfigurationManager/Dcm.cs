@@ -51,15 +51,9 @@ namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement
 
         public int Version { get; internal set; }
 
-        public string ModelName
-        {
-            get { return AuthoringScopeId + "/" + LogicalName; }
-        }
+        public string ModelName => AuthoringScopeId + "/" + LogicalName;
 
-        public virtual ConfigurationItemType Type
-        {
-            get { return ConfigurationItemType.Setting; }
-        }
+        public virtual ConfigurationItemType Type => ConfigurationItemType.Setting;
 
         public ConfigurationItemSettings Settings { get; } = new ConfigurationItemSettings();
 
@@ -78,19 +72,13 @@ namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement
 
     public class BaselineConfigurationItem : ConfigurationItem
     {
-        public override ConfigurationItemType Type
-        {
-            get { return ConfigurationItemType.Baseline; }
-        }
+        public override ConfigurationItemType Type => ConfigurationItemType.Baseline;
 
         public bool ApplicableOnAllOperatingSystems { get; set; }
 
         public CustomCollection<ConfigurationItemReference> RequiredItems { get; } = new CustomCollection<ConfigurationItemReference>();
 
-        public CustomCollection<ConfigurationItemReference> ConfigurationItemReferences
-        {
-            get { return RequiredItems; }
-        }
+        public CustomCollection<ConfigurationItemReference> ConfigurationItemReferences => RequiredItems;
     }
 
     public class ConfigurationItemReference
@@ -100,7 +88,6 @@ namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement
             AuthoringScopeId = authoringScopeId;
             LogicalName = logicalName;
             PackageVersion = version;
-            Type = type;
         }
 
         public string AuthoringScopeId { get; }
@@ -108,8 +95,6 @@ namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement
         public string LogicalName { get; }
 
         public int PackageVersion { get; }
-
-        public ConfigurationItemType Type { get; }
     }
 
     public class ConfigurationItemSettings
@@ -168,13 +153,7 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expre
     {
         public ConstantValue(string value, DataType dataType)
         {
-            Value = value;
-            DataType = dataType;
         }
-
-        public string Value { get; }
-
-        public DataType DataType { get; }
     }
 
     public class SettingReference : ExpressionBase
@@ -182,58 +161,28 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expre
         public SettingReference(string authoringScopeId, string logicalName, int version, string settingLogicalName,
             DataType dataType, ConfigurationItemSettingSourceType sourceType, bool isPerUser)
         {
-            ModelName = authoringScopeId + "/" + logicalName;
-            Version = version;
-            SettingLogicalName = settingLogicalName;
-            DataType = dataType;
-            SourceType = sourceType;
         }
-
-        public string ModelName { get; }
-
-        public int Version { get; }
-
-        public string SettingLogicalName { get; }
-
-        public DataType DataType { get; }
-
-        public ConfigurationItemSettingSourceType SourceType { get; }
     }
 
     public class Expression : ExpressionBase
     {
         public Expression(ExpressionOperator expressionOperator, CustomCollection<ExpressionBase> operands)
         {
-            Operator = expressionOperator;
-            Operands = operands;
         }
-
-        public ExpressionOperator Operator { get; }
-
-        public CustomCollection<ExpressionBase> Operands { get; }
     }
 
     public class RuleExpression
     {
         public RuleExpression(string ruleId)
         {
-            RuleId = ruleId;
         }
-
-        public string RuleId { get; }
     }
 
     public class OperatingSystemExpression : ExpressionBase
     {
         public OperatingSystemExpression(ExpressionOperator expressionOperator, CustomCollection<RuleExpression> operands)
         {
-            Operator = expressionOperator;
-            Operands = operands;
         }
-
-        public ExpressionOperator Operator { get; }
-
-        public CustomCollection<RuleExpression> Operands { get; }
     }
 }
 
@@ -248,34 +197,16 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules
     {
         public Annotation(string displayName, string description, string category, string helpText)
         {
-            DisplayName = displayName;
-            Description = description;
         }
-
-        public string DisplayName { get; }
-
-        public string Description { get; }
     }
 
     public class Rule
     {
         public Rule(string id, NoncomplianceSeverity severity, Annotation annotation, ExpressionBase expression)
         {
-            Id = id;
-            Severity = severity;
-            Annotation = annotation;
-            Expression = expression;
         }
 
-        public string Id { get; }
-
         public string Name { get; set; }
-
-        public NoncomplianceSeverity Severity { get; }
-
-        public Annotation Annotation { get; }
-
-        public ExpressionBase Expression { get; }
 
         public bool MarkRuleNonCompliantWhenSettingIsMissing { get; set; }
     }
@@ -284,10 +215,7 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules
     {
         public PlatformApplicabilityConditionRule(ExpressionBase expression)
         {
-            Expression = expression;
         }
-
-        public ExpressionBase Expression { get; }
     }
 }
 

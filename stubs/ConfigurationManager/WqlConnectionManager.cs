@@ -27,10 +27,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         {
         }
 
-        public QueryProcessorBase QueryProcessor
-        {
-            get { return Connected(); }
-        }
+        public QueryProcessorBase QueryProcessor => Connected();
 
         public bool Connect(string serverName)
         {
@@ -49,35 +46,17 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             return true;
         }
 
-        public bool Connect(string serverName, string userName, string password)
-        {
-            return Connect(serverName);
-        }
+        public bool Connect(string serverName, string userName, string password) => Connect(serverName);
 
-        public IResultObject CreateInstance(string className)
-        {
-            return new WqlResultObject(Connected(), className);
-        }
+        public IResultObject CreateInstance(string className) => new WqlResultObject(Connected(), className);
 
-        public IResultObject CreateInstance(object source)
-        {
-            return ((WqlResultObject)source).Copy();
-        }
+        public IResultObject CreateInstance(object source) => ((WqlResultObject)source).Copy();
 
-        public IResultObject CreateEmbeddedObjectInstance(string className)
-        {
-            return new WqlResultObject(Connected(), className);
-        }
+        public IResultObject CreateEmbeddedObjectInstance(string className) => new WqlResultObject(Connected(), className);
 
-        public IResultObject GetInstance(string objectPath)
-        {
-            return Connected().GetInstance(objectPath);
-        }
+        public IResultObject GetInstance(string objectPath) => Connected().GetInstance(objectPath);
 
-        public IResultObject ExecuteMethod(string className, string methodName, Dictionary<string, object> inParameters)
-        {
-            return Connected().ExecuteMethod(className, methodName, inParameters, null);
-        }
+        public IResultObject ExecuteMethod(string className, string methodName, Dictionary<string, object> inParameters) => Connected().ExecuteMethod(className, methodName, inParameters, null);
 
         internal SmsSite Connected()
         {
@@ -314,14 +293,12 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
 
         private static WqlResultObject Argument(Dictionary<string, object> inParameters, string name)
         {
-            object value;
-            inParameters.TryGetValue(name, out value);
-            return value as WqlResultObject ?? throw new SmsException("Generic failure", "The parameter " + name + " is not set.");
+            return inParameters.TryGetValue(name, out object value) && value is WqlResultObject item ? item : throw new SmsException("Generic failure", "The parameter " + name + " is not set.");
         }
 
-        private static List<KeyValuePair<string, string>> Parse(string conditions, string source)
+        private static List<(string Name, string Value)> Parse(string conditions, string source)
         {
-            var result = new List<KeyValuePair<string, string>>();
+            var result = new List<(string Name, string Value)>();
             for (int at = 0; at < conditions.Length;)
             {
                 Match match = Condition.Match(conditions, at);
@@ -330,21 +307,15 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                     throw new SmsException("Invalid query", source);
                 }
                 string value = match.Groups[3].Success ? match.Groups[3].Value : Regex.Replace(match.Groups[2].Value, @"\\(.)", "$1");
-                result.Add(new KeyValuePair<string, string>(match.Groups[1].Value, value));
+                result.Add((match.Groups[1].Value, value));
                 at += match.Length;
             }
             return result;
         }
 
-        private static List<KeyValuePair<string, string>> Where(string name, object value)
-        {
-            return new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(name, WqlResultObject.Format(value)) };
-        }
+        private static List<(string Name, string Value)> Where(string name, object value) => new List<(string Name, string Value)> { (name, WqlResultObject.Format(value)) };
 
-        private IEnumerable<WqlResultObject> Find(string className, List<KeyValuePair<string, string>> conditions)
-        {
-            return Table(className).Where(row => conditions.All(c => string.Equals(row.Text(c.Key), c.Value, StringComparison.OrdinalIgnoreCase))).ToList();
-        }
+        private IEnumerable<WqlResultObject> Find(string className, List<(string Name, string Value)> conditions) => Table(className).Where(row => conditions.All(c => string.Equals(row.Text(c.Name), c.Value, StringComparison.OrdinalIgnoreCase))).ToList();
 
         private WqlResultObject Stored(WqlResultObject item)
         {
@@ -353,13 +324,12 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             {
                 return null;
             }
-            return Find(item.ClassName, keys.Select(key => new KeyValuePair<string, string>(key, item.Text(key))).ToList()).FirstOrDefault();
+            return Find(item.ClassName, keys.Select(key => (key, item.Text(key))).ToList()).FirstOrDefault();
         }
 
         private List<WqlResultObject> Table(string className)
         {
-            List<WqlResultObject> table;
-            if (!_tables.TryGetValue(className, out table))
+            if (!_tables.TryGetValue(className, out List<WqlResultObject> table))
             {
                 _tables.Add(className, table = new List<WqlResultObject>());
             }
@@ -376,16 +346,9 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             Table(className).Add(row);
         }
 
-        private static string[] KeysOf(string className)
-        {
-            string[] keys;
-            return Keys.TryGetValue(className, out keys) ? keys : new string[0];
-        }
+        private static string[] KeysOf(string className) => Keys.TryGetValue(className, out string[] keys) ? keys : new string[0];
 
-        private static bool IsEmpty(object value)
-        {
-            return value == null || value as string == "" || value is int && (int)value == 0;
-        }
+        private static bool IsEmpty(object value) => value == null || value is "" || value is 0;
     }
 
     // An instance of a class, an embedded object, a method's parameters, or the rows of a query.
@@ -400,87 +363,39 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             ClassName = className;
         }
 
-        public WqlResultObject(SmsSite site, IEnumerable<WqlResultObject> rows) : this(site, "__QueryResults")
-        {
-            _rows = new List<IResultObject>(rows);
-        }
+        public WqlResultObject(SmsSite site, IEnumerable<WqlResultObject> rows) : this(site, "__QueryResults") => _rows = new List<IResultObject>(rows);
 
         public SmsSite Site { get; }
 
         public string ClassName { get; }
 
-        public IQueryPropertyItem this[string name]
-        {
-            get { return new PropertyItem(this, name); }
-        }
+        public IQueryPropertyItem this[string name] => new PropertyItem(this, name);
 
-        public IResultObject Properties
-        {
-            get { return this; }
-        }
+        public IResultObject Properties => this;
 
-        public void Get()
-        {
-            Site.Reload(this);
-        }
+        public void Get() => Site.Reload(this);
 
-        public void Put()
-        {
-            Site.Save(this);
-        }
+        public void Put() => Site.Save(this);
 
-        public void Delete()
-        {
-            Site.Remove(this);
-        }
+        public void Delete() => Site.Remove(this);
 
-        public List<IResultObject> GetArrayItems(string name)
-        {
-            var items = GetValue(name) as List<IResultObject>;
-            return items == null ? new List<IResultObject>() : new List<IResultObject>(items);
-        }
+        public List<IResultObject> GetArrayItems(string name) => new List<IResultObject>(GetValue(name) as List<IResultObject> ?? new List<IResultObject>());
 
-        public void SetArrayItems(string name, List<IResultObject> items)
-        {
-            SetValue(name, new List<IResultObject>(items));
-        }
+        public void SetArrayItems(string name, List<IResultObject> items) => SetValue(name, new List<IResultObject>(items));
 
-        public IResultObject GetSingleItem(string name)
-        {
-            return GetValue(name) as IResultObject;
-        }
+        public IResultObject GetSingleItem(string name) => GetValue(name) as IResultObject;
 
-        public void SetSingleItem(string name, IResultObject item)
-        {
-            SetValue(name, item);
-        }
+        public void SetSingleItem(string name, IResultObject item) => SetValue(name, item);
 
-        public IResultObject ExecuteMethod(string methodName, Dictionary<string, object> inParameters)
-        {
-            return Site.ExecuteMethod(ClassName, methodName, inParameters, this);
-        }
+        public IResultObject ExecuteMethod(string methodName, Dictionary<string, object> inParameters) => Site.ExecuteMethod(ClassName, methodName, inParameters, this);
 
-        public IEnumerator GetEnumerator()
-        {
-            return (_rows ?? new List<IResultObject> { this }).GetEnumerator();
-        }
+        public IEnumerator GetEnumerator() => (_rows ?? new List<IResultObject> { this }).GetEnumerator();
 
-        public object GetValue(string name)
-        {
-            object value;
-            _values.TryGetValue(name, out value);
-            return value;
-        }
+        public object GetValue(string name) => _values.TryGetValue(name, out object value) ? value : null;
 
-        public void SetValue(string name, object value)
-        {
-            _values[name] = value;
-        }
+        public void SetValue(string name, object value) => _values[name] = value;
 
-        public string Text(string name)
-        {
-            return Format(GetValue(name));
-        }
+        public string Text(string name) => Format(GetValue(name));
 
         public WqlResultObject Copy()
         {
@@ -494,20 +409,13 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             _values.Clear();
             foreach (KeyValuePair<string, object> pair in source._values)
             {
-                object value = pair.Value;
-                if (value is WqlResultObject)
+                _values[pair.Key] = pair.Value switch
                 {
-                    value = ((WqlResultObject)value).Copy();
-                }
-                else if (value is List<IResultObject>)
-                {
-                    value = ((List<IResultObject>)value).Select(item => (IResultObject)((WqlResultObject)item).Copy()).ToList();
-                }
-                else if (value is int[])
-                {
-                    value = ((int[])value).Clone();
-                }
-                _values[pair.Key] = value;
+                    WqlResultObject item => item.Copy(),
+                    List<IResultObject> items => items.Select(item => (IResultObject)((WqlResultObject)item).Copy()).ToList(),
+                    int[] numbers => numbers.Clone(),
+                    _ => pair.Value
+                };
             }
         }
 
@@ -520,10 +428,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             return Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
         }
 
-        public override string ToString()
-        {
-            return "instance of " + ClassName + " {" + string.Concat(_values.Select(pair => " " + pair.Key + " = " + Format(pair.Value) + ";")) + " }";
-        }
+        public override string ToString() => "instance of " + ClassName + " {" + string.Concat(_values.Select(pair => " " + pair.Key + " = " + Format(pair.Value) + ";")) + " }";
     }
 
     internal class PropertyItem : IQueryPropertyItem
@@ -537,39 +442,16 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             _name = name;
         }
 
-        public string StringValue
-        {
-            get { return _owner.Text(_name); }
-            set { _owner.SetValue(_name, value); }
-        }
+        public string StringValue { get => _owner.Text(_name); set => _owner.SetValue(_name, value); }
 
-        public int IntegerValue
-        {
-            get { return Convert.ToInt32(_owner.GetValue(_name) ?? 0, CultureInfo.InvariantCulture); }
-            set { _owner.SetValue(_name, value); }
-        }
+        public int IntegerValue { get => Convert.ToInt32(_owner.GetValue(_name) ?? 0, CultureInfo.InvariantCulture); set => _owner.SetValue(_name, value); }
 
-        public bool BooleanValue
-        {
-            get { return Convert.ToBoolean(_owner.GetValue(_name) ?? false, CultureInfo.InvariantCulture); }
-            set { _owner.SetValue(_name, value); }
-        }
+        public bool BooleanValue { get => Convert.ToBoolean(_owner.GetValue(_name) ?? false, CultureInfo.InvariantCulture); set => _owner.SetValue(_name, value); }
 
-        public DateTime DateTimeValue
-        {
-            get { return _owner.GetValue(_name) is DateTime ? (DateTime)_owner.GetValue(_name) : DateTime.MinValue; }
-            set { _owner.SetValue(_name, value); }
-        }
+        public DateTime DateTimeValue { get => _owner.GetValue(_name) is DateTime time ? time : DateTime.MinValue; set => _owner.SetValue(_name, value); }
 
-        public int[] IntegerArrayValue
-        {
-            get { return _owner.GetValue(_name) as int[] ?? new int[0]; }
-            set { _owner.SetValue(_name, value); }
-        }
+        public int[] IntegerArrayValue { get => _owner.GetValue(_name) as int[] ?? new int[0]; set => _owner.SetValue(_name, value); }
 
-        public object ObjectValue
-        {
-            get { return _owner.GetValue(_name); }
-        }
+        public object ObjectValue => _owner.GetValue(_name);
     }
 }
