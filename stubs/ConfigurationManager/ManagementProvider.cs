@@ -1,6 +1,6 @@
 // Stand-in for the Configuration Manager SDK's management provider types (Microsoft.ConfigurationManagement.ManagementProvider),
 // which ship only with the Configuration Manager console: only the members the programs call. The objects work on the
-// in-memory site of SmsSite.cs; see there.
+// in-memory site of WqlConnectionManager.cs; see there.
 using System;
 using System.Collections;
 using System.Collections.Generic;
