@@ -217,7 +217,7 @@ namespace TalreRia
             {
                 if (variables.TryGetValue(_variable_enrollOption, out string enrollOption))
                 {
-                    baselineInfo.SelectedSignKeyType = (Enums.SigningKeyType)(enrollOption == "0" ? 0 : enrollOption == "1" ? 1 : enrollOption == "2" ? 2 : 3);
+                    baselineInfo.SelectedSignKeyType = enrollOption == "0" ? Enums.SigningKeyType.Enroll : enrollOption == "1" ? Enums.SigningKeyType.Revocate : Enums.SigningKeyType.Skip;
                 }
             }
             else

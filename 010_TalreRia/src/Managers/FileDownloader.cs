@@ -71,7 +71,7 @@ namespace TalreRia.Managers
                         if (cancellationToken.IsCancellationRequested)
                         {
                             client.CancelAsync();
-                            throw new TaskCanceledException(); // if want to execute next line, remove it
+                            return; // the cancelled download ends as a failed one
                         }
 
                         receiveValue[i] = e.BytesReceived;
@@ -80,7 +80,7 @@ namespace TalreRia.Managers
 
                     client.DownloadFileCompleted += (s, e) =>
                     {
-                        if (e.Error == null)
+                        if (e.Error == null && !e.Cancelled)
                         {
                             receiveValue[i] = fileSizeValue[i];
                             SetDownloadProgress(receiveValue, totalBytes);
