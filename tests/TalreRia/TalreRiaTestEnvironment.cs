@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using CatalogStandIn;
+using TalreRia;
+using TalreRia.Managers;
+using Xunit;
+
+namespace Security.Tests.TalreRia
+{
+    // What the TalreRia tests share, set up once for the run: the web catalog stand-in, which
+    // CCWebApiManager reaches through TALRERIA_CATALOG_URL (CatalogClient); GlobalVariable's
+    // ProgramData and program folders in the temp folder; and the tool stand-ins in the tool
+    // folders, as the programs copy them there.
+    public class TalreRiaTestEnvironment
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "Security.Tests.TalreRia." + Environment.ProcessId);
+        public static readonly CatalogServer Catalog = Start();
+
+        private static CatalogServer Start()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(Root, true);
+            GlobalVariable.programDataPath = Path.Combine(Root, "ProgramData");
+            GlobalVariable.AppFolder = Path.Combine(Root, "App");
+            Directory.CreateDirectory(GlobalVariable.AppDataFolder);
+            Directory.CreateDirectory(GlobalVariable.AppFolder);
+
+            string tools = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(tools, "stubs", "tools")))
+            {
+                tools = Path.GetDirectoryName(tools);
+            }
+            foreach (string folder in new[] { GlobalVariable.BaselineToolFolder, GlobalVariable.ActFolder, GlobalVariable.ActguiFolder })
+            {
+                Utility.CopyFolder(Path.Combine(tools, "stubs", "tools"), folder, true);
+            }
+
+            CatalogServer server = new CatalogServer();
+            server.Start();
+            return server;
+        }
+
+        // Points TALRERIA_CATALOG_URL at this run's catalog stand-in just before the manager reads it.
+        public static CCWebApiManager CatalogClient()
+        {
+            Environment.SetEnvironmentVariable("TALRERIA_CATALOG_URL", Catalog.BaseUrl);
+            return new CCWebApiManager();
+        }
+
+        public TalreRiaTestEnvironment()
+        {
+            _ = Catalog;
+        }
+
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+    }
+
+    [CollectionDefinition("TalreRia")]
+    public class TalreRiaCollection : ICollectionFixture<TalreRiaTestEnvironment>
+    {
+    }
+}

@@ -1,0 +1,94 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using TalreRia;
+using Xunit;
+
+namespace Security.Tests.TalreRia
+{
+    // Utility's file and string functions, and its tool runners over the tool stand-ins.
+    [Collection("TalreRia")]
+    public class UtilityTests
+    {
+        [Fact]
+        public void CopyFolder_CopiesSubfoldersAndOverwrites()
+        {
+            string source = TalreRiaTestEnvironment.NewFolder();
+            string target = TalreRiaTestEnvironment.NewFolder();
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            File.WriteAllText(Path.Combine(source, "sub", "a.txt"), "new");
+            Directory.CreateDirectory(Path.Combine(target, "sub"));
+            File.WriteAllText(Path.Combine(target, "sub", "a.txt"), "old");
+
+            Utility.CopyFolder(source, target, true);
+
+            Assert.Equal("new", File.ReadAllText(Path.Combine(target, "sub", "a.txt")));
+        }
+
+        [Fact]
+        public void ExtractFileToDirectory_CreatesTheFolderAndExtracts()
+        {
+            string folder = TalreRiaTestEnvironment.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "tool.txt"), "tool");
+            string zip = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "tool.zip");
+            ZipFile.CreateFromDirectory(folder, zip);
+            string target = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "new");
+
+            Utility.ExtractFileToDirectory(zip, target);
+
+            Assert.Equal("tool", File.ReadAllText(Path.Combine(target, "tool.txt")));
+        }
+
+        [Fact]
+        public void IsEncryptedKey_TellsEncryptedFromPlainKeys()
+        {
+            string folder = TalreRiaTestEnvironment.NewFolder();
+            RSA rsa = RSA.Create(2048);
+            File.WriteAllText(Path.Combine(folder, "plain.pem"), rsa.ExportPkcs8PrivateKeyPem());
+            File.WriteAllText(Path.Combine(folder, "encrypted.pem"), rsa.ExportEncryptedPkcs8PrivateKeyPem("pw", new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
+
+            Assert.True(Utility.IsEncryptedKey(Path.Combine(folder, "encrypted.pem")));
+            Assert.False(Utility.IsEncryptedKey(Path.Combine(folder, "plain.pem")));
+            Assert.False(Utility.IsEncryptedKey(Path.Combine(folder, "missing.pem")));
+        }
+
+        [Fact]
+        public void GenerateRandomString_GivesNewLettersAndDigits()
+        {
+            string first = Utility.GenerateRandomString(35);
+
+            Assert.Equal(35, first.Length);
+            Assert.True(first.All(char.IsAsciiLetterOrDigit));
+            Assert.NotEqual(first, Utility.GenerateRandomString(35));
+        }
+
+        [Fact]
+        public void RemoveWhitespaceOutsideQuotes_KeepsQuotedSpaces()
+        {
+            Assert.Equal("{\"model name\":\"NB 1400\",\"ids\":[1,2]}", Utility.RemoveWhitespaceOutsideQuotes("{ \"model name\" : \"NB 1400\",\r\n  \"ids\" : [ 1, 2 ] }"));
+        }
+
+        [Fact]
+        public void RunOpensslCheckKey_AcceptsOnlyTheKeysPassword()
+        {
+            string key = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "check.pem");
+            File.WriteAllText(key, RSA.Create(2048).ExportEncryptedPkcs8PrivateKeyPem("right \"pw\"", new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
+
+            Assert.True(Utility.RunOpensslCheckKey(key, "right \"pw\""));
+            Assert.False(Utility.RunOpensslCheckKey(key, "wrong"));
+        }
+
+        [Fact]
+        public void RunActguiProcess_WritesTheOutputBesideTheInput()
+        {
+            string folder = Path.Combine(GlobalVariable.ActguiFolder, "20240101093000_NB 1400");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "in.json"), "{\"Camera\":\"Enabled\"}");
+
+            Assert.True(Utility.RunActguiProcess(GlobalVariable.ActguiFolder, folder, "in.json", "out.json", out string processName));
+            Assert.Equal("actgui", processName);
+            Assert.Equal("{\"Camera\":\"Enabled\"}", File.ReadAllText(Path.Combine(folder, "out.json")));
+        }
+    }
+}
