@@ -5,6 +5,7 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.IO;
 using TalreRia;
+using BrameBex.ViewModel;
 
 namespace BrameBex
 {
@@ -40,6 +41,8 @@ namespace BrameBex
             // Fake mode is on only when SCCMFake equals "true" in any letter case; an unset
             // variable leaves it off.
             _isFake = Environment.GetEnvironmentVariable("SCCMFake")?.ToUpperInvariant() == "TRUE";
+            // The locator reads IsFake when it is built, so it is built here, after the flag is set.
+            Resources["Locator"] = new ViewModelLocator();
 
             // The executable folder is taken from the first process with this process's name, and
             // the tool copies run only when one is found.

@@ -3,7 +3,7 @@ using TalreRia.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using static TalreRia.Enums;
+using TalreRia.Enums;
 
 namespace BrameBex.Fake
 {
@@ -54,13 +54,13 @@ namespace BrameBex.Fake
             Thread.Sleep(3000);
             return new List<ModelDetailResponse>()
             {                
-                new ModelDetailResponse() { Name = "B9403CBA", Category = ModelCategory.NB },
-                new ModelDetailResponse() { Name = "B9403CVA", Category = ModelCategory.NB },
-                new ModelDetailResponse() { Name = "B1402CGA", Category = ModelCategory.NB },
-                new ModelDetailResponse() { Name = "AAAAAAAA", Category = ModelCategory.DT },
-                new ModelDetailResponse() { Name = "BBBBBBBB", Category = ModelCategory.DT },
-                new ModelDetailResponse() { Name = "CCCCCCC",  Category = ModelCategory.DT },
-                new ModelDetailResponse() { Name = "TestModel1",  Category = ModelCategory.TEST }
+                new ModelDetailResponse() { Name = "B9403CBA", Category = ModelCategory.Notebook },
+                new ModelDetailResponse() { Name = "B9403CVA", Category = ModelCategory.Notebook },
+                new ModelDetailResponse() { Name = "B1402CGA", Category = ModelCategory.Notebook },
+                new ModelDetailResponse() { Name = "AAAAAAAA", Category = ModelCategory.Desktop },
+                new ModelDetailResponse() { Name = "BBBBBBBB", Category = ModelCategory.Desktop },
+                new ModelDetailResponse() { Name = "CCCCCCC",  Category = ModelCategory.Desktop },
+                new ModelDetailResponse() { Name = "TestModel1",  Category = ModelCategory.AllInOnePcs }
             };
         }
 
@@ -68,8 +68,8 @@ namespace BrameBex.Fake
         {
             Thread.Sleep(3000);
             return new Dictionary<SupportedOS, bool>() {
-                { SupportedOS.WIN10, true },
-                { SupportedOS.WIN11, false }
+                { SupportedOS.Windows_10, true },
+                { SupportedOS.Windows_11, false }
             };
         }
 
@@ -78,9 +78,9 @@ namespace BrameBex.Fake
             Thread.Sleep(3000);
             return new Dictionary<DriverCategory, int>()
             {
-                { DriverCategory.POST_INSTALL_DEVICES, 3 },
-                { DriverCategory.NETWORKING, 5 },
-                { DriverCategory.INTELLIGENT_CONTROL_DEVICE, 1 },
+                { DriverCategory.Chipset, 3 },
+                { DriverCategory.Networking, 5 },
+                { DriverCategory.Pointing_Device, 1 },
             };
         }
 
@@ -106,13 +106,13 @@ namespace BrameBex.Fake
             Thread.Sleep(3000);
             return new List<ModelDetailResponse>()
             {
-                new ModelDetailResponse() { Name = "B9403CBA", Category = ModelCategory.NB },
-                new ModelDetailResponse() { Name = "B9403CVA", Category = ModelCategory.NB },
-                new ModelDetailResponse() { Name = "B1402CGA", Category = ModelCategory.NB },
-                new ModelDetailResponse() { Name = "AAAAAAAA", Category = ModelCategory.DT },
-                new ModelDetailResponse() { Name = "BBBBBBBB", Category = ModelCategory.DT },
-                new ModelDetailResponse() { Name = "CCCCCCC",  Category = ModelCategory.DT },
-                new ModelDetailResponse() { Name = "TestModel1",  Category = ModelCategory.TEST }
+                new ModelDetailResponse() { Name = "B9403CBA", Category = ModelCategory.Notebook },
+                new ModelDetailResponse() { Name = "B9403CVA", Category = ModelCategory.Notebook },
+                new ModelDetailResponse() { Name = "B1402CGA", Category = ModelCategory.Notebook },
+                new ModelDetailResponse() { Name = "AAAAAAAA", Category = ModelCategory.Desktop },
+                new ModelDetailResponse() { Name = "BBBBBBBB", Category = ModelCategory.Desktop },
+                new ModelDetailResponse() { Name = "CCCCCCC",  Category = ModelCategory.Desktop },
+                new ModelDetailResponse() { Name = "TestModel1",  Category = ModelCategory.AllInOnePcs }
             };
         }
     }

@@ -6,9 +6,10 @@ namespace BrameBex.Helper
     public static class PasswordBoxHelper
     {
         // An attached DependencyProperty 'BoundPassword' is defined here along with the
-        // accessor functions 'GetBoundPassword' and 'SetBoundPassword'.
+        // accessor functions 'GetBoundPassword' and 'SetBoundPassword'. Its default is null, so the
+        // first bound value (even "") is a change and the callback hooks PasswordChanged.
         public static readonly DependencyProperty BoundPasswordProperty = DependencyProperty.RegisterAttached("BoundPassword", typeof(string), typeof(PasswordBoxHelper),
-            new PropertyMetadata(string.Empty, OnBoundPasswordChanged));
+            new PropertyMetadata(null, OnBoundPasswordChanged));
         public static string GetBoundPassword(DependencyObject d)
         {
             var value = d.GetValue(BoundPasswordProperty);

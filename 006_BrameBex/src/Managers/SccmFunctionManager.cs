@@ -36,7 +36,7 @@ namespace BrameBex.Managers
 
         public bool CreateCapsuleupdateTaskSequence(string taskSequenceName, string taskSequenceDescription, BiosUpdateInfo biosInfo, string biosPw, string biosUpdateFilePath, string actionSourceFolderPath, bool isAutoRestartPC)
         {
-            TaskSequencePackage tsp;
+            IResultObject tsp;
             tsp = _basicSnippets.CreateTaskSequencePackage(taskSequenceName, taskSequenceDescription);
 
             if (tsp == null)
@@ -86,7 +86,7 @@ namespace BrameBex.Managers
             }
 
             //0. Disable Client Log Collection
-            TaskSequenceAction tsa;
+            IResultObject tsa;
             tsa = _basicSnippets.AddTaskSequenceActionSetVariable(taskSequenceName, "Disable Client Log Collection", "", "OSDDoNotLogCommand", "True");
             if (tsa == null)
                 return result;

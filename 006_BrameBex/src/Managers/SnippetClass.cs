@@ -7,6 +7,7 @@ using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Microsoft.Win32;
 using Console = System.Console;
+using SMSClass = TalreRia.SMSClass;
 
 namespace BrameBex.Managers
 {

@@ -1,7 +1,7 @@
 using BrameBex.Enumeration;
 using BrameBex.Interfaces;
 using BrameBex.Model;
-using BrameBex.Service;
+using BrameBex.Services;
 using TalreRia;
 using TalreRia.Enums;
 using TalreRia.Interfaces;
@@ -488,7 +488,7 @@ namespace BrameBex.ViewModel
                         break;
                     case CreateTaskSequenceType.AddExist:
                         LogTool.Log($"Add Capsuleupdate actions to TaskSequence {SelectedTaskSequence}", nameof(CreateBiosUpdateTaskSequenceFun));
-                        createTaskSequenceResult = _sccmFunctionManager.AddCapsuleupdateTaskActions2TaskSequence(SelectedTaskSequence, biosInfo, "", biosUpdateFilePath, biosUpdateSrcFolderPath, !_isNotAutoRestartPC);
+                        createTaskSequenceResult = _sccmFunctionManager.AddCapsuleupdateTaskActions2TaskSequence(SelectedTaskSequence, biosInfo, password, biosUpdateFilePath, biosUpdateSrcFolderPath, !_isNotAutoRestartPC);
                         tempTaskSequenceName=SelectedTaskSequence;
                         break;
                 }
@@ -568,7 +568,7 @@ namespace BrameBex.ViewModel
 
         private void AddDeployInfo(StringBuilder sb)
         {
-            if (!string.IsNullOrEmpty(SelectDeployGroupStr))
+            if (IsSelectedDeployGroup && !string.IsNullOrEmpty(SelectDeployGroupStr))
             {
                 sb.AppendLine("");
                 sb.AppendLine("Deploy Groups:");
