@@ -214,7 +214,8 @@ namespace CatalogStandIn
             return result;
         }
 
-        // files/drivers/<id>/<file>: a zip with the driver's .inf; files/bios/<model>/<file>: the BIOS image.
+        // files/drivers/<id>/<file>: a zip with the driver's .inf under <internal category>/<vendor>/<file name up
+        // to its last '_'>/, the folder the programs look for after unzipping; files/bios/<model>/<file>: the BIOS image.
         private byte[] Download(string[] parts)
         {
             if (parts.Length == 4 && parts[1] == "drivers")
@@ -224,7 +225,8 @@ namespace CatalogStandIn
                 using (MemoryStream zip = new MemoryStream())
                 {
                     using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-                    using (StreamWriter inf = new StreamWriter(archive.CreateEntry(Path.ChangeExtension(driver.File, ".inf")).Open()))
+                    using (StreamWriter inf = new StreamWriter(archive.CreateEntry(string.Join("/", driver.InternalCategory, driver.Vendor,
+                        driver.File.Substring(0, driver.File.LastIndexOf('_')), Path.ChangeExtension(driver.File, ".inf"))).Open()))
                     {
                         inf.Write($"; {driver.Name} for {driver.Model}, {driver.Os} (catalog id {driver.Id})\r\n"
                             + $"[Version]\r\nSignature=\"$WINDOWS NT$\"\r\nClass={driver.InternalCategory}\r\nProvider={driver.Vendor}\r\nDriverVer={driver.Version}\r\n"

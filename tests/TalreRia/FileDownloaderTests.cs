@@ -38,8 +38,9 @@ namespace Security.Tests.TalreRia
             bool done = await Task.Run(() => downloader.DownloadUrlsAsync(DriverLinks(), folder, CancellationToken.None, true));
 
             Assert.True(done);
-            Assert.Equal(new[] { "NB1400_Audio_602.inf", "NB1400_Bluetooth_2210.inf" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
-            Assert.Contains("DriverVer=6.0.2", File.ReadAllText(Path.Combine(folder, "NB1400_Audio_602.inf")));
+            string audio = Path.Combine(folder, "MEDIA", "Sound Co", "NB1400_Audio", "NB1400_Audio_602.inf");
+            Assert.Contains("DriverVer=6.0.2", File.ReadAllText(audio));
+            Assert.True(File.Exists(Path.Combine(folder, "BLUETOOTH", "Radio Co", "NB1400_Bluetooth", "NB1400_Bluetooth_2210.inf")));
             Assert.Equal(100, progress.Last());
             Assert.StartsWith("100% (", last);
         }

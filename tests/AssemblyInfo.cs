@@ -1,0 +1,3 @@
+// The programs keep process-wide state (environment settings, GlobalVariable, the in-memory SCCM site),
+// so the test classes run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
