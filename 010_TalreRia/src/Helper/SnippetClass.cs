@@ -1296,7 +1296,7 @@ namespace TalreRia.Helper
 
                         LogTool.Log("Configuration Item and Baseline created successfully.");
 
-                        foreach (SMSCollection collection in collectionId)
+                        foreach (SMSCollection collection in isDeploy ? collectionId : new List<SMSCollection>())
                         {
                             // 部署
                             if (!DeployPolicy(configurationBaseline, collection.CollectionID))
@@ -1375,7 +1375,7 @@ namespace TalreRia.Helper
 
                 LogTool.Log("Configuration Item and Baseline changed successfully.");
 
-                foreach (SMSCollection col in collectionId)
+                foreach (SMSCollection col in isDeploy ? collectionId : new List<SMSCollection>())
                 {
                     if (!DeployPolicy(baseline, col.CollectionID))
                     {
