@@ -11,6 +11,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 using CommunityToolkit.Mvvm.Messaging;
+using ValneTo.ViewModel;
 
 
 namespace ValneTo
@@ -87,6 +88,8 @@ namespace ValneTo
                 LogTool.Log(ex, "OnStartup");
             }
 
+            // The locator reads IsFake when it is built, so it is made only now.
+            Resources["Locator"] = new ViewModelLocator();
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace ValneTo.Fake
                 SelectedPasswordType = TalreRia.Enums.PasswordType.New,
                 CurrentPassword = "2222222",
                 NewPassword = "33333333",
-                SelectedSignKeyType = TalreRia.Enums.SigningKeyType.New,
+                SelectedSignKeyType = TalreRia.Enums.SigningKeyType.Enroll,
                 SignPassword = "33333333",
                 SignKeyFile = @"D:\privateKey.pem"
             };

@@ -37,9 +37,9 @@ namespace ValneTo.View
 
         private void NavigatePreviousPageFun()
         {
-            // The Back target depends on the chosen key type: RefreshSigningKey returns to the
-            // management page, and any other type returns to the edit page.
-            if (_viewModelLocator.MainPresentation.SelectedSigningKeyType == Enums.SigningKeyType.RefreshSigningKey)
+            // The Back target depends on the chosen key type: Skip, for which the edit page is
+            // skipped, returns to the management page, and any other type returns to the edit page.
+            if (_viewModelLocator.MainPresentation.SelectedSigningKeyType == TalreRia.Enums.SigningKeyType.Skip)
             {
                 _navigationService.NavigateTo(new Uri(@"View/ManageBIOSSigningKeyPage.xaml", UriKind.Relative), new System.Globalization.CultureInfo(System.Globalization.CultureInfo.CurrentCulture.Name));
             }

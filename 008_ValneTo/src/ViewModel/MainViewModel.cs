@@ -1,7 +1,6 @@
 using ValneTo.Enumeration;
 using ValneTo.Helper;
 using ValneTo.Interfaces;
-using ValneTo.Models;
 using TalreRia;
 using TalreRia.Enums;
 using TalreRia.Interfaces;
@@ -97,7 +96,7 @@ namespace ValneTo.ViewModel
                 OnPropertyChanged(nameof(IsInformationNextEnabled));
             }
         }
-        public bool IsSelectedPwEdit => SelectedPasswordType != PasswordType.NoChange;
+        public bool IsSelectedPwEdit => SelectedPasswordType != PasswordType.Skip;
         public PasswordType SelectedPasswordType
         {
             get => _selectedPasswordType;
@@ -114,7 +113,7 @@ namespace ValneTo.ViewModel
                 ResetBaselineInfoPasswordPart();
             }
         }
-        public bool IsSelectedClearBios => _selectedPasswordType == PasswordType.ClearBIOS;
+        public bool IsSelectedClearBios => _selectedPasswordType == PasswordType.Clear;
         public string CurrentBiosPassword
         {
             get => _currBiosPassword;
@@ -179,20 +178,20 @@ namespace ValneTo.ViewModel
         private void RaiseSingingKeyStatus()
         {
             var isKeyFileLost = false;
-            if (_selectedPasswordType == PasswordType.Create)
+            if (_selectedPasswordType == PasswordType.New)
             {
-                if (_selectedSigningKeyType == SigningKeyType.Update || _selectedSigningKeyType == SigningKeyType.Revoke)
+                if (_selectedSigningKeyType == SigningKeyType.Update || _selectedSigningKeyType == SigningKeyType.Revocate)
                 {
                     isKeyFileLost = true;
                 }
             }
-            else if (_selectedPasswordType == PasswordType.ClearBIOS)
+            else if (_selectedPasswordType == PasswordType.Clear)
             {
                 isKeyFileLost = true;
             }
             if (isKeyFileLost)
             {
-                SelectedSigningKeyType = SigningKeyType.NoChange;
+                SelectedSigningKeyType = SigningKeyType.Skip;
             }
             OnPropertyChanged(nameof(IsCanSigningKeyEnroll));
             OnPropertyChanged(nameof(IsCanSigningKeyUpdate));
@@ -203,13 +202,13 @@ namespace ValneTo.ViewModel
             get
             {
                 var isCanEdit = true;
-                if (IsSelectedClearBios || (SelectedPasswordType == PasswordType.EditBIOS && !string.IsNullOrEmpty(SigningKeyFilePath)))
+                if (IsSelectedClearBios || (SelectedPasswordType == PasswordType.Change && !string.IsNullOrEmpty(SigningKeyFilePath)))
                 {
                     isCanEdit = false;
                 }
                 if (isCanEdit == false && SelectedSigningKeyType == SigningKeyType.Enroll)
                 {
-                    SelectedSigningKeyType = SigningKeyType.NoChange;
+                    SelectedSigningKeyType = SigningKeyType.Skip;
                 }
                 return isCanEdit;
             }
@@ -218,10 +217,10 @@ namespace ValneTo.ViewModel
         {
             get
             {
-                var isCanEdit = !IsSelectedClearBios && SelectedPasswordType != PasswordType.Create;
+                var isCanEdit = !IsSelectedClearBios && SelectedPasswordType != PasswordType.New;
                 if (isCanEdit == false && SelectedSigningKeyType == SigningKeyType.Update)
                 {
-                    SelectedSigningKeyType = SigningKeyType.NoChange;
+                    SelectedSigningKeyType = SigningKeyType.Skip;
                 }
                 return isCanEdit;
             }
@@ -230,18 +229,18 @@ namespace ValneTo.ViewModel
         {
             get
             {
-                var isCanEdit = !IsSelectedClearBios && SelectedPasswordType != PasswordType.Create;
-                if (isCanEdit == false && SelectedSigningKeyType == SigningKeyType.Revoke)
+                var isCanEdit = !IsSelectedClearBios && SelectedPasswordType != PasswordType.New;
+                if (isCanEdit == false && SelectedSigningKeyType == SigningKeyType.Revocate)
                 {
-                    SelectedSigningKeyType = SigningKeyType.NoChange;
+                    SelectedSigningKeyType = SigningKeyType.Skip;
                 }
                 return isCanEdit;
             }
         }
-        private SigningKeyType _selectedSigningKeyType = SigningKeyType.NoChange;
+        private SigningKeyType _selectedSigningKeyType = SigningKeyType.Skip;
 
 
-        public bool IsSelectedSigningKeyEdit => SelectedSigningKeyType != SigningKeyType.NoChange;
+        public bool IsSelectedSigningKeyEdit => SelectedSigningKeyType != SigningKeyType.Skip;
         public SigningKeyType SelectedSigningKeyType
         {
             get => _selectedSigningKeyType;
@@ -271,7 +270,7 @@ namespace ValneTo.ViewModel
             }
 
         }
-        public bool IsSelectedRevocdateSigningKey => _selectedSigningKeyType == SigningKeyType.Revoke;
+        public bool IsSelectedRevocdateSigningKey => _selectedSigningKeyType == SigningKeyType.Revocate;
         public string SigningKeyFilePath
         {
             get => _signingKeyFilePath;
@@ -359,13 +358,13 @@ namespace ValneTo.ViewModel
                 var retValue = "";
                 switch(SelectedPasswordType)
                 {
-                    case PasswordType.Create:
+                    case PasswordType.New:
                         retValue = "Create New BIOS admin Password";
                         break;
-                    case PasswordType.EditBIOS:
+                    case PasswordType.Change:
                         retValue = "Change BIOS admin Password";
                         break;
-                    case PasswordType.ClearBIOS:
+                    case PasswordType.Clear:
                         retValue = "Clear BIOS admin Password";
                         break;
                 }
@@ -410,13 +409,13 @@ namespace ValneTo.ViewModel
             {
                 switch (SelectedPasswordType)
                 {
-                    case PasswordType.Create:
+                    case PasswordType.New:
                         return !string.IsNullOrEmpty(NewBiosPassword) && !string.IsNullOrEmpty(ConfirmBiosPassword);
-                    case PasswordType.EditBIOS:
+                    case PasswordType.Change:
                         return !string.IsNullOrEmpty(CurrentBiosPassword) && !string.IsNullOrEmpty(NewBiosPassword) && !string.IsNullOrEmpty(ConfirmBiosPassword);
-                    case PasswordType.ClearBIOS:
+                    case PasswordType.Clear:
                         return !string.IsNullOrEmpty(CurrentBiosPassword);
-                    case PasswordType.NoChange:
+                    case PasswordType.Skip:
                         return true;
                     default:
                         return false;
@@ -434,9 +433,9 @@ namespace ValneTo.ViewModel
                         return !string.IsNullOrEmpty(SigningKeyBiosPassword) && !string.IsNullOrEmpty(SigningKeyFilePath);
                     case SigningKeyType.Update:
                         return !string.IsNullOrEmpty(SigningKeyBiosPassword) && !string.IsNullOrEmpty(SigningKeyFilePath);
-                    case SigningKeyType.Revoke:
+                    case SigningKeyType.Revocate:
                         return !string.IsNullOrEmpty(SigningKeyBiosPassword);
-                    case SigningKeyType.NoChange:
+                    case SigningKeyType.Skip:
                         return true;
                     default:
                         return false;
@@ -584,7 +583,7 @@ namespace ValneTo.ViewModel
             switch (_navigationService.CurrentPage)
             {
                 case PageType.EditBIOSPasswordPage:
-                    needCheckKeyFile = SelectedPasswordType == PasswordType.EditBIOS;
+                    needCheckKeyFile = SelectedPasswordType == PasswordType.Change;
                     break;
                 case PageType.EditBIOSSigningKeyPage:
                     needCheckKeyFile = SelectedSigningKeyType == SigningKeyType.Enroll || SelectedSigningKeyType == SigningKeyType.Update;
