@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
+using Microsoft.ConfigurationManagement.ManagementProvider;
+using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
+using Security.Tests.TalreRia;
+using TalreRia;
+using TalreRia.Enums;
+using TalreRia.Helper;
+using TalreRia.Managers;
+using TalreRia.Model;
+using TalreRia.SMSClass;
+using ValneTo.Enumeration;
+using ValneTo.Fake;
+using ValneTo.Interfaces;
+using ValneTo.Managers;
+using ValneTo.ViewModel;
+using Xunit;
+
+namespace Security.Tests.ValneTo
+{
+    // ValneTo's jobs as the wizard's MainViewModel hands them on (StartGenerateProcess reads no WPF
+    // type; the page navigation does), over the real SccmFunctionManager on the SCCM stand-in's site
+    // of this machine with the openssl.exe stand-in in the tool folder, and over the Fake manager.
+    // It shares TalreRia's tool and program folders, so it runs in that collection. The site lives
+    // as long as the test process, so every baseline name is unique.
+    [Collection("TalreRia")]
+    public class ValneToTests
+    {
+        private static readonly string _run = Guid.NewGuid().ToString("N").Substring(0, 8);
+        private readonly SccmFunctionManager _manager = new SccmFunctionManager();
+
+        public ValneToTests()
+        {
+            // As App.OnStartup does with this host's UNC path; the registry holds no share root here.
+            GlobalVariable.RemoteServerPath = "";
+            GlobalVariable.LocalHostUNCPath = TalreRiaTestEnvironment.NewFolder();
+        }
+
+        [Fact]
+        public async Task NewBaseline_SetsAFirstBiosPassword()
+        {
+            MainViewModel vm = Wizard("Vt-First-");
+            vm.SelectedPasswordType = PasswordType.New;
+            vm.NewBiosPassword = vm.ConfirmBiosPassword = "First$Pw1";
+            Assert.True(vm.IsEditPasswordNextEnabled);
+
+            Dictionary<string, string> script = await Generate(vm);
+
+            Assert.Equal(("$True", "0", "First$Pw1", "$False"), (script["BIOS_ADMIN_PASSWORD"], script["passwordOption"], script["biosNewPassword"], script["enrolled"]));
+            Assert.Equal("$False", script["BIOS_ENROLL_KEY"]);
+            // The baseline's own share folder gets the act tools.
+            Assert.True(File.Exists(Path.Combine(script["sharedFilePath"], "act.exe")));
+        }
+
+        [Fact]
+        public async Task NewBaseline_ChangesTheBiosPassword_WithAPrivateKeyFile()
+        {
+            MainViewModel vm = Wizard("Vt-Change-");
+            vm.SelectedPasswordType = PasswordType.Change;
+            vm.CurrentBiosPassword = "Old$Pw1";
+            vm.NewBiosPassword = vm.ConfirmBiosPassword = "New$Pw2";
+            vm.SigningKeyFilePath = Key().File;
+            Assert.True(vm.IsEditPasswordNextEnabled);
+
+            Dictionary<string, string> script = await Generate(vm);
+
+            Assert.Equal(("1", "Old$Pw1", "New$Pw2"), (script["passwordOption"], script["biosOldPassword"], script["biosNewPassword"]));
+            // The key file marks the BIOS as key-protected (its base64 signature comes from PowerShell, absent here).
+            Assert.Equal(("$True", vm.SigningKeyFilePath), (script["enrolled"], script["ui_signKeyPath"]));
+        }
+
+        [Fact]
+        public async Task NewBaseline_ClearsTheBiosPassword_WithNoKeyChange()
+        {
+            MainViewModel vm = Wizard("Vt-Clear-");
+            vm.SelectedSigningKeyType = SigningKeyType.Enroll;
+            vm.SelectedPasswordType = PasswordType.Clear;
+            Assert.Equal(SigningKeyType.Skip, vm.SelectedSigningKeyType);
+            Assert.False(vm.IsCanSigningKeyEnroll || vm.IsCanSigningKeyUpdate || vm.IsCanSigningKeyRevoke);
+            vm.CurrentBiosPassword = "Old$Pw1";
+            Assert.True(vm.IsEditPasswordNextEnabled);
+
+            Dictionary<string, string> script = await Generate(vm);
+
+            Assert.Equal(("2", "Old$Pw1", "$False"), (script["passwordOption"], script["biosOldPassword"], script["BIOS_ENROLL_KEY"]));
+        }
+
+        [Fact]
+        public async Task NewBaselines_EnrollUpdateAndRevokeTheSigningKey_WithThePublicKeyFromOpenssl()
+        {
+            foreach (SigningKeyType type in new[] { SigningKeyType.Enroll, SigningKeyType.Update, SigningKeyType.Revocate })
+            {
+                // A key of its own each time, so no public key of an earlier run can pass for it.
+                (string File, string PublicKey) key = Key();
+                MainViewModel vm = Wizard("Vt-Key" + type + "-");
+                vm.SelectedPasswordType = PasswordType.Skip;
+                vm.SelectedSigningKeyType = type;
+                vm.SigningKeyBiosPassword = "Bios$Pw3";
+                vm.SigningKeyFilePath = type == SigningKeyType.Revocate ? null : key.File;
+                Assert.True(vm.IsEditSigningKeyNextEnabled);
+
+                Dictionary<string, string> script = await Generate(vm);
+
+                Assert.Equal(("$False", "$True", "Bios$Pw3"), (script["BIOS_ADMIN_PASSWORD"], script["BIOS_ENROLL_KEY"], script["biosCurrentPassword"]));
+                Assert.Equal(type == SigningKeyType.Revocate ? "1" : "0", script["enrollOption"]);
+                Assert.Equal(type == SigningKeyType.Revocate ? "" : Flat(key.PublicKey), Flat(script["publicKeyString"]));
+            }
+        }
+
+        [Fact]
+        public async Task ExistingBaseline_ReadBackFromItsScript_ChangedAndStoredAgain()
+        {
+            (string File, string PublicKey) first = Key(), second = Key();
+            MainViewModel create = Wizard("Vt-Exist-");
+            create.SelectedPasswordType = PasswordType.Skip;
+            create.SelectedSigningKeyType = SigningKeyType.Enroll;
+            create.SigningKeyBiosPassword = "Bios$Pw4";
+            create.SigningKeyFilePath = first.File;
+            Dictionary<string, string> before = await Generate(create);
+
+            MainViewModel vm = new MainViewModel(new InlineDispatcher(), null, null, _manager, new SettingManager());
+            await vm.RefreshBaselineList();
+            vm.SearchBaselineText = create.NewBaselineName;
+            vm.SelectedCreateBaselineType = CreateType.UseExist;
+            vm.SelectedBaseline = Assert.Single(vm.BaselineListResult);
+            Assert.Equal((PasswordType.Skip, SigningKeyType.Enroll, "Bios$Pw4", first.File), (vm.SelectedPasswordType, vm.SelectedSigningKeyType, vm.SigningKeyBiosPassword, vm.SigningKeyFilePath));
+
+            vm.SigningKeyFilePath = second.File;
+            // Stored again in the same baseline (Generate finds exactly one of that name).
+            Dictionary<string, string> after = await Generate(vm);
+
+            Assert.Equal(Flat(second.PublicKey), Flat(after["publicKeyString"]));
+            Assert.NotEqual(before["baselineDoneKey"], after["baselineDoneKey"]);
+            Assert.Equal(before["sharedFilePath"], after["sharedFilePath"]);
+        }
+
+        [Fact]
+        public async Task Deploy_ToChosenUserAndDeviceCollections_WithANewBaselineOrAlone()
+        {
+            var groups = new DeployGroupViewModel(_manager);
+            groups.RefreshGroup();
+            groups.UserCollectionsResult.Single(g => g.Name == "All Users").IsSelected = true;
+            groups.DeviceCollectionsResult.Single(g => g.Name == "All Systems").IsSelected = true;
+            bool confirmed = false;
+            groups.ActConfirm = () => confirmed = true;
+            groups.CmdConfirm.Execute(null);
+            Assert.True(confirmed);
+            List<SMSCollection> chosen = groups.ConfirmSelectDeployUserGroupList.Concat(groups.ConfirmSelectDeployDeviceGroupList).ToList();
+
+            // Alone: an existing baseline may go on with no password or key change, a new one may not.
+            MainViewModel vm = Wizard("Vt-Deploy-");
+            vm.SelectedPasswordType = PasswordType.Skip;
+            Assert.False(vm.IsInformationNextEnabled);
+            vm.SelectedCreateBaselineType = CreateType.UseExist;
+            Assert.True(vm.IsInformationNextEnabled);
+            vm.SelectedCreateBaselineType = CreateType.New;
+            vm.IsSelectedDeployGroup = true;
+            Assert.False(vm.IsDeployNextEnabled);
+            vm.SelectedPasswordType = PasswordType.New;
+            vm.NewBiosPassword = vm.ConfirmBiosPassword = "Dep$Pw5";
+            await vm.StartGenerateProcess();
+
+            // What StartGenerateProcess hands on once the dialog has filled the chosen list. The
+            // assignment's start time comes from System.Management, which runs on Windows only: here
+            // the deployment stops there and assigns nothing.
+            BaselineConfigurationItem baseline = Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == vm.NewBaselineName);
+            BaselineInfo info = _manager.GetEnrollBaseLineInfo(baseline);
+            info.SelectedPasswordType = PasswordType.Skip;
+            Assert.Equal(OperatingSystem.IsWindows(), _manager.ChangeBriveriaEnrollBaseline(baseline, info, true, chosen));
+            Assert.Equal(OperatingSystem.IsWindows() ? new[] { "SMS00002", "SMS00001" } : new string[0], Assignments(vm.NewBaselineName));
+            Assert.Equal(OperatingSystem.IsWindows(), _manager.CreateBriveriaEnrollBaseline("Vt-DeployNew-" + _run, info, true, chosen));
+        }
+
+        [Fact]
+        public void EncryptedPrivateKey_AsksForItsPassword_AndAWrongOneIsRefused()
+        {
+            (string File, string PublicKey) key = Key("Key$Pw6");
+            // NextPageFun opens the password prompt for an encrypted key file only.
+            Assert.True(Utility.IsEncryptedKey(key.File));
+            Assert.False(Utility.IsEncryptedKey(Key().File));
+
+            var prompt = new PasswordInputViewModel { CheckKeyFile = key.File, InputPassword = "wrong" };
+            Assert.False(prompt.CheckInputValidate());
+            Assert.Equal("Wrong Password", prompt.TitleStr);
+            prompt.InputPassword = "Key$Pw6";
+            Assert.True(prompt.CheckInputValidate());
+            Assert.Equal("Enter Password", prompt.TitleStr);
+
+            // The accepted password opens the key for the baseline's public key.
+            string name = "Vt-Encrypted-" + _run;
+            var info = new BaselineInfo { SelectedSignKeyType = SigningKeyType.Enroll, SignPassword = "Bios$Pw7", SignKeyFile = key.File, SignKeyFilePassword = prompt.InputPassword, ShareFolderPath = TalreRiaTestEnvironment.NewFolder() };
+            Assert.True(_manager.CreateBriveriaEnrollBaseline(name, info, false, new List<SMSCollection>()));
+            Assert.Equal(Flat(key.PublicKey), Flat(Script(name)["publicKeyString"]));
+        }
+
+        [Fact]
+        public void UntickedDeployment_DeploysNothing_ThoughCollectionsWereChosenBefore()
+        {
+            string name = "Vt-NoDeploy-" + _run;
+            List<SMSCollection> chosen = _manager.GetGroups(CollectionType.Device);
+            var info = new BaselineInfo { SelectedPasswordType = PasswordType.New, NewPassword = "No$Pw8", ShareFolderPath = TalreRiaTestEnvironment.NewFolder() };
+
+            Assert.True(_manager.CreateBriveriaEnrollBaseline(name, info, false, chosen));
+            BaselineConfigurationItem baseline = Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == name);
+            Assert.True(_manager.ChangeBriveriaEnrollBaseline(baseline, _manager.GetEnrollBaseLineInfo(baseline), false, chosen));
+            Assert.Empty(Assignments(name));
+        }
+
+        [Fact]
+        public void SigningKeyChoices_FollowThePasswordChoice_AndUnequalPasswordsStopAtThePasswordPage()
+        {
+            var vm = new MainViewModel(new InlineDispatcher(), null, null, new FakeSccmFunctionManager(), null);
+            vm.SelectedPasswordType = PasswordType.Change;
+            vm.SelectedSigningKeyType = SigningKeyType.Revocate;
+            // A first password: there is no key to update or revoke yet.
+            vm.SelectedPasswordType = PasswordType.New;
+            Assert.Equal(SigningKeyType.Skip, vm.SelectedSigningKeyType);
+            Assert.Equal((true, false, false), (vm.IsCanSigningKeyEnroll, vm.IsCanSigningKeyUpdate, vm.IsCanSigningKeyRevoke));
+            // A change signed with a private key: the key is enrolled already.
+            vm.SelectedPasswordType = PasswordType.Change;
+            vm.SelectedSigningKeyType = SigningKeyType.Enroll;
+            vm.SigningKeyFilePath = "key.pem";
+            Assert.Equal((false, true, true), (vm.IsCanSigningKeyEnroll, vm.IsCanSigningKeyUpdate, vm.IsCanSigningKeyRevoke));
+            Assert.Equal(SigningKeyType.Skip, vm.SelectedSigningKeyType);
+
+            vm.CurrentBiosPassword = "Old$Pw1";
+            vm.NewBiosPassword = "New$Pw2";
+            vm.ConfirmBiosPassword = "New$Pw3";
+            vm.CmdPasswordNextPage.Execute(null);
+            Assert.True(vm.IsPasswordNotMatch);
+        }
+
+        [Fact]
+        public async Task FakeManager_ListsItsBaselines_ReadsOneBack_AndStoresNewAndChangedOnes()
+        {
+            var fake = new FakeSccmFunctionManager();
+            var vm = new MainViewModel(new InlineDispatcher(), null, null, fake, new SettingManager());
+            await vm.RefreshBaselineList();
+            Assert.Equal(new[] { "Baseline1", "Baseline2", "Baseline3" }, vm.BaselineListResult.Select(b => b.Content));
+            vm.SearchBaselineText = "2";
+            vm.SelectedCreateBaselineType = CreateType.UseExist;
+            vm.SelectedBaseline = Assert.Single(vm.BaselineListResult);
+            Assert.Equal((PasswordType.New, SigningKeyType.Enroll), (vm.SelectedPasswordType, vm.SelectedSigningKeyType));
+            await vm.StartGenerateProcess();
+            Assert.Equal(GeneratingStatus.GeneratingComplete, vm.GeneratingPageStatus);
+
+            vm.SelectedCreateBaselineType = CreateType.New;
+            vm.NewBaselineName = "Vt-Fake";
+            await vm.StartGenerateProcess();
+            Assert.Equal(GeneratingStatus.GeneratingComplete, vm.GeneratingPageStatus);
+
+            var groups = new DeployGroupViewModel(fake);
+            groups.RefreshGroup();
+            Assert.All(groups.UserCollectionsResult, g => Assert.StartsWith("User", g.Name));
+            Assert.All(groups.DeviceCollectionsResult, g => Assert.StartsWith("Device", g.Name));
+        }
+
+        private MainViewModel Wizard(string name)
+        {
+            var vm = new MainViewModel(new InlineDispatcher(), null, null, _manager, new SettingManager());
+            vm.SelectedCreateBaselineType = CreateType.New;
+            vm.NewBaselineName = name + _run;
+            return vm;
+        }
+
+        // The Complete page's run, then the stored baseline's script variables.
+        private async Task<Dictionary<string, string>> Generate(MainViewModel vm)
+        {
+            Assert.True(vm.IsInformationNextEnabled);
+            await vm.StartGenerateProcess();
+            Assert.Equal(GeneratingStatus.GeneratingComplete, vm.GeneratingPageStatus);
+            return Script(vm.InfoBaseline);
+        }
+
+        private Dictionary<string, string> Script(string baselineName)
+        {
+            BaselineConfigurationItem baseline = Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == baselineName);
+            new SnippetClass(Environment.MachineName, "", "").GetConfigurationItemListFromBaseline(baseline, out List<ConfigurationItem> items);
+            string script = items.Single().Settings.ChildSimpleSettings.OfType<ScriptSetting>().Single().DiscoveryScript.Script;
+            return new BriveriaScriptParser().ParseVariables(script.Split('\n'));
+        }
+
+        private static List<string> Assignments(string baselineName)
+        {
+            var site = new WqlConnectionManager(new SmsNamedValuesDictionary());
+            site.Connect(Environment.MachineName);
+            return site.QueryProcessor.ExecuteQuery($"SELECT * FROM SMS_BaselineAssignment WHERE AssignmentName = '{baselineName}'")
+                .Cast<IResultObject>().Select(a => a["TargetCollectionID"].StringValue).ToList();
+        }
+
+        // A new RSA private key in PEM (PKCS#8, encrypted when a password is given) and its public key.
+        private static (string File, string PublicKey) Key(string password = null)
+        {
+            string file = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "key.pem");
+            using (RSA rsa = RSA.Create(2048))
+            {
+                File.WriteAllText(file, password == null ? rsa.ExportPkcs8PrivateKeyPem()
+                    : rsa.ExportEncryptedPkcs8PrivateKeyPem(password, new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
+                return (file, rsa.ExportSubjectPublicKeyInfoPem());
+            }
+        }
+
+        private static string Flat(string text)
+        {
+            return Regex.Replace(text ?? "", @"\s", "");
+        }
+
+        private class InlineDispatcher : IDispatcherService
+        {
+            public bool Dispatch(Action action)
+            {
+                action();
+                return true;
+            }
+        }
+    }
+}
