@@ -1,4 +1,5 @@
 using TalreRia;
+using MelnoLio.ViewModel;
 using System;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -39,6 +40,8 @@ namespace MelnoLio
             // Only the value TRUE, in any letter case, turns this on; an unset variable or any
             // other value leaves it false.
             _isFake = Environment.GetEnvironmentVariable("SCCMFake")?.ToUpperInvariant() == "TRUE";
+            // The locator reads IsFake when it is built, so it is built here, after the flag is set.
+            Resources["Locator"] = new ViewModelLocator();
 
             // The tool folders are copied only when a process with this name is found, because the
             // exe path is read from its main module.

@@ -49,8 +49,8 @@ namespace MelnoLio.Fake
             Thread.Sleep(3000);
             return new Dictionary<SupportedOS, bool>()
             {
-                [SupportedOS.Windows10]= true,
-                [SupportedOS.Windows10x64] = false
+                [SupportedOS.Windows_10]= true,
+                [SupportedOS.Windows_11] = false
             };
         }
         
@@ -64,8 +64,8 @@ namespace MelnoLio.Fake
             return new Dictionary<DriverCategory, int>()
             {
                 [DriverCategory.Audio] = 3,
-                [DriverCategory.CardReader] = 5,
-                [DriverCategory.WakeOnLAN] = 1,
+                [DriverCategory.Card_Reader] = 5,
+                [DriverCategory.Networking] = 1,
             };
         }
 
@@ -116,37 +116,37 @@ namespace MelnoLio.Fake
                 new ModelDetailResponse()
                 {
                     Name = "B9403CBA",
-                    Category=ModelCategory.ModernIntelB
+                    Category=ModelCategory.Notebook
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B9403CVA",
-                    Category=ModelCategory.ModernIntelB
+                    Category=ModelCategory.Notebook
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B1402CGA",
-                    Category=ModelCategory.ModernIntelB
+                    Category=ModelCategory.Notebook
                 },
                 new ModelDetailResponse()
                 {
                     Name = "AAAAAAAA",
-                    Category=ModelCategory.CorporateIntelC
+                    Category=ModelCategory.Desktop
                 },
                 new ModelDetailResponse()
                 {
                     Name = "BBBBBBBB",
-                    Category=ModelCategory.CorporateIntelC
+                    Category=ModelCategory.Desktop
                 },
                 new ModelDetailResponse()
                 {
                     Name = "CCCCCCC",
-                    Category=ModelCategory.CorporateIntelC
+                    Category=ModelCategory.Desktop
                 },
                 new ModelDetailResponse()
                 {
                     Name = "TestModel1",
-                    Category=ModelCategory.Other
+                    Category=ModelCategory.AllInOnePcs
                 }
             };
         }
@@ -180,37 +180,37 @@ namespace MelnoLio.Fake
                 new ModelDetailResponse()
                 {
                     Name = "B9403CBA",
-                    Category=ModelCategory.ModernIntelB
+                    Category=ModelCategory.Notebook
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B9403CVA",
-                    Category=ModelCategory.ModernIntelB
+                    Category=ModelCategory.Notebook
                 },
                 new ModelDetailResponse()
                 {
                     Name = "B1402CGA",
-                    Category=ModelCategory.ModernIntelB
+                    Category=ModelCategory.Notebook
                 },
                 new ModelDetailResponse()
                 {
                     Name = "AAAAAAAA",
-                    Category=ModelCategory.CorporateIntelC
+                    Category=ModelCategory.Desktop
                 },
                 new ModelDetailResponse()
                 {
                     Name = "BBBBBBBB",
-                    Category=ModelCategory.CorporateIntelC
+                    Category=ModelCategory.Desktop
                 },
                 new ModelDetailResponse()
                 {
                     Name = "CCCCCCC",
-                    Category=ModelCategory.CorporateIntelC
+                    Category=ModelCategory.Desktop
                 },
                 new ModelDetailResponse()
                 {
                     Name = "TestModel1",
-                    Category=ModelCategory.Other
+                    Category=ModelCategory.AllInOnePcs
                 }
             };
         }

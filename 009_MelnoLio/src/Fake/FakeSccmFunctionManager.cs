@@ -127,14 +127,14 @@ namespace MelnoLio.Fake
         {
             BaselineInfo info = new BaselineInfo()
             {
-                SelectedPasswordType = PasswordType.Default,
+                SelectedPasswordType = PasswordType.Skip,
                 CurrentPassword = "2222222",
                 NewPassword = "33333333",
-                SelectedSignKeyType = SigningKeyType.Manual,
+                SelectedSignKeyType = SigningKeyType.Skip,
                 SignPassword = "33333333",
                 SignKeyFile = @"D:\privateKey.pem",
                 IsSetBIOSSetting = true,
-                SelectBiosSettingType = BiosSettingType.ExportConfigriguration,
+                SelectBiosSettingType = BiosSettingType.SetKey,
                 SettingFile = Path.Combine(GlobalVariable.AppFolder, "testplan.json"),
                 BiosSettingModel = "B9403CVA",
                 ShareFolderPath = @"C:\FakeShareFolder"

@@ -275,11 +275,11 @@ namespace MelnoLio.ViewModel
 
                 switch (SelectedBiosSettingType)
                 {
-                    case BiosSettingType.NoSigned:
+                    case BiosSettingType.None:
                         return true;
-                    case BiosSettingType.EncyptedPassword:
+                    case BiosSettingType.SetPassword:
                         return !string.IsNullOrEmpty(SigningKeyBiosPassword);
-                    case BiosSettingType.EncyptedKeyFile:
+                    case BiosSettingType.SetKey:
                         return !string.IsNullOrEmpty(SigningKeyFilePath) && System.IO.File.Exists(SigningKeyFilePath);
                     default:
                         // A type not listed here is treated like NoSigned.
@@ -561,6 +561,7 @@ namespace MelnoLio.ViewModel
                 {
                     _biosDefaultSettingFile = "";
                     _biosSettingFile = "";
+                    OnPropertyChanged("IsConfigureBiosSettingNextEnabled");
                     _checkModelName = SelectedModel.Name;
 
                     _biosDefaultSettingDownloadedFile = _ccWebApiManager.GetDefaultBiosSettingFile(SelectedModel.Name);
@@ -703,8 +704,10 @@ namespace MelnoLio.ViewModel
                 baselineInfo.IsSetBIOSSetting = true;
                 baselineInfo.BiosSettingModel = SelectedModel.Name;
                 baselineInfo.SelectBiosSettingType = SelectedBiosSettingType;
-                baselineInfo.SignKeyFile = SigningKeyFilePath;
-                baselineInfo.SignPassword = SigningKeyBiosPassword;
+                // The script keeps the signing choice only as which of these two is set, so only
+                // the chosen one is written.
+                baselineInfo.SignKeyFile = SelectedBiosSettingType == BiosSettingType.SetKey ? SigningKeyFilePath : "";
+                baselineInfo.SignPassword = SelectedBiosSettingType == BiosSettingType.SetPassword ? SigningKeyBiosPassword : "";
                 baselineInfo.SignKeyFilePassword = _keyFilePassword;
                 baselineInfo.SettingFile = _biosSettingFile;
                 baselineInfo.SettingFileSource = _biosDefaultSettingFile;
@@ -757,7 +760,7 @@ namespace MelnoLio.ViewModel
                 }
 
                 string keyFile = "";
-                if (_viewModelLocator.NavigationService.CurrentPage == PageType.ConfigureBIOSSettingPage && _selectedBiosSettingType == BiosSettingType.EncyptedKeyFile)
+                if (_viewModelLocator.NavigationService.CurrentPage == PageType.ConfigureBIOSSettingPage && _selectedBiosSettingType == BiosSettingType.SetKey)
                 {
                     keyFile = SigningKeyFilePath;
                 }
@@ -1005,11 +1008,13 @@ namespace MelnoLio.ViewModel
                     LogTool.Log("baselineItem is null", "ReloadBaselineInfo");
                     // Backing fields are set directly, with no change notices, so the setters do
                     // not reset the done key or raise notices while values are swapped.
-                    _selectedBiosSettingType = BiosSettingType.NoSigned;
+                    _selectedBiosSettingType = BiosSettingType.None;
                     _signingKeyFilePath = "";
                     _signingKeyBiosPassword = "";
                     _biosSettingFile = "";
                     _biosDefaultSettingFile = "";
+                    _checkModelName = "";
+                    _selectBaselineLogicName = "";
                     _setBaselineInfo = null;
                 }
                 else
@@ -1017,6 +1022,7 @@ namespace MelnoLio.ViewModel
                     BaselineInfo tempInfo = _sccmFunctionManager.GetEnrollBaseLineInfo(baselineItem);
                     _selectedBiosSettingType = tempInfo.SelectBiosSettingType;
                     _signingKeyFilePath = tempInfo.SignKeyFile;
+                    _keyFilePassword = "";
                     _signingKeyBiosPassword = tempInfo.SignPassword;
                     _biosSettingFile = tempInfo.SettingFile;
                     _biosDefaultSettingFile = tempInfo.SettingFileSource;
