@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading;
+using System.Threading.Tasks;
 using BrameBex.Managers;
 using BrameBex.Model;
 using BrameBex.ViewModel;
@@ -19,8 +20,9 @@ namespace Security.Tests.BrameBex
 {
     // The jobs of the BIOS-update wizard below its view model (which needs WPF): the catalog and
     // download calls of TalreRia as MainViewModel makes them, then BrameBex's SccmFunctionManager
-    // and DeployGroupViewModel over the in-memory site of the SCCM stand-in. Picking a model and
-    // cancelling a download are TalreRia's work alone, tested in tests/TalreRia.
+    // and DeployGroupViewModel over the in-memory site of the SCCM stand-in. Picking a model goes
+    // through MainViewModel, whose model list and information touch no WPF type; cancelling a
+    // download is TalreRia's work alone, tested in tests/TalreRia.
     public class BiosUpdateTaskSequenceTests : IDisposable
     {
         private static readonly CCWebApiManager _webApi = StartCatalog();
@@ -41,6 +43,26 @@ namespace Security.Tests.BrameBex
             {
                 Directory.Delete(_folder, true);
             }
+        }
+
+        [Fact]
+        public async Task PickModel_ByCategoryAndSearch_ShowsItsLatestBios()
+        {
+            var vm = new MainViewModel(null, new TalreRia.Managers.FakeFileDownloader(), _webApi, null, null);
+            await vm.ShowModelList();
+            vm.SelectedModelCategory = TalreRia.Enums.ModelCategory.Notebook;
+            vm.SearchModelText = "1400";
+            vm.SelectedModel = Assert.Single(vm.ModelListResult);
+            vm.SearchModelText = "500";
+            Assert.Empty(vm.ModelListResult);
+
+            await vm.ShowInformation();
+            for (int i = 0; i < 50 && !vm.InformationStr.Contains("• Version: 311"); i++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.Contains("• Version: 311", vm.InformationStr);
+            Assert.Contains("• Release Date: 2024-03-05 10:20", vm.InformationStr);
         }
 
         [Fact]
