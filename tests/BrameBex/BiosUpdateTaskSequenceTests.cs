@@ -13,6 +13,7 @@ using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Newtonsoft.Json.Linq;
 using TalreRia;
+using TalreRia.Enums;
 using TalreRia.Managers;
 using Xunit;
 
@@ -48,9 +49,9 @@ namespace Security.Tests.BrameBex
         [Fact]
         public async Task PickModel_ByCategoryAndSearch_ShowsItsLatestBios()
         {
-            var vm = new MainViewModel(null, new TalreRia.Managers.FakeFileDownloader(), _webApi, null, null);
+            var vm = new MainViewModel(null, new FakeFileDownloader(), _webApi, null, null);
             await vm.ShowModelList();
-            vm.SelectedModelCategory = TalreRia.Enums.ModelCategory.Notebook;
+            vm.SelectedModelCategory = ModelCategory.Notebook;
             vm.SearchModelText = "1400";
             vm.SelectedModel = Assert.Single(vm.ModelListResult);
             vm.SearchModelText = "500";

@@ -23,6 +23,7 @@ using TalreRia.Managers;
 using TalreRia.Model;
 using TalreRia.SMSClass;
 using Xunit;
+using static Security.Tests.TalreRia.TalreRiaTestEnvironment;
 
 namespace Security.Tests.MelnoLio
 {
@@ -274,12 +275,6 @@ namespace Security.Tests.MelnoLio
             assignment.Put();
         }
 
-        private static List<string> Assignments(string baselineName)
-        {
-            return Site().QueryProcessor.ExecuteQuery($"SELECT * FROM SMS_BaselineAssignment WHERE AssignmentName = '{baselineName}'")
-                .Cast<IResultObject>().Select(a => a["TargetCollectionID"].StringValue).ToList();
-        }
-
         // act's signature of the settings in the share folder, checked with the public key.
         private static bool Signed(string folder, string publicKey)
         {
@@ -288,18 +283,6 @@ namespace Security.Tests.MelnoLio
                 rsa.ImportFromPem(publicKey);
                 return rsa.VerifyData(File.ReadAllBytes(Path.Combine(folder, "bios_setting.json")), File.ReadAllBytes(Path.Combine(folder, "bios_setting.json.sig")),
                     HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            }
-        }
-
-        // A new RSA private key in PEM (PKCS#8, encrypted when a password is given) and its public key.
-        private static (string File, string PublicKey) Key(string password = null)
-        {
-            string file = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "key.pem");
-            using (RSA rsa = RSA.Create(2048))
-            {
-                File.WriteAllText(file, password == null ? rsa.ExportPkcs8PrivateKeyPem()
-                    : rsa.ExportEncryptedPkcs8PrivateKeyPem(password, new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
-                return (file, rsa.ExportSubjectPublicKeyInfoPem());
             }
         }
 

@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 using CatalogStandIn;
+using Microsoft.ConfigurationManagement.ManagementProvider;
+using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using TalreRia;
 using TalreRia.Managers;
 using Xunit;
@@ -56,6 +61,27 @@ namespace Security.Tests.TalreRia
             string folder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        // A new RSA private key in PEM (PKCS#8, encrypted when a password is given) and its public key.
+        public static (string File, string PublicKey) Key(string password = null)
+        {
+            string file = Path.Combine(NewFolder(), "key.pem");
+            using (RSA rsa = RSA.Create(2048))
+            {
+                File.WriteAllText(file, password == null ? rsa.ExportPkcs8PrivateKeyPem()
+                    : rsa.ExportEncryptedPkcs8PrivateKeyPem(password, new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
+                return (file, rsa.ExportSubjectPublicKeyInfoPem());
+            }
+        }
+
+        // The collections a baseline is assigned to on the SCCM stand-in's site of this machine.
+        public static List<string> Assignments(string baselineName)
+        {
+            var site = new WqlConnectionManager(new SmsNamedValuesDictionary());
+            site.Connect(Environment.MachineName);
+            return site.QueryProcessor.ExecuteQuery($"SELECT * FROM SMS_BaselineAssignment WHERE AssignmentName = '{baselineName}'")
+                .Cast<IResultObject>().Select(a => a["TargetCollectionID"].StringValue).ToList();
         }
     }
 

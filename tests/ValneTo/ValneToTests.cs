@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
-using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Security.Tests.TalreRia;
 using TalreRia;
 using TalreRia.Enums;
@@ -21,6 +19,7 @@ using ValneTo.Interfaces;
 using ValneTo.Managers;
 using ValneTo.ViewModel;
 using Xunit;
+using static Security.Tests.TalreRia.TalreRiaTestEnvironment;
 
 namespace Security.Tests.ValneTo
 {
@@ -284,26 +283,6 @@ namespace Security.Tests.ValneTo
             new SnippetClass(Environment.MachineName, "", "").GetConfigurationItemListFromBaseline(baseline, out List<ConfigurationItem> items);
             string script = items.Single().Settings.ChildSimpleSettings.OfType<ScriptSetting>().Single().DiscoveryScript.Script;
             return new BriveriaScriptParser().ParseVariables(script.Split('\n'));
-        }
-
-        private static List<string> Assignments(string baselineName)
-        {
-            var site = new WqlConnectionManager(new SmsNamedValuesDictionary());
-            site.Connect(Environment.MachineName);
-            return site.QueryProcessor.ExecuteQuery($"SELECT * FROM SMS_BaselineAssignment WHERE AssignmentName = '{baselineName}'")
-                .Cast<IResultObject>().Select(a => a["TargetCollectionID"].StringValue).ToList();
-        }
-
-        // A new RSA private key in PEM (PKCS#8, encrypted when a password is given) and its public key.
-        private static (string File, string PublicKey) Key(string password = null)
-        {
-            string file = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "key.pem");
-            using (RSA rsa = RSA.Create(2048))
-            {
-                File.WriteAllText(file, password == null ? rsa.ExportPkcs8PrivateKeyPem()
-                    : rsa.ExportEncryptedPkcs8PrivateKeyPem(password, new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
-                return (file, rsa.ExportSubjectPublicKeyInfoPem());
-            }
         }
 
         private static string Flat(string text)
