@@ -250,8 +250,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             driver.SetValue("CI_UniqueID", uniqueId);
             driver.SetValue("ContentSourcePath", driverPath);
             driver.SetValue("DriverINFFile", infFile);
-            driver.SetValue("DriverProvider", provider);
-            driver.SetValue("DriverClass", driverClass);
             driver.SetValue("DriverVersion", version.Substring(version.IndexOf(',') + 1).Trim());
             driver.SetValue("SDMPackageXML", new XElement("DesiredConfigurationDigest",
                 new XElement("Driver", new XAttribute("AuthoringScopeId", AuthoringScopeId), new XAttribute("LogicalName", "Driver_" + uniqueId),
@@ -419,16 +417,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             }
         }
 
-        public static string Format(object value)
-        {
-            if (value is IEnumerable && !(value is string) && !(value is IResultObject))
-            {
-                return "{" + string.Join(", ", ((IEnumerable)value).Cast<object>().Select(Format)) + "}";
-            }
-            return Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
-        }
-
-        public override string ToString() => "instance of " + ClassName + " {" + string.Concat(_values.Select(pair => " " + pair.Key + " = " + Format(pair.Value) + ";")) + " }";
+        public static string Format(object value) => Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
     }
 
     internal class PropertyItem : IQueryPropertyItem

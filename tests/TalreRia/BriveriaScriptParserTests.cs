@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Security.Cryptography;
 using TalreRia;
 using TalreRia.Enums;
 using TalreRia.Model;
@@ -25,9 +24,7 @@ namespace Security.Tests.TalreRia
         public void CreateNewBaseLineScirpt_BuildsTheScript_GetEnrollBaseLineInfoReadsItBack()
         {
             string folder = TalreRiaTestEnvironment.NewFolder();
-            RSA rsa = RSA.Create(2048);
-            string key = Path.Combine(folder, "sign.pem");
-            File.WriteAllText(key, rsa.ExportEncryptedPkcs8PrivateKeyPem("k$y\"pw", new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
+            (string key, string publicKey) = TalreRiaTestEnvironment.Key("k$y\"pw");
             string settings = Path.Combine(folder, "settings.json");
             File.WriteAllText(settings, "{\"Wake on LAN\":\"Enabled\"}");
             File.WriteAllLines(Path.Combine(GlobalVariable.AppFolder, "BIOS_Authentication_Base.ps1"), new[] { "#fuction Apply-Baseline", "$notAVariable = 1" });
@@ -61,7 +58,7 @@ namespace Security.Tests.TalreRia
             Assert.Equal(SigningKeyType.Enroll, read.SelectedSignKeyType);
             Assert.Equal(info.SignPassword, read.SignPassword);
             Assert.Equal(key, read.SignKeyFile);
-            Assert.Equal(rsa.ExportSubjectPublicKeyInfoPem(), read.SignPublicKey);
+            Assert.Equal(publicKey, read.SignPublicKey);
             Assert.True(read.IsSetBIOSSetting);
             Assert.Equal(BiosSettingType.SetKey, read.SelectBiosSettingType);
             Assert.Equal(("NB 1400", settings, settings), (read.BiosSettingModel, read.SettingFile, read.SettingFileSource));

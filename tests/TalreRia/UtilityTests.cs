@@ -1,7 +1,6 @@
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Security.Cryptography;
 using TalreRia;
 using Xunit;
 
@@ -43,14 +42,9 @@ namespace Security.Tests.TalreRia
         [Fact]
         public void IsEncryptedKey_TellsEncryptedFromPlainKeys()
         {
-            string folder = TalreRiaTestEnvironment.NewFolder();
-            RSA rsa = RSA.Create(2048);
-            File.WriteAllText(Path.Combine(folder, "plain.pem"), rsa.ExportPkcs8PrivateKeyPem());
-            File.WriteAllText(Path.Combine(folder, "encrypted.pem"), rsa.ExportEncryptedPkcs8PrivateKeyPem("pw", new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
-
-            Assert.True(Utility.IsEncryptedKey(Path.Combine(folder, "encrypted.pem")));
-            Assert.False(Utility.IsEncryptedKey(Path.Combine(folder, "plain.pem")));
-            Assert.False(Utility.IsEncryptedKey(Path.Combine(folder, "missing.pem")));
+            Assert.True(Utility.IsEncryptedKey(TalreRiaTestEnvironment.Key("pw").File));
+            Assert.False(Utility.IsEncryptedKey(TalreRiaTestEnvironment.Key().File));
+            Assert.False(Utility.IsEncryptedKey(Path.Combine(TalreRiaTestEnvironment.NewFolder(), "missing.pem")));
         }
 
         [Fact]
@@ -72,8 +66,7 @@ namespace Security.Tests.TalreRia
         [Fact]
         public void RunOpensslCheckKey_AcceptsOnlyTheKeysPassword()
         {
-            string key = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "check.pem");
-            File.WriteAllText(key, RSA.Create(2048).ExportEncryptedPkcs8PrivateKeyPem("right \"pw\"", new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 10000)));
+            string key = TalreRiaTestEnvironment.Key("right \"pw\"").File;
 
             Assert.True(Utility.RunOpensslCheckKey(key, "right \"pw\""));
             Assert.False(Utility.RunOpensslCheckKey(key, "wrong"));
