@@ -31,10 +31,9 @@ namespace CatalogStandIn
         public string BaseUrl { get; }
 
         /// <param name="port">port on 127.0.0.1; 0 takes a free one</param>
-        /// <param name="catalogFile">catalog data; null takes the catalog.json beside this program</param>
-        public CatalogServer(int port = 0, string catalogFile = null)
+        public CatalogServer(int port = 0)
         {
-            catalogFile ??= Path.Combine(Path.GetDirectoryName(typeof(CatalogServer).Assembly.Location), "catalog.json");
+            string catalogFile = Path.Combine(Path.GetDirectoryName(typeof(CatalogServer).Assembly.Location), "catalog.json");
             _catalog = JsonSerializer.Deserialize<Catalog>(File.ReadAllText(catalogFile), _json);
             if (port == 0)
             {

@@ -9,13 +9,7 @@ using Xunit;
 
 namespace Security.Tests.Libraries
 {
-    [CollectionDefinition(nameof(LoggingTests), DisableParallelization = true)]
-    public class LoggingCollection
-    {
-    }
-
-    /// <summary>Each setup replaces NLog's process-wide configuration, so these run alone.</summary>
-    [Collection(nameof(LoggingTests))]
+    /// <summary>Each setup replaces NLog's process-wide configuration (the test classes run one after another).</summary>
     public class LoggingTests : IDisposable
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
