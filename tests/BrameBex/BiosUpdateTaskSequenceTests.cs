@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using BrameBex.Managers;
 using BrameBex.Model;
 using BrameBex.ViewModel;
-using CatalogStandIn;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Newtonsoft.Json.Linq;
@@ -26,17 +25,9 @@ namespace Security.Tests.BrameBex
     // download is TalreRia's work alone, tested in tests/TalreRia.
     public class BiosUpdateTaskSequenceTests : IDisposable
     {
-        private static readonly CCWebApiManager _webApi = StartCatalog();
+        private static readonly CCWebApiManager _webApi = Security.Tests.TalreRia.TalreRiaTestEnvironment.CatalogClient();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "bramebex-" + Guid.NewGuid().ToString("N"));
         private readonly string _name = "BIOS-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        private static CCWebApiManager StartCatalog()
-        {
-            var server = new CatalogServer();
-            server.Start();
-            Environment.SetEnvironmentVariable("TALRERIA_CATALOG_URL", server.BaseUrl);
-            return new CCWebApiManager();
-        }
 
         public void Dispose()
         {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using CatalogStandIn;
 using IxveTix.Fake;
 using IxveTix.Managers;
 using IxveTix.ViewModel;
@@ -14,6 +13,7 @@ using TalreRia.Enums;
 using TalreRia.Managers;
 using TalreRia.SMSClass;
 using Xunit;
+using static Security.Tests.TalreRia.TalreRiaTestEnvironment;
 
 namespace Security.Tests.IxveTix
 {
@@ -34,25 +34,17 @@ namespace Security.Tests.IxveTix
         public async Task DriverPackage_FromCatalogDrivers_NewTaskSequenceThenExisting_Distributed()
         {
             string downloads = TempFolder();
-            var server = new CatalogServer();
-            server.Start();
-            try
-            {
-                var catalog = Catalog(server);
-                var drivers = catalog.GetDriverDetailResponses(SupportedOS.Windows_11, "NB 1400", new List<DriverCategory> { DriverCategory.Audio, DriverCategory.Bluetooth });
-                Assert.Equal(2, drivers.Count);
-                Assert.True(await new FileDownloader().DownloadUrlsAsync(drivers.Select(d => new Uri(d.Link)).ToList(), downloads, CancellationToken.None, true));
-            }
-            finally
-            {
-                server.Stop();
-            }
+            var drivers = CatalogClient().GetDriverDetailResponses(SupportedOS.Windows_11, "NB 1400", new List<DriverCategory> { DriverCategory.Audio, DriverCategory.Bluetooth });
+            Assert.Equal(2, drivers.Count);
+            Assert.True(await new FileDownloader().DownloadUrlsAsync(drivers.Select(d => new Uri(d.Link)).ToList(), downloads, CancellationToken.None, true));
+            // The folders DownloadDriverLink hands on: <category>\<vendor>\<link's file name up to its last '_'>.
+            List<string> folders = drivers.Select(d => Path.Combine(downloads, d.Internal_category, d.Vendor, Path.GetFileName(d.Link).Remove(Path.GetFileName(d.Link).LastIndexOf('_')))).ToList();
 
             var manager = new SccmFunctionManager();
             List<DistributionPointInfo> dps = manager.GetDistributionPoints();
             string ts = "IxTS-D-" + _run;
-            Assert.True(manager.CreateNewDrvierPackageTaskSequence(new List<string> { downloads }, "IxDrv1-" + _run, "d", TempFolder(), ts, "t", CancellationToken.None, dps));
-            Assert.True(manager.AddApplyDrvierPackageAction2TaskSequence(new List<string> { downloads }, "IxDrv2-" + _run, "d", TempFolder(), ts, CancellationToken.None, dps));
+            Assert.True(manager.CreateNewDrvierPackageTaskSequence(folders, "IxDrv1-" + _run, "d", TempFolder(), ts, "t", CancellationToken.None, dps));
+            Assert.True(manager.AddApplyDrvierPackageAction2TaskSequence(folders, "IxDrv2-" + _run, "d", TempFolder(), ts, CancellationToken.None, dps));
 
             Assert.Contains(ts, manager.GetTaskSequenceNameList());
             List<IResultObject> steps = Steps(ts);
@@ -122,42 +114,33 @@ namespace Security.Tests.IxveTix
         [Fact]
         public async Task ChooseModel_ItsOs_AndItsDriverCategories_FromTheCatalog()
         {
-            var server = new CatalogServer();
-            server.Start();
-            try
-            {
-                var vm = new MainViewModel(null, new FakeFileDownloader(), Catalog(server), new FakeSccmFunctionManager(), null);
-                await vm.ShowModelList();
-                Assert.Contains("NB 1400", vm.ModelListResult.Select(m => m.Name));
+            var vm = new MainViewModel(null, new FakeFileDownloader(), CatalogClient(), new FakeSccmFunctionManager(), null);
+            await vm.ShowModelList();
+            Assert.Contains("NB 1400", vm.ModelListResult.Select(m => m.Name));
 
-                vm.SelectedModelCategory = ModelCategory.Notebook;
-                Assert.Equal(new[] { "NB 1400" }, vm.ModelListResult.Select(m => m.Name));
-                vm.SelectedModelCategory = ModelCategory.All;
-                vm.SearchModelText = "dt";
-                Assert.Equal(new[] { "DT 500" }, vm.ModelListResult.Select(m => m.Name));
-                Assert.False(vm.IsSelectedModel);
-                vm.SelectedModel = vm.ModelListResult.Single();
-                Assert.True(vm.IsSelectedModel);
+            vm.SelectedModelCategory = ModelCategory.Notebook;
+            Assert.Equal(new[] { "NB 1400" }, vm.ModelListResult.Select(m => m.Name));
+            vm.SelectedModelCategory = ModelCategory.All;
+            vm.SearchModelText = "dt";
+            Assert.Equal(new[] { "DT 500" }, vm.ModelListResult.Select(m => m.Name));
+            Assert.False(vm.IsSelectedModel);
+            vm.SelectedModel = vm.ModelListResult.Single();
+            Assert.True(vm.IsSelectedModel);
 
-                await vm.RefreshSupportedOS();
-                await Until(() => vm.SelectedOS != null);
-                Assert.Equal(SupportedOS.Windows_10, vm.SelectedOS.OS);
-                Assert.Equal(new[] { SupportedOS.Windows_10 }, vm.SupportedOSItems.Where(o => o.IsEnabled).Select(o => o.OS));
+            await vm.RefreshSupportedOS();
+            await Until(() => vm.SelectedOS != null);
+            Assert.Equal(SupportedOS.Windows_10, vm.SelectedOS.OS);
+            Assert.Equal(new[] { SupportedOS.Windows_10 }, vm.SupportedOSItems.Where(o => o.IsEnabled).Select(o => o.OS));
 
-                await vm.ShowDrirverClass();
-                await Until(() => vm.IsGettingDriverClassComplete);
-                Assert.Equal(new[] { DriverCategory.Chipset, DriverCategory.Networking }, vm.AllDriverCategories.Where(c => c.HasAnyDriver).Select(c => c.Category).OrderBy(c => c));
+            await vm.ShowDrirverClass();
+            await Until(() => vm.IsGettingDriverClassComplete);
+            Assert.Equal(new[] { DriverCategory.Chipset, DriverCategory.Networking }, vm.AllDriverCategories.Where(c => c.HasAnyDriver).Select(c => c.Category).OrderBy(c => c));
 
-                vm.SelectedDriverCategoryType = DriverCategoryType.Full;
-                Assert.Equal(Enum.GetValues<DriverCategory>(), vm.GetSelectDriverCategory());
-                vm.SelectedDriverCategoryType = DriverCategoryType.Custom;
-                vm.AllDriverCategories.Single(c => c.Category == DriverCategory.Networking).IsSelected = true;
-                Assert.Equal(new[] { DriverCategory.Networking }, vm.GetSelectDriverCategory());
-            }
-            finally
-            {
-                server.Stop();
-            }
+            vm.SelectedDriverCategoryType = DriverCategoryType.Full;
+            Assert.Equal(Enum.GetValues<DriverCategory>(), vm.GetSelectDriverCategory());
+            vm.SelectedDriverCategoryType = DriverCategoryType.Custom;
+            vm.AllDriverCategories.Single(c => c.Category == DriverCategory.Networking).IsSelected = true;
+            Assert.Equal(new[] { DriverCategory.Networking }, vm.GetSelectDriverCategory());
         }
 
         [Fact]
@@ -197,12 +180,6 @@ namespace Security.Tests.IxveTix
             Assert.Equal(new[] { "TaskSequenceTest1", "TaskSequenceTest2", "TaskSequenceTest3", "IxFakeNew" }, fake.GetTaskSequenceNameList());
             Assert.All(fake.GetGroups(CollectionType.Device), g => Assert.StartsWith("Device", g.Name));
             Assert.All(fake.GetGroups(CollectionType.User), g => Assert.StartsWith("User", g.Name));
-        }
-
-        private static CCWebApiManager Catalog(CatalogServer server)
-        {
-            Environment.SetEnvironmentVariable("TALRERIA_CATALOG_URL", server.BaseUrl);
-            return new CCWebApiManager();
         }
 
         private static async Task Until(Func<bool> done)

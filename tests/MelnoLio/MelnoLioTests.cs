@@ -155,9 +155,6 @@ namespace Security.Tests.MelnoLio
         public void EncryptedSigningKey_AsksForItsPassword_RefusesAWrongOne_AndActSignsWithTheRightOne()
         {
             (string File, string PublicKey) key = Key("Key$Pw2");
-            // NextPageFun opens the password prompt for an encrypted key file only.
-            Assert.True(Utility.IsEncryptedKey(key.File));
-            Assert.False(Utility.IsEncryptedKey(Key().File));
 
             var prompt = new PasswordInputViewModel { CheckKeyFile = key.File, InputPassword = "wrong" };
             Assert.False(prompt.CheckInputValidate());

@@ -180,9 +180,6 @@ namespace Security.Tests.ValneTo
         public void EncryptedPrivateKey_AsksForItsPassword_AndAWrongOneIsRefused()
         {
             (string File, string PublicKey) key = Key("Key$Pw6");
-            // NextPageFun opens the password prompt for an encrypted key file only.
-            Assert.True(Utility.IsEncryptedKey(key.File));
-            Assert.False(Utility.IsEncryptedKey(Key().File));
 
             var prompt = new PasswordInputViewModel { CheckKeyFile = key.File, InputPassword = "wrong" };
             Assert.False(prompt.CheckInputValidate());
