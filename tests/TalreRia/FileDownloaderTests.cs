@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using TalreRia.Enums;
@@ -64,11 +66,50 @@ namespace Security.Tests.TalreRia
         }
 
         [Fact]
-        public async Task DownloadUrlsAsync_Cancelled_EndsWithFalse()
+        public async Task DownloadUrlsAsync_CancelledWhileTransferring_EndsAtOnceWithFalseAndNoFile()
         {
-            bool done = await Task.Run(() => new FileDownloader().DownloadUrlsAsync(new List<Uri> { BiosLink() }, TalreRiaTestEnvironment.NewFolder(), new CancellationToken(true), false));
+            // A 40 MB file served at 1 MB a second: cancelled after its first bytes arrive.
+            const int size = 40 << 20;
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            _ = Task.Run(async () =>
+            {
+                while (server.IsListening)
+                {
+                    HttpListenerContext context = await server.GetContextAsync();
+                    context.Response.ContentLength64 = size;
+                    for (int sent = 0; context.Request.HttpMethod == "GET" && sent < size; sent += 1 << 20)
+                    {
+                        try
+                        {
+                            await context.Response.OutputStream.WriteAsync(new byte[1 << 20]);
+                            await Task.Delay(1000);
+                        }
+                        catch (Exception)
+                        {
+                            break;
+                        }
+                    }
+                    context.Response.Abort();
+                }
+            });
+            string folder = TalreRiaTestEnvironment.NewFolder();
+            CancellationTokenSource cancel = new CancellationTokenSource();
+            FileDownloader downloader = new FileDownloader();
+            downloader.DownloadProgress += (text, value) => cancel.Cancel();
 
-            Assert.False(done);
+            Task<bool> download = Task.Run(() => downloader.DownloadUrlsAsync(new List<Uri> { new Uri(url + "bios.bin") }, folder, cancel.Token, false));
+            Task first = await Task.WhenAny(download, Task.Delay(TimeSpan.FromSeconds(10)));
+            server.Close();
+
+            Assert.Same(download, first);
+            Assert.False(await download);
+            Assert.Empty(Directory.GetFiles(folder));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
+using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -61,43 +62,39 @@ namespace TalreRia.Managers
                 //download all urls file
                 for (int i = 0; i < dlUrls.Count; i++)
                 {
-                    WebClient client = new WebClient();
+                    cancellationToken.ThrowIfCancellationRequested();
                     bool isComplete = false;
                     Uri fileUrl = dlUrls[i];
                     string downloadPath = Path.Combine(dlFolderPath, Path.GetFileName(fileUrl.ToString()));
-
-                    client.DownloadProgressChanged += (s, e) =>
-                    {
-                        if (cancellationToken.IsCancellationRequested)
-                        {
-                            client.CancelAsync();
-                            return; // the cancelled download ends as a failed one
-                        }
-
-                        receiveValue[i] = e.BytesReceived;
-                        SetDownloadProgress(receiveValue, totalBytes);
-                    };
-
-                    client.DownloadFileCompleted += (s, e) =>
-                    {
-                        if (e.Error == null && !e.Cancelled)
-                        {
-                            receiveValue[i] = fileSizeValue[i];
-                            SetDownloadProgress(receiveValue, totalBytes);
-                            isComplete = true;
-                            LogTool.Log(downloadPath + " download compelted");
-                        }
-                    };
 
                     LogTool.Log(downloadPath + " start download");
 
                     try
                     {
-                        await client.DownloadFileTaskAsync(fileUrl, downloadPath);
+                        using (HttpClient client = new HttpClient())
+                        using (HttpResponseMessage response = await client.GetAsync(fileUrl, HttpCompletionOption.ResponseHeadersRead, cancellationToken))
+                        using (Stream source = await response.EnsureSuccessStatusCode().Content.ReadAsStreamAsync(cancellationToken))
+                        using (FileStream target = File.Create(downloadPath))
+                        {
+                            byte[] buffer = new byte[81920];
+                            int read;
+                            while ((read = await source.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
+                            {
+                                await target.WriteAsync(buffer, 0, read, cancellationToken);
+                                receiveValue[i] += read;
+                                SetDownloadProgress(receiveValue, totalBytes);
+                            }
+                        }
+
+                        receiveValue[i] = fileSizeValue[i];
+                        SetDownloadProgress(receiveValue, totalBytes);
+                        isComplete = true;
+                        LogTool.Log(downloadPath + " download compelted");
                     }
                     catch (Exception ex)
                     {
                         LogTool.Log(ex.Message);
+                        File.Delete(downloadPath); // a download that does not complete leaves no partial file
                     }
 
                     try
@@ -124,7 +121,7 @@ namespace TalreRia.Managers
                 }
                 complete = true;
             }
-            catch(TaskCanceledException)
+            catch(OperationCanceledException)
             {
                 LogTool.Log("Canceled by user.");
             }
