@@ -410,7 +410,7 @@ namespace TalreRia
                 string err = process.StandardError.ReadToEnd();
                 process.WaitForExit();
                 LogTool.Log($"Process ExitCode: {process.ExitCode}", "RunOpensslPublicKey");
-                return true;
+                return (process.ExitCode == 0);
             }
         }
 

@@ -2,8 +2,9 @@
 // on 127.0.0.1 that answers every catalog call from the data in catalog.json (models, OS support,
 // latest drivers, driver details, latest BIOS, models with BIOS settings and their settings),
 // hands out the tokens the calls must carry as "Authorization: JWT <token>", and serves the
-// download links it gives out: driver zips holding an .inf built from the driver entry, and BIOS
-// files. Start it with: dotnet run --project stubs/CatalogServer -- <port>
+// download links it gives out: driver zips holding an .inf built from the driver entry and the
+// install script that the entry's install_command names, and BIOS files.
+// Start it with: dotnet run --project stubs/CatalogServer -- <port>
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -213,8 +214,8 @@ namespace CatalogStandIn
             return result;
         }
 
-        // files/drivers/<id>/<file>: a zip with the driver's .inf under <internal category>/<vendor>/<file name up
-        // to its last '_'>/, the folder the programs look for after unzipping; files/bios/<model>/<file>: the BIOS image.
+        // files/drivers/<id>/<file>: a zip with the driver's .inf and the install script its install_command names under
+        // <internal category>/<vendor>/<file name up to its last '_'>/, the folder the programs look for after unzipping; files/bios/<model>/<file>: the BIOS image.
         private byte[] Download(string[] parts)
         {
             if (parts.Length == 4 && parts[1] == "drivers")
@@ -223,13 +224,20 @@ namespace CatalogStandIn
                     ?? throw new KeyNotFoundException("no driver file " + parts[3]);
                 using (MemoryStream zip = new MemoryStream())
                 {
+                    string folder = string.Join("/", driver.InternalCategory, driver.Vendor, driver.File.Substring(0, driver.File.LastIndexOf('_')));
                     using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-                    using (StreamWriter inf = new StreamWriter(archive.CreateEntry(string.Join("/", driver.InternalCategory, driver.Vendor,
-                        driver.File.Substring(0, driver.File.LastIndexOf('_')), Path.ChangeExtension(driver.File, ".inf"))).Open()))
                     {
-                        inf.Write($"; {driver.Name} for {driver.Model}, {driver.Os} (catalog id {driver.Id})\r\n"
-                            + $"[Version]\r\nSignature=\"$WINDOWS NT$\"\r\nClass={driver.InternalCategory}\r\nProvider={driver.Vendor}\r\nDriverVer={driver.Version}\r\n"
-                            + $"[Strings]\r\nCategory=\"{driver.Category}\"\r\nSeverity={driver.Severity}\r\n");
+                        using (StreamWriter inf = new StreamWriter(archive.CreateEntry(folder + "/" + Path.ChangeExtension(driver.File, ".inf")).Open()))
+                        {
+                            inf.Write($"; {driver.Name} for {driver.Model}, {driver.Os} (catalog id {driver.Id})\r\n"
+                                + $"[Version]\r\nSignature=\"$WINDOWS NT$\"\r\nClass={driver.InternalCategory}\r\nProvider={driver.Vendor}\r\nDriverVer={driver.Version}\r\n"
+                                + $"[Strings]\r\nCategory=\"{driver.Category}\"\r\nSeverity={driver.Severity}\r\n");
+                        }
+                        // The script the driver's install_command names, installing the .inf beside it.
+                        using (StreamWriter script = new StreamWriter(archive.CreateEntry(folder + "/" + driver.InstallCommand).Open()))
+                        {
+                            script.Write("pnputil /add-driver \"%~dp0*.inf\" /install\r\n");
+                        }
                     }
                     return zip.ToArray();
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
@@ -110,6 +111,17 @@ namespace Security.Tests.ValneTo
                 Assert.Equal(type == SigningKeyType.Revocate ? "1" : "0", script["enrollOption"]);
                 Assert.Equal(type == SigningKeyType.Revocate ? "" : Flat(key.PublicKey), Flat(script["publicKeyString"]));
             }
+
+            // A public-key file picked as the private key: openssl refuses it, and the public key that
+            // the last baseline left in the tool folder does not stand in for it.
+            MainViewModel wrong = Wizard("Vt-KeyWrong-");
+            wrong.SelectedPasswordType = PasswordType.Skip;
+            wrong.SelectedSigningKeyType = SigningKeyType.Enroll;
+            wrong.SigningKeyBiosPassword = "Bios$Pw3";
+            string publicKeyFile = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "public.pem");
+            File.WriteAllText(publicKeyFile, Key().PublicKey);
+            wrong.SigningKeyFilePath = publicKeyFile;
+            Assert.Equal("", (await Generate(wrong))["publicKeyString"]);
         }
 
         [Fact]
@@ -127,7 +139,10 @@ namespace Security.Tests.ValneTo
             await vm.RefreshBaselineList();
             vm.SearchBaselineText = create.NewBaselineName;
             vm.SelectedCreateBaselineType = CreateType.UseExist;
+            // The password the dialog took on Next for another baseline's key is not kept for this one's.
+            KeyFilePassword(vm) = "Other$Pw";
             vm.SelectedBaseline = Assert.Single(vm.BaselineListResult);
+            Assert.Equal("", KeyFilePassword(vm));
             Assert.Equal((PasswordType.Skip, SigningKeyType.Enroll, "Bios$Pw4", first.File), (vm.SelectedPasswordType, vm.SelectedSigningKeyType, vm.SigningKeyBiosPassword, vm.SigningKeyFilePath));
 
             vm.SigningKeyFilePath = second.File;
@@ -256,6 +271,10 @@ namespace Security.Tests.ValneTo
             Assert.All(groups.UserCollectionsResult, g => Assert.StartsWith("User", g.Name));
             Assert.All(groups.DeviceCollectionsResult, g => Assert.StartsWith("Device", g.Name));
         }
+
+        // Where NextPageFun keeps the password dialog's answer (the page navigation is WPF's, so it is not run here).
+        [UnsafeAccessor(UnsafeAccessorKind.Field, Name = "_keyFilePassword")]
+        private static extern ref string KeyFilePassword(MainViewModel vm);
 
         private MainViewModel Wizard(string name)
         {

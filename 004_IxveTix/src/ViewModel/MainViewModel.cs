@@ -1014,6 +1014,7 @@ namespace IxveTix.ViewModel
                 }
 
 
+                List<DistributionPointInfo> distributionPoints = IsSelectedDistributionPointDP ? SelectDistributionPointListDP : null;
                 switch (SelectedDPCreateTaskSequenceType)
                 {
                     case CreateTaskSequenceType.New:
@@ -1027,7 +1028,7 @@ namespace IxveTix.ViewModel
                                                                                                 this.NewDPTaskSequenceName,
                                                                                                 taskDescription,
                                                                                                 cancellationToken,
-                                                                                                this.SelectDistributionPointListDP);
+                                                                                                distributionPoints);
                         break;
                     case CreateTaskSequenceType.AddExist:
                         LogTool.Log("Add DriverPackage to TaskSequence", nameof(CreateDriverPackageFun));
@@ -1037,7 +1038,7 @@ namespace IxveTix.ViewModel
                                                                                                 packageFolderPath,
                                                                                                 this.SelectedDPTaskSequence,
                                                                                                 cancellationToken,
-                                                                                                this.SelectDistributionPointListDP);
+                                                                                                distributionPoints);
                         break;
                     case CreateTaskSequenceType.None:
                     default:
@@ -1048,7 +1049,7 @@ namespace IxveTix.ViewModel
                                                                                  packageDescription,
                                                                                  packageFolderPath,
                                                                                  cancellationToken,
-                                                                                 this.SelectDistributionPointListDP,
+                                                                                 distributionPoints,
                                                                                  out packageId);
                         break;
                 }
@@ -1110,6 +1111,7 @@ namespace IxveTix.ViewModel
                     return Result;
                 }
 
+                List<DistributionPointInfo> distributionPoints = IsSelectedDistributionPointSW ? SelectDistributionPointListSW : null;
                 switch (SelectedSPCreateTaskSequenceType)
                 {
                     case CreateTaskSequenceType.New:
@@ -1123,7 +1125,7 @@ namespace IxveTix.ViewModel
                                                                                                 this.NewSPTaskSequenceName,
                                                                                                 taskDescription,
                                                                                                 cmdFileName,
-                                                                                                this.SelectDistributionPointListSW,
+                                                                                                distributionPoints,
                                                                                                 !_isNotAutoRestartPC);
 
                         taskSeuqnceName = this.NewSPTaskSequenceName;
@@ -1135,7 +1137,7 @@ namespace IxveTix.ViewModel
                                                                                                 packageFolderPath,
                                                                                                 this.SelectedSPTaskSequence,
                                                                                                 cmdFileName,
-                                                                                                this.SelectDistributionPointListSW,
+                                                                                                distributionPoints,
                                                                                                 !_isNotAutoRestartPC);
                         taskSeuqnceName = this.SelectedSPTaskSequence;
                         break;
@@ -1148,7 +1150,7 @@ namespace IxveTix.ViewModel
                                                                                  packageDescription,
                                                                                  packageFolderPath,
                                                                                  cmdFileName,
-                                                                                 this.SelectDistributionPointListSW,
+                                                                                 distributionPoints,
                                                                                  out installDescription,
                                                                                  out packageId);
                         break;

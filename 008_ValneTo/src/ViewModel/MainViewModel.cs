@@ -705,6 +705,7 @@ namespace ValneTo.ViewModel
                 _selectedSigningKeyType = tmp.SelectedSignKeyType;
                 _signingKeyBiosPassword = tmp.SignPassword;
                 _signingKeyFilePath = tmp.SignKeyFile;
+                _keyFilePassword = "";
                 _setBaselineInfo = tmp;
             }
             catch (Exception ex)

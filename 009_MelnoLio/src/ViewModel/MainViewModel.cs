@@ -282,7 +282,7 @@ namespace MelnoLio.ViewModel
                     case BiosSettingType.SetKey:
                         return !string.IsNullOrEmpty(SigningKeyFilePath) && System.IO.File.Exists(SigningKeyFilePath);
                     default:
-                        // A type not listed here is treated like NoSigned.
+                        // A type not listed here is treated like None.
                         return true;
                 }
             }

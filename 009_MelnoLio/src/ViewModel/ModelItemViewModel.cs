@@ -7,26 +7,10 @@ namespace MelnoLio.ViewModel
     {
         private ModelCategory _category;
         private string _modelName = "";
-        private bool _isSelected;
         
         public string Name
         {
             get => _modelName;
-            set
-            {
-                _modelName = value;
-                OnPropertyChanged(nameof(Name));
-            }
-        }   
-        
-        public bool IsSelected
-        {
-            get => _isSelected;
-            set
-            {
-                _isSelected = value;
-                OnPropertyChanged(nameof(IsSelected));
-            }
         }
 
         public ModelCategory Category
@@ -38,11 +22,6 @@ namespace MelnoLio.ViewModel
         {            
             _category = modelCategory;
             _modelName = modelName;
-        }
-
-        public override string ToString()
-        {
-            return Name;
         }
     }
 }
