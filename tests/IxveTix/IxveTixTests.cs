@@ -178,8 +178,8 @@ namespace Security.Tests.IxveTix
             Assert.True(fake.AddInstallPackageAction2TaskSequence("p", "d", "s", "TaskSequenceTest1", "InstallAll.cmd", new List<DistributionPointInfo>(), true));
 
             Assert.Equal(new[] { "TaskSequenceTest1", "TaskSequenceTest2", "TaskSequenceTest3", "IxFakeNew" }, fake.GetTaskSequenceNameList());
-            Assert.All(fake.GetGroups(CollectionType.Device), g => Assert.StartsWith("Device", g.Name));
-            Assert.All(fake.GetGroups(CollectionType.User), g => Assert.StartsWith("User", g.Name));
+            Assert.Equal(new[] { "Device Group1", "Device Group2", "Device Group3" }, fake.GetGroups(CollectionType.Device).Select(g => g.Name));
+            Assert.Equal(new[] { "User Group1", "User Group2", "User Group3" }, fake.GetGroups(CollectionType.User).Select(g => g.Name));
         }
 
         private static async Task Until(Func<bool> done)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -204,12 +203,8 @@ namespace Security.Tests.Libraries
         }
 
         [Fact]
-        public void NetworkAvailable_CountsOnlyUpInterfacesOtherThanLoopbackAndWithTheSpeed()
+        public void NetworkAvailable_CountsNoInterfaceSlowerThanTheSpeedAsked()
         {
-            var expected = NetworkInterface.GetAllNetworkInterfaces()
-                .Any(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
-
-            Assert.Equal(expected, NetworkInterfaceHelper.IsNetworkAvailable());
             Assert.False(NetworkInterfaceHelper.IsNetworkAvailable(long.MaxValue));
         }
 

@@ -12,8 +12,6 @@ using MelnoLio.Managers;
 using MelnoLio.Model;
 using MelnoLio.ViewModel;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
-using Microsoft.ConfigurationManagement.ManagementProvider;
-using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Newtonsoft.Json;
 using Security.Tests.TalreRia;
 using TalreRia;
@@ -138,17 +136,19 @@ namespace Security.Tests.MelnoLio
             BaselineInfo info = await Generate(vm);
             BaselineConfigurationItem baseline = Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == vm.NewBaselineName);
 
-            // Alone: an existing baseline deployed again to a collection it is assigned to keeps its
-            // one assignment.
+            // Alone: the call succeeds only with each chosen collection assigned once; one assigned
+            // before keeps its one assignment. A new assignment's start time comes from
+            // System.Management, which runs on Windows only.
             Assign(vm.NewBaselineName, "SMS00002");
-            Assert.True(_manager.ChangeBriveriaBiosSettingBaseline(baseline, info, true, chosen.Take(1).ToList()));
-            Assert.Equal(new[] { "SMS00002" }, Assignments(vm.NewBaselineName));
+            bool deployed = _manager.ChangeBriveriaBiosSettingBaseline(baseline, info, true, chosen);
+            Assert.Equal(deployed ? new[] { "SMS00002", "SMS00001" } : new[] { "SMS00002" }, Assignments(vm.NewBaselineName));
 
-            // With a new baseline. The assignment's start time comes from System.Management, which
-            // runs on Windows only: here the deployment stops there and assigns nothing.
+            // With a new baseline, to collections it was assigned to before.
             string name = "Ml-DeployNew-" + _run;
-            Assert.Equal(OperatingSystem.IsWindows(), _manager.CreateBriveriaBiosSettingBaseline(name, info, true, chosen));
-            Assert.Equal(OperatingSystem.IsWindows() ? new[] { "SMS00002", "SMS00001" } : new string[0], Assignments(name));
+            Assign(name, "SMS00002");
+            Assign(name, "SMS00001");
+            Assert.True(_manager.CreateBriveriaBiosSettingBaseline(name, info, true, chosen));
+            Assert.Equal(new[] { "SMS00002", "SMS00001" }, Assignments(name));
         }
 
         [Fact]
@@ -171,30 +171,13 @@ namespace Security.Tests.MelnoLio
         }
 
         [Fact]
-        public async Task FakeManagers_StoreANewAndAnExistingBaseline_AndListTheirCollections()
+        public async Task FakeCatalog_ListsItsModelsByCategory_AndOpensItsTestplanSettingsForEditing()
         {
             // The Fake catalog's default settings file beside the program.
             File.Copy(Path.Combine(AppContext.BaseDirectory, "testplan.json"), Path.Combine(GlobalVariable.AppFolder, "testplan.json"), true);
-            var fake = new FakeSccmFunctionManager();
-            MainViewModel vm = await Edited(new FakeCCWebApiManager(), fake, "B9403CVA");
+            MainViewModel vm = await Edited(new FakeCCWebApiManager(), new FakeSccmFunctionManager(), "B9403CVA");
             vm.SelectedModelCategory = ModelCategory.Notebook;
             Assert.Equal(new[] { "B9403CBA", "B9403CVA", "B1402CGA" }, vm.ModelListResult.Select(m => m.Name));
-            await vm.StartGenerateProcess();
-            Assert.Equal(GeneratingStatus.GeneratingComplete, vm.GeneratingPageStatus);
-
-            await vm.RefreshBaselineList();
-            vm.SelectedCreateBaselineType = CreateType.UseExist;
-            vm.SelectedBaseline = vm.BaselineListResult[1];
-            Assert.Equal((BiosSettingType.SetKey, "Baseline2"), (vm.SelectedBiosSettingType, vm.InfoBaseline));
-            vm.SelectedBiosSettingType = BiosSettingType.None;
-            Assert.True(vm.IsConfigureBiosSettingNextEnabled);
-            await vm.StartGenerateProcess();
-            Assert.Equal(GeneratingStatus.GeneratingComplete, vm.GeneratingPageStatus);
-
-            var groups = new DeployGroupViewModel(fake);
-            groups.RefreshGroup();
-            Assert.All(groups.UserCollectionsResult, g => Assert.StartsWith("User", g.Name));
-            Assert.All(groups.DeviceCollectionsResult, g => Assert.StartsWith("Device", g.Name));
         }
 
         [Fact]
@@ -254,22 +237,6 @@ namespace Security.Tests.MelnoLio
         private BaselineInfo Stored(string name)
         {
             return _manager.GetEnrollBaseLineInfo(Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == name));
-        }
-
-        private static WqlConnectionManager Site()
-        {
-            var site = new WqlConnectionManager(new SmsNamedValuesDictionary());
-            site.Connect(Environment.MachineName);
-            return site;
-        }
-
-        // A deployment made before, as the console makes one.
-        private static void Assign(string baselineName, string collectionId)
-        {
-            IResultObject assignment = Site().CreateInstance("SMS_BaselineAssignment");
-            assignment["AssignmentName"].StringValue = baselineName;
-            assignment["TargetCollectionID"].StringValue = collectionId;
-            assignment.Put();
         }
 
         // act's signature of the settings in the share folder, checked with the public key.

@@ -78,10 +78,24 @@ namespace Security.Tests.TalreRia
         // The collections a baseline is assigned to on the SCCM stand-in's site of this machine.
         public static List<string> Assignments(string baselineName)
         {
+            return Site().QueryProcessor.ExecuteQuery($"SELECT * FROM SMS_BaselineAssignment WHERE AssignmentName = '{baselineName}'")
+                .Cast<IResultObject>().Select(a => a["TargetCollectionID"].StringValue).ToList();
+        }
+
+        // A deployment made before, as the console makes one.
+        public static void Assign(string baselineName, string collectionId)
+        {
+            IResultObject assignment = Site().CreateInstance("SMS_BaselineAssignment");
+            assignment["AssignmentName"].StringValue = baselineName;
+            assignment["TargetCollectionID"].StringValue = collectionId;
+            assignment.Put();
+        }
+
+        private static WqlConnectionManager Site()
+        {
             var site = new WqlConnectionManager(new SmsNamedValuesDictionary());
             site.Connect(Environment.MachineName);
-            return site.QueryProcessor.ExecuteQuery($"SELECT * FROM SMS_BaselineAssignment WHERE AssignmentName = '{baselineName}'")
-                .Cast<IResultObject>().Select(a => a["TargetCollectionID"].StringValue).ToList();
+            return site;
         }
     }
 

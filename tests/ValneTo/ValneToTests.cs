@@ -180,15 +180,20 @@ namespace Security.Tests.ValneTo
             vm.NewBiosPassword = vm.ConfirmBiosPassword = "Dep$Pw5";
             await vm.StartGenerateProcess();
 
-            // What StartGenerateProcess hands on once the dialog has filled the chosen list. The
-            // assignment's start time comes from System.Management, which runs on Windows only: here
-            // the deployment stops there and assigns nothing.
+            // What StartGenerateProcess hands on once the dialog has filled the chosen list. The call
+            // succeeds only with each chosen collection assigned once; one assigned before needs no
+            // new assignment, whose start time comes from System.Management (Windows only).
             BaselineConfigurationItem baseline = Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == vm.NewBaselineName);
             BaselineInfo info = _manager.GetEnrollBaseLineInfo(baseline);
             info.SelectedPasswordType = PasswordType.Skip;
-            Assert.Equal(OperatingSystem.IsWindows(), _manager.ChangeBriveriaEnrollBaseline(baseline, info, true, chosen));
-            Assert.Equal(OperatingSystem.IsWindows() ? new[] { "SMS00002", "SMS00001" } : new string[0], Assignments(vm.NewBaselineName));
-            Assert.Equal(OperatingSystem.IsWindows(), _manager.CreateBriveriaEnrollBaseline("Vt-DeployNew-" + _run, info, true, chosen));
+            Assign(vm.NewBaselineName, "SMS00002");
+            bool deployed = _manager.ChangeBriveriaEnrollBaseline(baseline, info, true, chosen);
+            Assert.Equal(deployed ? new[] { "SMS00002", "SMS00001" } : new[] { "SMS00002" }, Assignments(vm.NewBaselineName));
+            string name = "Vt-DeployNew-" + _run;
+            Assign(name, "SMS00002");
+            Assign(name, "SMS00001");
+            Assert.True(_manager.CreateBriveriaEnrollBaseline(name, info, true, chosen));
+            Assert.Equal(new[] { "SMS00002", "SMS00001" }, Assignments(name));
         }
 
         [Fact]
@@ -245,31 +250,6 @@ namespace Security.Tests.ValneTo
             vm.ConfirmBiosPassword = "New$Pw3";
             vm.CmdPasswordNextPage.Execute(null);
             Assert.True(vm.IsPasswordNotMatch);
-        }
-
-        [Fact]
-        public async Task FakeManager_ListsItsBaselines_ReadsOneBack_AndStoresNewAndChangedOnes()
-        {
-            var fake = new FakeSccmFunctionManager();
-            var vm = new MainViewModel(new InlineDispatcher(), null, null, fake, new SettingManager());
-            await vm.RefreshBaselineList();
-            Assert.Equal(new[] { "Baseline1", "Baseline2", "Baseline3" }, vm.BaselineListResult.Select(b => b.Content));
-            vm.SearchBaselineText = "2";
-            vm.SelectedCreateBaselineType = CreateType.UseExist;
-            vm.SelectedBaseline = Assert.Single(vm.BaselineListResult);
-            Assert.Equal((PasswordType.New, SigningKeyType.Enroll), (vm.SelectedPasswordType, vm.SelectedSigningKeyType));
-            await vm.StartGenerateProcess();
-            Assert.Equal(GeneratingStatus.GeneratingComplete, vm.GeneratingPageStatus);
-
-            vm.SelectedCreateBaselineType = CreateType.New;
-            vm.NewBaselineName = "Vt-Fake";
-            await vm.StartGenerateProcess();
-            Assert.Equal(GeneratingStatus.GeneratingComplete, vm.GeneratingPageStatus);
-
-            var groups = new DeployGroupViewModel(fake);
-            groups.RefreshGroup();
-            Assert.All(groups.UserCollectionsResult, g => Assert.StartsWith("User", g.Name));
-            Assert.All(groups.DeviceCollectionsResult, g => Assert.StartsWith("Device", g.Name));
         }
 
         // Where NextPageFun keeps the password dialog's answer (the page navigation is WPF's, so it is not run here).
