@@ -229,6 +229,23 @@ namespace Security.Tests.ValneTo
         }
 
         [Fact]
+        public void PrintedScript_ShowsEveryLineAndVariable_ButNoPassword()
+        {
+            string name = "Vt-Print-" + _run, secret = Guid.NewGuid().ToString("N");
+            var info = new BaselineInfo { SelectedPasswordType = PasswordType.Change, CurrentPassword = "Old" + secret, NewPassword = "New" + secret, SelectedSignKeyType = SigningKeyType.Revocate, SignPassword = "Sign" + secret, ShareFolderPath = TalreRiaTestEnvironment.NewFolder() };
+            Assert.True(_manager.CreateBriveriaEnrollBaseline(name, info, false, new List<SMSCollection>()));
+            int before = File.ReadAllLines(LogTool.GetCurrLogFile()).Length;
+
+            _manager.PrintConfigItemScript(Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == name));
+
+            string printed = string.Join("\n", File.ReadAllLines(LogTool.GetCurrLogFile()).Skip(before));
+            Assert.DoesNotContain(secret, printed);
+            Assert.Contains("$biosNewPassword = \"***\"", printed);
+            Assert.Contains("variable:biosCurrentPassword, value:***", printed);
+            Assert.Contains("variable:passwordOption, value:1", printed);
+        }
+
+        [Fact]
         public void SigningKeyChoices_FollowThePasswordChoice_AndUnequalPasswordsStopAtThePasswordPage()
         {
             var vm = new MainViewModel(new InlineDispatcher(), null, null, new FakeSccmFunctionManager(), null);
