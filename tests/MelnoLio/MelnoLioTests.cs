@@ -195,6 +195,16 @@ namespace Security.Tests.MelnoLio
             Assert.False(vm.IsConfigureBiosSettingNextEnabled);
         }
 
+        [Fact]
+        public async Task AStoreThatThrows_EndsTheCompletePageFailed()
+        {
+            MainViewModel vm = await Edited(TalreRiaTestEnvironment.CatalogClient(), new FailingSccmFunctionManager(), "NB 1400");
+
+            await vm.StartGenerateProcess();
+
+            Assert.Equal(GeneratingStatus.GeneratingFailed, vm.GeneratingPageStatus);
+        }
+
         // The first three pages: a new baseline, the model from the list, its default settings from
         // the catalog, and the Edit button (actgui; the stand-in saves the settings unchanged).
         private static async Task<MainViewModel> Edited(ICCWebApiManager catalog, ISccmFunctionManager manager, string model)
@@ -247,6 +257,15 @@ namespace Security.Tests.MelnoLio
                 rsa.ImportFromPem(publicKey);
                 return rsa.VerifyData(File.ReadAllBytes(Path.Combine(folder, "bios_setting.json")), File.ReadAllBytes(Path.Combine(folder, "bios_setting.json.sig")),
                     HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            }
+        }
+
+        // The Fake site, whose store fails as a site server or share folder error would.
+        private class FailingSccmFunctionManager : FakeSccmFunctionManager, ISccmFunctionManager
+        {
+            public new bool CreateBriveriaBiosSettingBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+            {
+                throw new IOException("The share folder cannot be made.");
             }
         }
 

@@ -246,6 +246,20 @@ namespace Security.Tests.ValneTo
         }
 
         [Fact]
+        public async Task AStoreThatThrows_EndsTheCompletePageFailed()
+        {
+            var vm = new MainViewModel(new InlineDispatcher(), null, null, new FailingSccmFunctionManager(), new SettingManager());
+            vm.SelectedCreateBaselineType = CreateType.New;
+            vm.NewBaselineName = "Vt-Fail-" + _run;
+            vm.SelectedPasswordType = PasswordType.New;
+            vm.NewBiosPassword = vm.ConfirmBiosPassword = "Fail$Pw9";
+
+            await vm.StartGenerateProcess();
+
+            Assert.Equal(GeneratingStatus.GeneratingFailed, vm.GeneratingPageStatus);
+        }
+
+        [Fact]
         public void SigningKeyChoices_FollowThePasswordChoice_AndUnequalPasswordsStopAtThePasswordPage()
         {
             var vm = new MainViewModel(new InlineDispatcher(), null, null, new FakeSccmFunctionManager(), null);
@@ -301,6 +315,15 @@ namespace Security.Tests.ValneTo
         private static string Flat(string text)
         {
             return Regex.Replace(text ?? "", @"\s", "");
+        }
+
+        // The Fake site, whose store fails as a site server or share folder error would.
+        private class FailingSccmFunctionManager : FakeSccmFunctionManager, ISccmFunctionManager
+        {
+            public new bool CreateBriveriaEnrollBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+            {
+                throw new IOException("The share folder cannot be made.");
+            }
         }
 
         private class InlineDispatcher : IDispatcherService

@@ -505,42 +505,49 @@ namespace ValneTo.ViewModel
             GeneratingPageStatus = GeneratingStatus.Generating;
             var isSuccess = false;
             BaselineInfo baselineInfo = null;
-            switch (SelectedCreateBaselineType)
+            try
             {
-                case CreateType.New:
-                    baselineInfo = new BaselineInfo();
-                    var rootFolderPath = _settingManager.GetBiosSettingSourceFolderPath();
-                    LogTool.Log($"BiosSettingSourceFolderPath : {rootFolderPath}", nameof(StartGenerateProcess));
-                    baselineInfo.ShareFolderPath = Path.Combine(rootFolderPath, $"{DateTime.Now:yyyyMMddHHmmss}_{NewBaselineName}");
-                    break;
-                case CreateType.UseExist:
-                    baselineInfo = _setBaselineInfo;
-                    break;
-            }
-            if (baselineInfo != null)
-            {
-                baselineInfo.SelectedPasswordType = SelectedPasswordType;
-                baselineInfo.CurrentPassword = CurrentBiosPassword;
-                baselineInfo.NewPassword = NewBiosPassword;
-                baselineInfo.SelectedSignKeyType = SelectedSigningKeyType;
-                baselineInfo.SignPassword = SigningKeyBiosPassword;
-                baselineInfo.SignKeyFile = SigningKeyFilePath;
-                baselineInfo.SignKeyFilePassword = _keyFilePassword;
                 switch (SelectedCreateBaselineType)
                 {
                     case CreateType.New:
-                        LogTool.Log($"StartGenerate new baseline", nameof(StartGenerateProcess));
-                        isSuccess = _sccmFunctionManager.CreateBriveriaEnrollBaseline(NewBaselineName
-                            , baselineInfo
-                            , IsSelectedDeployGroup, SelectDeployGroupList);
+                        baselineInfo = new BaselineInfo();
+                        var rootFolderPath = _settingManager.GetBiosSettingSourceFolderPath();
+                        LogTool.Log($"BiosSettingSourceFolderPath : {rootFolderPath}", nameof(StartGenerateProcess));
+                        baselineInfo.ShareFolderPath = Path.Combine(rootFolderPath, $"{DateTime.Now:yyyyMMddHHmmss}_{NewBaselineName}");
                         break;
                     case CreateType.UseExist:
-                        LogTool.Log($"Start modify exist baseline", nameof(StartGenerateProcess));
-                        isSuccess = _sccmFunctionManager.ChangeBriveriaEnrollBaseline(SelectedBaseline.BaselineItem
-                            , baselineInfo
-                            , IsSelectedDeployGroup, SelectDeployGroupList);
+                        baselineInfo = _setBaselineInfo;
                         break;
                 }
+                if (baselineInfo != null)
+                {
+                    baselineInfo.SelectedPasswordType = SelectedPasswordType;
+                    baselineInfo.CurrentPassword = CurrentBiosPassword;
+                    baselineInfo.NewPassword = NewBiosPassword;
+                    baselineInfo.SelectedSignKeyType = SelectedSigningKeyType;
+                    baselineInfo.SignPassword = SigningKeyBiosPassword;
+                    baselineInfo.SignKeyFile = SigningKeyFilePath;
+                    baselineInfo.SignKeyFilePassword = _keyFilePassword;
+                    switch (SelectedCreateBaselineType)
+                    {
+                        case CreateType.New:
+                            LogTool.Log($"StartGenerate new baseline", nameof(StartGenerateProcess));
+                            isSuccess = _sccmFunctionManager.CreateBriveriaEnrollBaseline(NewBaselineName
+                                , baselineInfo
+                                , IsSelectedDeployGroup, SelectDeployGroupList);
+                            break;
+                        case CreateType.UseExist:
+                            LogTool.Log($"Start modify exist baseline", nameof(StartGenerateProcess));
+                            isSuccess = _sccmFunctionManager.ChangeBriveriaEnrollBaseline(SelectedBaseline.BaselineItem
+                                , baselineInfo
+                                , IsSelectedDeployGroup, SelectDeployGroupList);
+                            break;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogTool.Log(ex.Message, nameof(StartGenerateProcess));
             }
             GeneratingPageStatus =  isSuccess ? GeneratingStatus.GeneratingComplete : GeneratingStatus.GeneratingFailed;
         }

@@ -680,49 +680,56 @@ namespace MelnoLio.ViewModel
             BaselineInfo baselineInfo = null;
 
 
-            switch (SelectedCreateBaselineType)
+            try
             {
-                case CreateType.New:
-                    baselineInfo = new BaselineInfo();
-                    string rootFolderPath = _settingManager.GetBiosSettingSourceFolderPath();
-                    LogTool.Log("BiosSettingSourceFolderPath : " + rootFolderPath, "StartGenerateProcess");
-                    // The timestamp prefix keeps the folders of baselines with the same name
-                    // apart, e.g. "20240101093000_MyBaseline".
-                    baselineInfo.ShareFolderPath = Path.Combine(rootFolderPath, DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + NewBaselineName);
-                    break;
-                case CreateType.UseExist:
-                    // For UseExist this is the info loaded from the selected baseline; it is null
-                    // when the load failed, and the run then reports failure.
-                    baselineInfo = _setBaselineInfo;
-                    break;
-            }
-
-            // The same object is filled with the current page values whether it is new or
-            // existing, so edits overwrite the stored values.
-            if (baselineInfo != null)
-            {
-                baselineInfo.IsSetBIOSSetting = true;
-                baselineInfo.BiosSettingModel = SelectedModel.Name;
-                baselineInfo.SelectBiosSettingType = SelectedBiosSettingType;
-                // The script keeps the signing choice only as which of these two is set, so only
-                // the chosen one is written.
-                baselineInfo.SignKeyFile = SelectedBiosSettingType == BiosSettingType.SetKey ? SigningKeyFilePath : "";
-                baselineInfo.SignPassword = SelectedBiosSettingType == BiosSettingType.SetPassword ? SigningKeyBiosPassword : "";
-                baselineInfo.SignKeyFilePassword = _keyFilePassword;
-                baselineInfo.SettingFile = _biosSettingFile;
-                baselineInfo.SettingFileSource = _biosDefaultSettingFile;
-
                 switch (SelectedCreateBaselineType)
                 {
                     case CreateType.New:
-                        LogTool.Log("StartGenerate new baseline", "StartGenerateProcess");
-                        isSuccess = _sccmFunctionManager.CreateBriveriaBiosSettingBaseline(NewBaselineName, baselineInfo, IsSelectedDeployGroup, SelectDeployGroupList);
+                        baselineInfo = new BaselineInfo();
+                        string rootFolderPath = _settingManager.GetBiosSettingSourceFolderPath();
+                        LogTool.Log("BiosSettingSourceFolderPath : " + rootFolderPath, "StartGenerateProcess");
+                        // The timestamp prefix keeps the folders of baselines with the same name
+                        // apart, e.g. "20240101093000_MyBaseline".
+                        baselineInfo.ShareFolderPath = Path.Combine(rootFolderPath, DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + NewBaselineName);
                         break;
                     case CreateType.UseExist:
-                        LogTool.Log("Start modify exist baseline", "StartGenerateProcess");
-                        isSuccess = _sccmFunctionManager.ChangeBriveriaBiosSettingBaseline(SelectedBaseline.BaselineItem, baselineInfo, IsSelectedDeployGroup, SelectDeployGroupList);
+                        // For UseExist this is the info loaded from the selected baseline; it is null
+                        // when the load failed, and the run then reports failure.
+                        baselineInfo = _setBaselineInfo;
                         break;
                 }
+
+                // The same object is filled with the current page values whether it is new or
+                // existing, so edits overwrite the stored values.
+                if (baselineInfo != null)
+                {
+                    baselineInfo.IsSetBIOSSetting = true;
+                    baselineInfo.BiosSettingModel = SelectedModel.Name;
+                    baselineInfo.SelectBiosSettingType = SelectedBiosSettingType;
+                    // The script keeps the signing choice only as which of these two is set, so only
+                    // the chosen one is written.
+                    baselineInfo.SignKeyFile = SelectedBiosSettingType == BiosSettingType.SetKey ? SigningKeyFilePath : "";
+                    baselineInfo.SignPassword = SelectedBiosSettingType == BiosSettingType.SetPassword ? SigningKeyBiosPassword : "";
+                    baselineInfo.SignKeyFilePassword = _keyFilePassword;
+                    baselineInfo.SettingFile = _biosSettingFile;
+                    baselineInfo.SettingFileSource = _biosDefaultSettingFile;
+
+                    switch (SelectedCreateBaselineType)
+                    {
+                        case CreateType.New:
+                            LogTool.Log("StartGenerate new baseline", "StartGenerateProcess");
+                            isSuccess = _sccmFunctionManager.CreateBriveriaBiosSettingBaseline(NewBaselineName, baselineInfo, IsSelectedDeployGroup, SelectDeployGroupList);
+                            break;
+                        case CreateType.UseExist:
+                            LogTool.Log("Start modify exist baseline", "StartGenerateProcess");
+                            isSuccess = _sccmFunctionManager.ChangeBriveriaBiosSettingBaseline(SelectedBaseline.BaselineItem, baselineInfo, IsSelectedDeployGroup, SelectDeployGroupList);
+                            break;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogTool.Log(ex.Message, "StartGenerateProcess");
             }
 
             // Anything other than an explicit success from the manager, including a null baseline
