@@ -61,12 +61,11 @@ namespace IxveTix
             _isFake = System.Environment.GetEnvironmentVariable("SCCMFake")?.ToUpperInvariant() == "TRUE";
 
 
-            // The lookup is by this executable's process name, and the first match supplies the
-            // folder. If nothing is returned, AppFolder is left unset.
-            var processes = System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
-            if (processes.Length > 0)
+            // This process's own exe path supplies the folder. If it is not available, AppFolder
+            // is left unset.
+            var path = Environment.ProcessPath;
+            if (path != null)
             {
-                var path = processes[0].MainModule.FileName;
 
                 LogTool.Log("Process Path: " + path);
 

@@ -44,12 +44,11 @@ namespace BrameBex
             // The locator reads IsFake when it is built, so it is built here, after the flag is set.
             Resources["Locator"] = new ViewModelLocator();
 
-            // The executable folder is taken from the first process with this process's name, and
-            // the tool copies run only when one is found.
-            var p = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
-            if (p.Length > 0)
+            // The executable folder is taken from this process's own exe path, and the tool copies
+            // run only when it is available.
+            var path = Environment.ProcessPath;
+            if (path != null)
             {
-                var path = p[0].MainModule.FileName;
                 LogTool.Log($"Process Path: {path}");
 
                 GlobalVariable.AppFolder = Path.GetDirectoryName(path);

@@ -52,20 +52,16 @@ namespace ValneTo
             // value leaves it off.
             _isFake = (f?.ToUpperInvariant() == "TRUE");
 
-            // Looks up processes that share this process's name; the first match supplies the
-            // executable path from which AppFolder is taken.
-            System.Diagnostics.Process[] procs = System.Diagnostics.Process
-                .GetProcessesByName(System.Diagnostics.Process
-                .GetCurrentProcess().ProcessName);
-            if (procs.Length > 0)
+            // This process's own executable path supplies AppFolder.
+            string ExecPath = System.Environment.ProcessPath;
+            if (ExecPath != null)
             {
-                string ExecPath = procs[0].MainModule.FileName;
                 LogTool.Log("Process Path: " + ExecPath, "OnStartup");
                 GlobalVariable.AppFolder = System.IO.Path.GetDirectoryName(ExecPath);
                 LogTool.Log("ExeFolder: " + GlobalVariable.AppFolder, "OnStartup");
 
                 // These copies run only inside this branch, so AppFolder and the working folders
-                // stay unset if the lookup returned nothing.
+                // stay unset if the path is not available.
                 Utility.CopyFolder(System.IO.Path.Combine(GlobalVariable.AppFolder, @"BRIVERIA_Baseline_Tool"), GlobalVariable.BaselineToolFolder, true);
                 Utility.CopyFolder(System.IO.Path.Combine(GlobalVariable.AppFolder, @"act"), GlobalVariable.ActFolder, true);
 

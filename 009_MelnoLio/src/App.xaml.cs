@@ -43,12 +43,11 @@ namespace MelnoLio
             // The locator reads IsFake when it is built, so it is built here, after the flag is set.
             Resources["Locator"] = new ViewModelLocator();
 
-            // The tool folders are copied only when a process with this name is found, because the
-            // exe path is read from its main module.
-            var processsCollection = System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
-            if (processsCollection.Length > 0)
+            // The tool folders are copied only when this process's exe path is available, because
+            // they lie beside it.
+            var path = Environment.ProcessPath;
+            if (path != null)
             {
-                var path = processsCollection[0].MainModule.FileName;
                 LogTool.Log($"Process Path: {path}");
                 GlobalVariable.AppFolder = System.IO.Path.GetDirectoryName(path);
 
