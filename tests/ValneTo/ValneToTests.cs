@@ -281,6 +281,15 @@ namespace Security.Tests.ValneTo
             vm.ConfirmBiosPassword = "New$Pw3";
             vm.CmdPasswordNextPage.Execute(null);
             Assert.True(vm.IsPasswordNotMatch);
+
+            // Enroll with the key fields still empty turns the key page's Next off.
+            var noKey = new MainViewModel(new InlineDispatcher(), null, null, new FakeSccmFunctionManager(), null);
+            Assert.True(noKey.IsEditSigningKeyNextEnabled);
+            var changed = new List<string>();
+            noKey.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            noKey.SelectedSigningKeyType = SigningKeyType.Enroll;
+            Assert.Contains("IsEditSigningKeyNextEnabled", changed);
+            Assert.False(noKey.IsEditSigningKeyNextEnabled);
         }
 
         // Where NextPageFun keeps the password dialog's answer (the page navigation is WPF's, so it is not run here).

@@ -250,6 +250,7 @@ namespace ValneTo.ViewModel
                 OnPropertyChanged(nameof(SelectedSigningKeyType));
                 OnPropertyChanged(nameof(IsSelectedSigningKeyEdit));
                 OnPropertyChanged(nameof(IsSelectedRevocdateSigningKey));
+                OnPropertyChanged(nameof(IsEditSigningKeyNextEnabled));
                 OnPropertyChanged(nameof(IsInformationNextEnabled));
                 ResetBaselineInfoSignKeyPart();
             }
