@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using MelnoLio.Enumeration;
@@ -114,6 +115,31 @@ namespace Security.Tests.MelnoLio
         }
 
         [Fact]
+        public async Task ExistingBaseline_TakenAgainAfterGoingOnWithANewOne_IsReadBackAndStored()
+        {
+            string name = "Ml-Again-" + _run;
+            var info = new BaselineInfo { IsSetBIOSSetting = true, BiosSettingModel = "NB 1400", SelectBiosSettingType = BiosSettingType.SetPassword, SignPassword = "Bios$Pw3", ShareFolderPath = TalreRiaTestEnvironment.NewFolder() };
+            Assert.True(_manager.CreateBriveriaBiosSettingBaseline(name, info, false, new List<SMSCollection>()));
+            var vm = new MainViewModel(new InlineDispatcher(), null, TalreRiaTestEnvironment.CatalogClient(), _manager, new SettingManager());
+            await vm.RefreshBaselineList();
+            vm.SearchBaselineText = name;
+            vm.SelectedCreateBaselineType = CreateType.UseExist;
+            vm.SelectedBaseline = Assert.Single(vm.BaselineListResult);
+
+            // Next with New drops the loaded baseline (as NextPageFun does; its navigation is WPF's);
+            // back on the first page, the list is loaded again and the same baseline taken.
+            vm.SelectedCreateBaselineType = CreateType.New;
+            ReloadBaselineInfo(vm, null);
+            await vm.RefreshBaselineList();
+            vm.SelectedCreateBaselineType = CreateType.UseExist;
+            vm.SelectedBaseline = Assert.Single(vm.BaselineListResult);
+            Assert.Equal((BiosSettingType.SetPassword, "Bios$Pw3"), (vm.SelectedBiosSettingType, vm.SigningKeyBiosPassword));
+            await vm.ShowModelList();
+
+            Assert.Equal("Bios$Pw3", (await Generate(vm)).SignPassword);
+        }
+
+        [Fact]
         public async Task Deploy_ToChosenUserAndDeviceCollections_AnExistingBaselineOrANewOne()
         {
             var groups = new DeployGroupViewModel(_manager);
@@ -204,6 +230,9 @@ namespace Security.Tests.MelnoLio
 
             Assert.Equal(GeneratingStatus.GeneratingFailed, vm.GeneratingPageStatus);
         }
+
+        [UnsafeAccessor(UnsafeAccessorKind.Method, Name = "ReloadBaselineInfo")]
+        private static extern void ReloadBaselineInfo(MainViewModel vm, BaselineConfigurationItem baselineItem);
 
         // The first three pages: a new baseline, the model from the list, its default settings from
         // the catalog, and the Edit button (actgui; the stand-in saves the settings unchanged).
