@@ -351,7 +351,7 @@ namespace ValneTo.ViewModel
                 OnPropertyChanged(nameof(IsShowInfoPw));
             }
         }
-        public string InfoBaseline => SelectedCreateBaselineType == CreateType.New ? NewBaselineName : SelectedBaseline.Content;
+        public string InfoBaseline => SelectedCreateBaselineType == CreateType.New ? NewBaselineName : SelectedBaseline?.Content;
         public string InfoCreateTypeStr
         {
             get

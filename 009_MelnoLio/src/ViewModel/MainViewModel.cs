@@ -382,9 +382,8 @@ namespace MelnoLio.ViewModel
                 }
                 else
                 {
-                    // Reads SelectedBaseline without a null check, so for UseExist this getter
-                    // throws while nothing is selected.
-                    return SelectedBaseline.Content;
+                    // Empty for UseExist while nothing is selected.
+                    return SelectedBaseline?.Content;
                 }
             }
         }
@@ -641,8 +640,9 @@ namespace MelnoLio.ViewModel
                             OnPropertyChanged("LogoBitmapImage");
                             IsShowChangLogo = true;
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            LogTool.Log(ex.Message, "ShowInformation");
                         }
                     }
                     else
