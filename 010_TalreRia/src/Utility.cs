@@ -376,7 +376,7 @@ namespace TalreRia
                 process.WaitForExit();
 
                 LogTool.Log($"Process ExitCode: {process.ExitCode}", "RunPasswordBase64Script");
-                return true;
+                return (process.ExitCode == 0 && string.IsNullOrEmpty(err));
             }
         }
 
@@ -422,7 +422,7 @@ namespace TalreRia
             string movetoPath = Path.Combine(GlobalVariable.BaselineToolFolder, privateKeyFile);
             File.Copy(privateKeyFilePath, movetoPath, true);
             LogTool.Log("move sign key file end = " + movetoPath, "RunOpensslCheckKey");
-            string arguments = $"rsa -in  \"{EscapeArgument(privateKeyFile)}\" -passin pass:\"{EscapeArgument(keyPassword)}\" -check";
+            string arguments = $"rsa -in  \"{EscapeArgument(privateKeyFile)}\" -passin pass:\"{EscapeArgument(keyPassword)}\" -check -noout";
 
             var startInfo = new ProcessStartInfo
             {
@@ -484,7 +484,7 @@ namespace TalreRia
                 process.WaitForExit();
 
                 LogTool.Log($"Process ExitCode: {process.ExitCode}", "RunActSignSettingFileProcess");
-                return true;
+                return (process.ExitCode == 0);
             }
         }
 
@@ -577,7 +577,7 @@ namespace TalreRia
             }
 
             var text = File.ReadAllLines(keyFilePath);
-            if (text.Length > 0 && text[0].Contains("ENCRYPTED"))
+            if (text.Take(2).Any(line => line.Contains("ENCRYPTED")))
             {
                 ret = true;
             }

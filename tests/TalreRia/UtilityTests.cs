@@ -45,6 +45,11 @@ namespace Security.Tests.TalreRia
             Assert.True(Utility.IsEncryptedKey(TalreRiaTestEnvironment.Key("pw").File));
             Assert.False(Utility.IsEncryptedKey(TalreRiaTestEnvironment.Key().File));
             Assert.False(Utility.IsEncryptedKey(Path.Combine(TalreRiaTestEnvironment.NewFolder(), "missing.pem")));
+
+            // The traditional format marks encryption on the line after the header.
+            string traditional = Path.Combine(TalreRiaTestEnvironment.NewFolder(), "key.pem");
+            File.WriteAllLines(traditional, new[] { "-----BEGIN RSA PRIVATE KEY-----", "Proc-Type: 4,ENCRYPTED", "DEK-Info: AES-256-CBC,00112233445566778899AABBCCDDEEFF", "", "MIIE", "-----END RSA PRIVATE KEY-----" });
+            Assert.True(Utility.IsEncryptedKey(traditional));
         }
 
         [Fact]
@@ -67,9 +72,29 @@ namespace Security.Tests.TalreRia
         public void RunOpensslCheckKey_AcceptsOnlyTheKeysPassword()
         {
             string key = TalreRiaTestEnvironment.Key("right \"pw\"").File;
+            LogTool.Log("check key");
+            long logLength = new FileInfo(LogTool.GetCurrLogFile()).Length;
 
             Assert.True(Utility.RunOpensslCheckKey(key, "right \"pw\""));
             Assert.False(Utility.RunOpensslCheckKey(key, "wrong"));
+
+            // The opened key's text stays out of the log.
+            using (FileStream log = File.OpenRead(LogTool.GetCurrLogFile()))
+            {
+                log.Position = logLength;
+                Assert.DoesNotContain("PRIVATE KEY", new StreamReader(log).ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public void RunActSignSettingFileProcess_SucceedsOnlyWhenActSigns()
+        {
+            string key = TalreRiaTestEnvironment.Key("pw").File;
+            File.WriteAllText(Path.Combine(GlobalVariable.ActFolder, "sign.json"), "{\"Camera\":\"Enabled\"}");
+
+            Assert.False(Utility.RunActSignSettingFileProcess(GlobalVariable.ActFolder, key, "wrong", "sign.json"));
+            Assert.True(Utility.RunActSignSettingFileProcess(GlobalVariable.ActFolder, key, "pw", "sign.json"));
+            Assert.True(File.Exists(Path.Combine(GlobalVariable.ActFolder, "sign.json.sig")));
         }
 
         [Fact]
