@@ -121,16 +121,16 @@ namespace TalreRia
                     Directory.CreateDirectory(folderPath);
                 }
 
-                // 使用 net share 命令創建共用資料夾
-                string netShareCommand = $"net share {shareName}=\"{folderPath}\" /GRANT:Everyone,FULL";
+                // 使用 net share 命令創建共用資料夾：系統管理員可完全控制，其他使用者唯讀
+                string netShareCommand = $"net share {shareName}=\"{folderPath}\" /GRANT:Administrators,FULL /GRANT:Everyone,READ";
 
-                // 確保每個使用者都能對這個共用資料夾內容進行完全控制
-                string everyoneFull = $"Everyone:(OI)(CI)F";
+                // 確保每個使用者都能讀取這個共用資料夾內容
+                string everyoneRead = $"Everyone:(OI)(CI)RX";
 
                 RunCommand(netShareCommand);
 
-                // 修改此資料夾下的所有檔案為可完全控制
-                RunCommand($"icacls \"{folderPath}\" /grant {everyoneFull}");
+                // 修改此資料夾下的所有檔案為可讀取
+                RunCommand($"icacls \"{folderPath}\" /grant {everyoneRead}");
             }
             catch (Exception e)
             {
@@ -308,10 +308,13 @@ namespace TalreRia
                 CreateNoWindow = true
             };
 
-            Process process = new Process { StartInfo = startInfo };
-            process.Start();
+            using (Process process = new Process { StartInfo = startInfo })
+            {
+                process.Start();
 
-            Console.WriteLine(process.StandardOutput.ReadToEnd());
+                Console.WriteLine(process.StandardOutput.ReadToEnd());
+                process.WaitForExit();
+            }
         }
 
         public static string GenerateRandomString(int length)
