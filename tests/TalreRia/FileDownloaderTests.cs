@@ -57,6 +57,12 @@ namespace Security.Tests.TalreRia
         }
 
         [Fact]
+        public async Task DownloadUrlsAsync_FailsWhenTheFileDoesNotUnzip()
+        {
+            Assert.False(await Task.Run(() => new FileDownloader().DownloadUrlsAsync(new List<Uri> { BiosLink() }, TalreRiaTestEnvironment.NewFolder(), CancellationToken.None, true)));
+        }
+
+        [Fact]
         public async Task DownloadUrlsAsync_FailsOnAMissingFile()
         {
             List<Uri> links = DriverLinks();

@@ -82,11 +82,18 @@ namespace TalreRia.Managers
                             {
                                 await target.WriteAsync(buffer, 0, read, cancellationToken);
                                 receiveValue[i] += read;
+                                if (fileSizeValue[i] < 0)
+                                {
+                                    totalBytes += read; // a file of unknown size counts in the total as it arrives
+                                }
                                 SetDownloadProgress(receiveValue, totalBytes);
                             }
                         }
 
-                        receiveValue[i] = fileSizeValue[i];
+                        if (fileSizeValue[i] >= 0)
+                        {
+                            receiveValue[i] = fileSizeValue[i];
+                        }
                         SetDownloadProgress(receiveValue, totalBytes);
                         isComplete = true;
                         LogTool.Log(downloadPath + " download compelted");
@@ -117,6 +124,7 @@ namespace TalreRia.Managers
                     catch (Exception ex)
                     {
                         LogTool.Log(ex.Message);
+                        return complete;
                     }
                 }
                 complete = true;
