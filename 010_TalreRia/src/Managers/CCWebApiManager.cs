@@ -223,7 +223,7 @@ namespace TalreRia.Managers
 
             string token = tokenResponse.Access;
 
-            string Query = "?model_name=" + model;
+            string Query = "?model_name=" + Uri.EscapeDataString(model);
             string additionalParam = "&fuzzy_search=true";
             Query += additionalParam;
             string modelWithConfigs = client.Get(GetWCTSConfigWithModelUrl, Query, token);
@@ -311,7 +311,7 @@ namespace TalreRia.Managers
         public Dictionary<SupportedOS, bool> GetSupportedOS(string model)
         {
             Dictionary<SupportedOS, bool> results = new Dictionary<SupportedOS, bool>();
-            string Query = "?model=" + model;
+            string Query = "?model=" + Uri.EscapeDataString(model);
 
             // 1、发送POST获取TOKEN
             string body = client.Post(GetTokenUrl, dataSCCM);
@@ -337,7 +337,7 @@ namespace TalreRia.Managers
             string queryParams = "?os=" + os.GetDescriptionText();
             string concatCategory = ConcatCategory(category);
             string concateSeverity = ConcatSeverity();
-            string model_query = "&model=" + model;
+            string model_query = "&model=" + Uri.EscapeDataString(model);
             string allQueryParams = queryParams + model_query + concatCategory + concateSeverity;
             Dictionary<string, List<int>> latestList = GetLatestDriversDetails(allQueryParams);
             return GetDriverLinksFromDetails(latestList);
@@ -366,7 +366,7 @@ namespace TalreRia.Managers
             string queryParams = "?os=" + os.GetDescriptionText();
             string concatCategory = ConcatAllCategory();
             string concateSeverity = ConcatSeverity();
-            string model_query = "&model=" + model;
+            string model_query = "&model=" + Uri.EscapeDataString(model);
             string allQueryParams = queryParams + model_query + concatCategory + concateSeverity;
 
             return GetLatestDriversDetails(allQueryParams);
@@ -533,7 +533,7 @@ namespace TalreRia.Managers
         private List<string> GetSupportedOSList(string model)
         {
 
-            string Query = "?model=" + model;
+            string Query = "?model=" + Uri.EscapeDataString(model);
 
             // 1、发送POST获取TOKEN
             string body = client.Post(GetTokenUrl, dataSCCM);
