@@ -121,16 +121,16 @@ namespace TalreRia
                     Directory.CreateDirectory(folderPath);
                 }
 
-                // 使用 net share 命令創建共用資料夾
-                string netShareCommand = $"net share {shareName}=\"{folderPath}\" /GRANT:Everyone,FULL";
+                // 使用 net share 命令創建共用資料夾：系統管理員可完全控制，其他使用者唯讀
+                string netShareCommand = $"net share {shareName}=\"{folderPath}\" /GRANT:Administrators,FULL /GRANT:Everyone,READ";
 
-                // 確保每個使用者都能對這個共用資料夾內容進行完全控制
-                string everyoneFull = $"Everyone:(OI)(CI)F";
+                // 確保每個使用者都能讀取這個共用資料夾內容
+                string everyoneRead = $"Everyone:(OI)(CI)RX";
 
                 RunCommand(netShareCommand);
 
-                // 修改此資料夾下的所有檔案為可完全控制
-                RunCommand($"icacls \"{folderPath}\" /grant {everyoneFull}");
+                // 修改此資料夾下的所有檔案為可讀取
+                RunCommand($"icacls \"{folderPath}\" /grant {everyoneRead}");
             }
             catch (Exception e)
             {
@@ -308,10 +308,13 @@ namespace TalreRia
                 CreateNoWindow = true
             };
 
-            Process process = new Process { StartInfo = startInfo };
-            process.Start();
+            using (Process process = new Process { StartInfo = startInfo })
+            {
+                process.Start();
 
-            Console.WriteLine(process.StandardOutput.ReadToEnd());
+                Console.WriteLine(process.StandardOutput.ReadToEnd());
+                process.WaitForExit();
+            }
         }
 
         public static string GenerateRandomString(int length)
@@ -376,7 +379,7 @@ namespace TalreRia
                 process.WaitForExit();
 
                 LogTool.Log($"Process ExitCode: {process.ExitCode}", "RunPasswordBase64Script");
-                return true;
+                return (process.ExitCode == 0 && string.IsNullOrEmpty(err));
             }
         }
 
@@ -422,7 +425,7 @@ namespace TalreRia
             string movetoPath = Path.Combine(GlobalVariable.BaselineToolFolder, privateKeyFile);
             File.Copy(privateKeyFilePath, movetoPath, true);
             LogTool.Log("move sign key file end = " + movetoPath, "RunOpensslCheckKey");
-            string arguments = $"rsa -in  \"{EscapeArgument(privateKeyFile)}\" -passin pass:\"{EscapeArgument(keyPassword)}\" -check";
+            string arguments = $"rsa -in  \"{EscapeArgument(privateKeyFile)}\" -passin pass:\"{EscapeArgument(keyPassword)}\" -check -noout";
 
             var startInfo = new ProcessStartInfo
             {
@@ -484,7 +487,7 @@ namespace TalreRia
                 process.WaitForExit();
 
                 LogTool.Log($"Process ExitCode: {process.ExitCode}", "RunActSignSettingFileProcess");
-                return true;
+                return (process.ExitCode == 0);
             }
         }
 
@@ -577,7 +580,7 @@ namespace TalreRia
             }
 
             var text = File.ReadAllLines(keyFilePath);
-            if (text.Length > 0 && text[0].Contains("ENCRYPTED"))
+            if (text.Take(2).Any(line => line.Contains("ENCRYPTED")))
             {
                 ret = true;
             }
