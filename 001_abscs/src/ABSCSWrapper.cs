@@ -393,9 +393,13 @@ namespace abscs
 
         public int MdmRenewAdminPasswordFile(string old_password, string password)
         {
-            // The result of clearing the old password is not checked; the code returned is always
-            // the one from creating the new password file.
-            ClearAdminPassword(old_password);
+            // A failure to clear the old password is returned before the new password file is
+            // created.
+            int ret = ClearAdminPassword(old_password);
+            if (ret != 0)
+            {
+                return ret;
+            }
             return MdmCreateAdminPasswordFile(password);
         }
 
@@ -723,16 +727,20 @@ namespace abscs
             // Type 2 is passed to the native reader for both the get and set item helpers, so both
             // sides work on the same text form.
             int ret = GetBiosSettingBufferedString(2, filter, password, ref buf);
+            if (ret != 0)
+            {
+                return ret;
+            }
             // The text is split on "\n" alone, so a trailing "\r" on a line stays in place.
             string[] lines = buf.Split(new string[] { "\n" }, StringSplitOptions.None);
             for (int i = 0; i < lines.Length; i++)
             {
                 if (lines[i].Contains("@current"))
                 {
-                    // The pattern captures only word characters (letters, digits, underscore)
-                    // between the quotes after "@current" on the first line that contains it. If
-                    // that line does not match, Groups[1].Value is an empty string.
-                    Regex r = new Regex(@"\""@current\"" : \""(\w+)\""");
+                    // The pattern captures the whole value between the quotes after "@current" on
+                    // the first line that contains it. If that line does not match,
+                    // Groups[1].Value is an empty string.
+                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
                     Match m = r.Match(lines[i]);
                     current_setting = m.Groups[1].Value;
                     break;
@@ -747,15 +755,18 @@ namespace abscs
             // "value", so only the value changes on that line.
             string current_setting = string.Format("\"@current\" : \"{0}\"", setting);
             string buf = "";
-            // The return code of this read is not checked; the write below runs with whatever text
-            // was returned.
-            GetBiosSettingBufferedString(2, filter, password, ref buf);
+            // A failed read stops the method with its code before anything is written.
+            int ret = GetBiosSettingBufferedString(2, filter, password, ref buf);
+            if (ret != 0)
+            {
+                return ret;
+            }
             string[] lines = buf.Split(new string[] { "\n" }, StringSplitOptions.None);
             for (int i = 0; i < lines.Length; i++)
             {
                 if (lines[i].Contains("@current"))
                 {
-                    Regex r = new Regex(@"\""@current\"" : \""(\w+)\""");
+                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
                     // Only the first line containing "@current" is rewritten. If no line matches,
                     // the text is sent back unchanged.
                     lines[i] = r.Replace(lines[i], current_setting);
@@ -772,12 +783,16 @@ namespace abscs
         {
             string buf = "";
             int ret = MdmGetBiosSettingBufferedString(2, filter, ref buf);
+            if (ret != 0)
+            {
+                return ret;
+            }
             string[] lines = buf.Split(new string[] { "\n" }, StringSplitOptions.None);
             for (int i = 0; i < lines.Length; i++)
             {
                 if (lines[i].Contains("@current"))
                 {
-                    Regex r = new Regex(@"\""@current\"" : \""(\w+)\""");
+                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
                     Match m = r.Match(lines[i]);
                     current_setting = m.Groups[1].Value;
                     break;
@@ -791,15 +806,18 @@ namespace abscs
             // The replacement is built the same way as in SetBiosItem, but without a password.
             string current_setting = string.Format("\"@current\" : \"{0}\"", setting);
             string buf = "";
-            MdmGetBiosSettingBufferedString(2, filter, ref buf);
+            int ret = MdmGetBiosSettingBufferedString(2, filter, ref buf);
+            if (ret != 0)
+            {
+                return ret;
+            }
             string[] lines = buf.Split(new string[] { "\n" }, StringSplitOptions.None);
             for (int i = 0; i < lines.Length; i++)
             {
                 if (lines[i].Contains("@current"))
                 {
-                    // Only the first "@current" line is replaced; a value with characters outside
-                    // \w is not matched.
-                    Regex r = new Regex(@"\""@current\"" : \""(\w+)\""");
+                    // Only the first "@current" line is replaced.
+                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
                     lines[i] = r.Replace(lines[i], current_setting);
                     break;
                 }
