@@ -106,8 +106,11 @@ namespace Security.Tests.IxveTix
             Assert.Equal(new[] { "SMS00002", "SMS00001" }, adverts.Select(a => a["CollectionID"].StringValue));
             Assert.All(adverts, a => Assert.Equal(35192864, a["AdvertFlags"].IntegerValue));
 
-            // Reopening the dialog shows the confirmed ticks again.
+            // Reopening the dialog shows the confirmed ticks again, and tells the bound lists.
+            var changed = new List<string>();
+            groups.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
             groups.RefreshGroup();
+            Assert.Equal(new[] { "UserCollectionsResult", "DeviceCollectionsResult" }, changed);
             Assert.Equal(new[] { "All Users" }, groups.UserCollectionsResult.Where(g => g.IsSelected).Select(g => g.Name));
         }
 
@@ -115,6 +118,9 @@ namespace Security.Tests.IxveTix
         public async Task ChooseModel_ItsOs_AndItsDriverCategories_FromTheCatalog()
         {
             var vm = new MainViewModel(null, new FakeFileDownloader(), CatalogClient(), new FakeSccmFunctionManager(), null);
+            // With no model chosen the category query fails, and the page still stops waiting.
+            await vm.ShowDrirverClass();
+            Assert.True(vm.IsGettingDriverClassComplete);
             await vm.ShowModelList();
             Assert.Contains("NB 1400", vm.ModelListResult.Select(m => m.Name));
 

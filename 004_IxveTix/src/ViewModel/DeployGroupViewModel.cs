@@ -79,6 +79,8 @@ namespace IxveTix.ViewModel
 
             UserCollectionsResult = UserCollections;
             DeviceCollectionsResult = DeviceCollections;
+            OnPropertyChanged(nameof(UserCollectionsResult));
+            OnPropertyChanged(nameof(DeviceCollectionsResult));
         }
 
         private void ConfirmFun()

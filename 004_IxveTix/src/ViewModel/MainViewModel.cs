@@ -620,7 +620,7 @@ namespace IxveTix.ViewModel
             {
                 if (SupportedOSItems != null)
                 {
-                    Task.Run(UpdateSupportedOSItems);
+                    await Task.Run(UpdateSupportedOSItems);
                 }
             }
             catch (Exception ex)
@@ -651,7 +651,7 @@ namespace IxveTix.ViewModel
             IsGettingDriverClassComplete = false;
             try
             {
-                _ = Task.Run(async () =>
+                await Task.Run(async () =>
                 {
 
                     Dictionary<DriverCategory, int> hasDrivers = _ccWebApiManager.GetDriverCategoryCount(SelectedOS.OS, SelectedModel.Name);
@@ -670,6 +670,7 @@ namespace IxveTix.ViewModel
             catch (Exception ex)
             {
                 LogTool.Log(ex.Message, nameof(ShowDrirverClass));
+                IsGettingDriverClassComplete = true;
             }
 
         }

@@ -79,6 +79,8 @@ namespace BrameBex.ViewModel
 
             UserCollectionsResult = UserCollections;
             DeviceCollectionsResult = DeviceCollections;
+            OnPropertyChanged(nameof(UserCollectionsResult));
+            OnPropertyChanged(nameof(DeviceCollectionsResult));
         }
 
         private void ConfirmFun()
