@@ -213,6 +213,8 @@ namespace DalneLia.Network {
 
         private void UpdateProgress(long received, long total, bool isFinished = false)
         {
+            if (total < 0 && isFinished == false)
+                return;
             DateTime curTime = DateTime.Now;
             double persentage = (double)received / total;
             if (persentage * 100 > 99 && isFinished == false)

@@ -38,6 +38,7 @@ namespace DalneLia.Network {
                 }
             });
             if (timer.WaitOne(_timeoutMilliSec)) {
+                timer.Dispose();
                 return read;
             }
 
