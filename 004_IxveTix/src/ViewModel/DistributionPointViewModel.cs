@@ -63,6 +63,7 @@ namespace IxveTix.ViewModel
                 DistributionPointCollections.Add(new DistributionPointItemViewModel(item) { IsSelected = check });
             }
             DistributionPointResult = DistributionPointCollections;
+            OnPropertyChanged(nameof(DistributionPointResult));
         }
 
         /// <summary>
