@@ -10,6 +10,7 @@ using IxveTix.ViewModel;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using TalreRia.Enums;
+using TalreRia.Helper;
 using TalreRia.Managers;
 using TalreRia.SMSClass;
 using Xunit;
@@ -167,6 +168,19 @@ namespace Security.Tests.IxveTix
             Assert.Empty(Query("SMS_DistributionPoint", "PackageID", id));
             Assert.False(manager.CreateInstallPackageTaskSequence("IxSwNoDp2-" + _run, "d", TempFolder(), "IxTS-NoDp-" + _run, "t", "InstallAll.cmd", unknown, true));
             Assert.Empty(Steps("IxTS-NoDp-" + _run));
+        }
+
+        [Fact]
+        public void DriverStepOnAMissingTaskSequenceFails_AndAnImportedDriverGivesItsId()
+        {
+            var snippets = new SnippetClass(Environment.MachineName, "", "");
+            Assert.False(snippets.AddTaskSequenceActionApplyDriverPackage("IxTS-None-" + _run, "ApplyDriverPackage_x", "", "PS100001"));
+
+            string drivers = TempFolder();
+            File.WriteAllText(Path.Combine(drivers, "imp.inf"), "[Version]\r\nClass=NET\r\nProvider=Imp " + _run + "\r\nDriverVer=1.0\r\n");
+            int id = snippets.ImportInfDriver(drivers, "imp.inf");
+            Assert.NotEqual(0, id);
+            Assert.Equal(Single("SMS_Driver", "ContentSourcePath", drivers)["CI_ID"].IntegerValue, id);
         }
 
         [Fact]

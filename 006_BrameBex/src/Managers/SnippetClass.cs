@@ -229,7 +229,10 @@ namespace BrameBex.Managers
                 taskSequencePackage["Name"].StringValue = name;
                 taskSequencePackage["Description"].StringValue = description;
                 taskSequencePackage["Category"].StringValue = "A custom category";
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
                 return taskSequencePackage;
             }
             catch (SmsException ex)
@@ -260,7 +263,10 @@ namespace BrameBex.Managers
                 steps.Add(taskSequenceRebootStep);
                 taskSequence.SetArrayItems("Steps", steps);
 
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
                 return taskSequenceRebootStep;
             }
             catch (SmsException ex)
@@ -297,7 +303,10 @@ namespace BrameBex.Managers
                 commandLineStepSteps.Add(commandLineStep);
                 taskSequence.SetArrayItems("Steps", commandLineStepSteps);
 
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
                 return commandLineStep;
             }
             catch (SmsException ex)
@@ -328,7 +337,10 @@ namespace BrameBex.Managers
                 commandLineStepSteps.Add(commandLineStep);
                 taskSequence.SetArrayItems("Steps", commandLineStepSteps);
 
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
                 return commandLineStep;
             }
             catch (SmsException ex)
@@ -393,8 +405,7 @@ namespace BrameBex.Managers
                 taskSequenceCondition.SetArrayItems("Operands", taskSequenceConditionOperands);
                 lastStep.SetSingleItem("Condition", taskSequenceCondition);
                 taskSequence.SetArrayItems("Steps", steps);
-                SetTaskSequence(taskSequencePackage, taskSequence);
-                ret = true;
+                ret = SetTaskSequence(taskSequencePackage, taskSequence) != null;
             }
             catch (SmsException ex)
             {

@@ -322,6 +322,8 @@ namespace TalreRia.Helper
                 localizedInformations.Add(localizedInformation);
                 driverWmiObject.SetArrayItems("LocalizedInformation", localizedInformations);
                 driverWmiObject.Put();
+                driverWmiObject.Get();
+                driverCiID = GetDriverCI_ID(driverWmiObject);
             }
             catch (SmsException ex)
             {
@@ -837,7 +839,10 @@ namespace TalreRia.Helper
                 response["Description"].StringValue = description;
                 response["Category"].StringValue = "A custom category";
  
-                SetTaskSequence(response, sequence);
+                if (SetTaskSequence(response, sequence) == null)
+                {
+                    return null;
+                }
                 return response;
             }
             catch (SmsException ex)
@@ -867,13 +872,16 @@ namespace TalreRia.Helper
                 steps.Add(response);
 
                 taskSequence.SetArrayItems("Steps", steps);
-                SetTaskSequence(taskSequencePackage, taskSequence);
-                bSucc = true;
+                bSucc = SetTaskSequence(taskSequencePackage, taskSequence) != null;
             }
             catch (SmsException ex)
             {
                 LogTool.Log("Failed to add action: " + ex.Message);
                 LogTool.Log("Error detail: " + ex.Details);
+            }
+            catch (Exception ex)
+            {
+                LogTool.Log(ex);
             }
 
             return bSucc;
@@ -898,7 +906,10 @@ namespace TalreRia.Helper
                 steps.Add(response);
 
                 taskSequence.SetArrayItems("Steps", steps);
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
                 return response;
             }
             catch (SmsException ex)
@@ -931,7 +942,10 @@ namespace TalreRia.Helper
                 steps.Add(response);
 
                 taskSequence.SetArrayItems("Steps", steps);
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
 
                 return response;
             }
@@ -965,7 +979,10 @@ namespace TalreRia.Helper
                 steps.Add(response);
 
                 taskSequence.SetArrayItems("Steps", steps);
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
 
                 return response;
             }
@@ -995,7 +1012,10 @@ namespace TalreRia.Helper
                 steps.Add(response);
 
                 taskSequence.SetArrayItems("Steps", steps);
-                SetTaskSequence(taskSequencePackage, taskSequence);
+                if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
+                {
+                    return null;
+                }
 
                 return response;
             }
@@ -1457,7 +1477,7 @@ namespace TalreRia.Helper
                     LogTool.Log("SendDetailedNonComplianceStatus : " + assignment["SendDetailedNonComplianceStatus"].BooleanValue);
                     LogTool.Log("StartTime : " + assignment["StartTime"].StringValue);
                     LogTool.Log("SuppressReboot : " + assignment["SuppressReboot"].IntegerValue);
-                    LogTool.Log("AssignedCIs : " + assignment["AssignedCIs"].IntegerArrayValue);
+                    LogTool.Log("AssignedCIs : " + string.Join(",", assignment["AssignedCIs"].IntegerArrayValue));
                     LogTool.Log("UseGMTTimes : " + assignment["UseGMTTimes"].BooleanValue);
                     LogTool.Log("EnforcementEnabled : " + assignment["EnforcementEnabled"].BooleanValue);
                     LogTool.Log("Enabled : " + assignment["Enabled"].BooleanValue);
