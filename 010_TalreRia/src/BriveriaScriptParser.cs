@@ -213,6 +213,11 @@ namespace TalreRia
                 baselineInfo.PasswordBase64 = pwdBase64;
             }
 
+            if (variables.TryGetValue(_variable_enrolled, out string enrolled))
+            {
+                baselineInfo.Enrolled = enrolled == _trueValue;
+            }
+
             if (variables.TryGetValue(_variable_funtcionEnrool, out string funtcionEnrool) && funtcionEnrool == _trueValue)
             {
                 if (variables.TryGetValue(_variable_enrollOption, out string enrollOption))
@@ -336,7 +341,7 @@ namespace TalreRia
             string biosAdminPasswordSetDoneKeyLine = $"${_variable_biosAdminPasswordSetDoneKey} = \"{EscapeScriptValue(setBaselineInfo.PasswordDoneKey)}\"";
             string biosOldPasswordLine = $"${_variable_biosOldPassword} = \"{EscapeScriptValue(setBaselineInfo.CurrentPassword)}\"";
             string biosNewPasswordLine = $"${_variable_biosNewPassword} = \"{EscapeScriptValue(setBaselineInfo.NewPassword)}\"";
-            string enrolledLine = $"${_variable_enrolled} = {_falseValue}";
+            string enrolledLine = $"${_variable_enrolled} = {(setBaselineInfo.Enrolled && !string.IsNullOrEmpty(setBaselineInfo.PasswordDoneKey) ? _trueValue : _falseValue)}";
             string pwdBase64Line = $"${_variable_pwdBase64} = \"{EscapeScriptValue(setBaselineInfo.PasswordBase64)}\"";
 
             string password = "";
@@ -440,7 +445,7 @@ namespace TalreRia
             string biosCurrentPasswordLine = $"${_variable_biosCurrentPassword} = \"{EscapeScriptValue(setBaselineInfo.SignPassword)}\"";
             newBaselineLines.Add(biosCurrentPasswordLine);
 
-            string publicKeyStringLine = $"${_variable_publicKeyString} = \"\"";
+            string publicKeyStringLine = $"${_variable_publicKeyString} = \"{EscapeScriptValue(setBaselineInfo.SignPublicKey)}\"";
             if(needGenPublicKey && string.IsNullOrEmpty(setBaselineInfo.SignPublicKey))
             {
                 LogTool.Log("SetPublicKey");

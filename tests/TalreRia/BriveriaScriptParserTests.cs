@@ -70,6 +70,10 @@ namespace Security.Tests.TalreRia
             Assert.True(File.Exists(Path.Combine(info.ShareFolderPath, "ccgrpc.ps1")));
             Assert.Equal(File.ReadAllText(settings), File.ReadAllText(Path.Combine(info.ShareFolderPath, "bios_setting.json")));
             Assert.True(new FileInfo(Path.Combine(info.ShareFolderPath, "bios_setting.json.sig")).Length > 0);
+
+            // Stored again unchanged, the script keeps its public key and its enrolled flag.
+            var again = new BriveriaScriptParser().ParseVariables(StoreAndRead(read));
+            Assert.Equal((publicKey, "$True", read.PasswordDoneKey), (again["publicKeyString"], again["enrolled"], again["biosAdminPasswordSetDoneKey"]));
         }
 
         [Fact]

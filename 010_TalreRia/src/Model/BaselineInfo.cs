@@ -9,6 +9,7 @@ namespace TalreRia.Model
         public string NewPassword { get; set; }
         public string PasswordDoneKey { get; set; }
         public string PasswordBase64 { get; set; }
+        public bool Enrolled { get; set; }
 
         public string SignPassword { get; set; }
         public string SignKeyFile {  get; set; }
