@@ -229,14 +229,17 @@ namespace Security.Tests.ValneTo
         }
 
         [Fact]
-        public void PrintedScript_ShowsEveryLineAndVariable_ButNoPassword()
+        public void PrintedAndChangedScripts_ShowEveryLineAndVariable_ButNoPassword()
         {
             string name = "Vt-Print-" + _run, secret = Guid.NewGuid().ToString("N");
             var info = new BaselineInfo { SelectedPasswordType = PasswordType.Change, CurrentPassword = "Old" + secret, NewPassword = "New" + secret, SelectedSignKeyType = SigningKeyType.Revocate, SignPassword = "Sign" + secret, ShareFolderPath = TalreRiaTestEnvironment.NewFolder() };
             Assert.True(_manager.CreateBriveriaEnrollBaseline(name, info, false, new List<SMSCollection>()));
             int before = File.ReadAllLines(LogTool.GetCurrLogFile()).Length;
 
-            _manager.PrintConfigItemScript(Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == name));
+            BaselineConfigurationItem baseline = Assert.Single(_manager.GetAllConfigurationBaselines(), b => b.Name == name);
+            _manager.PrintConfigItemScript(baseline);
+            // Changing the baseline logs its old and new scripts.
+            Assert.True(_manager.ChangeBriveriaEnrollBaseline(baseline, _manager.GetEnrollBaseLineInfo(baseline), false, new List<SMSCollection>()));
 
             string printed = string.Join("\n", File.ReadAllLines(LogTool.GetCurrLogFile()).Skip(before));
             Assert.DoesNotContain(secret, printed);

@@ -31,6 +31,8 @@ namespace TalreRia.Helper
     {
 
         private WqlConnectionManager _wmiConnection;
+        // Script lines that set the BIOS passwords; their values are not written to the log.
+        private static readonly Regex _passwordLine = new Regex(@"^(\s*\$(biosOldPassword|biosNewPassword|biosCurrentPassword|pwdBase64)\s*=\s*)""[^\r\n]*", RegexOptions.Multiline);
 
         public delegate void PackageGenerateProgressHandler(int progressFiles, int totalFiles);
 
@@ -1361,7 +1363,7 @@ namespace TalreRia.Helper
                         {
                             var script = (ScriptSetting)s;
                             LogTool.Log("==========origin Script===========");
-                            LogTool.Log(script.DiscoveryScript.Script);
+                            LogTool.Log(_passwordLine.Replace(script.DiscoveryScript.Script, "$1\"***\""));
 
 
                             List<string> scriptLines = new BriveriaScriptParser().CreateNewBaseLineScirpt(setBaselineInfo);
@@ -1375,7 +1377,7 @@ namespace TalreRia.Helper
 
                             script.DiscoveryScript.Script = discriptionScript;
                             LogTool.Log("==========new Script===========");
-                            LogTool.Log(script.DiscoveryScript.Script);
+                            LogTool.Log(_passwordLine.Replace(script.DiscoveryScript.Script, "$1\"***\""));
                             changeItem = configurationItem;
                             break;
                         }
