@@ -58,6 +58,21 @@ namespace Security.Tests.BrameBex
         }
 
         [Fact]
+        public async Task PickModel_WithNoBiosInTheCatalog_LogsTheCatalogErrorOnce_AndKeepsNextOff()
+        {
+            var vm = new MainViewModel(null, new FakeFileDownloader(), _webApi, null, null);
+            await vm.ShowModelList();
+            vm.SearchModelText = "TB 100";
+            vm.SelectedModel = Assert.Single(vm.ModelListResult);
+            int before = File.ReadAllLines(LogTool.GetCurrLogFile()).Length;
+
+            await vm.ShowInformation();
+
+            Assert.Single(File.ReadAllLines(LogTool.GetCurrLogFile()).Skip(before), l => l.Contains("[ShowInformation]") && l.Contains("404"));
+            Assert.False(vm.IsCanInformationNext);
+        }
+
+        [Fact]
         public void CreateNew_DownloadsTheBiosAndWritesTheUpdateSteps()
         {
             BiosUpdateInfo info = DownloadBios("NB 1400", out string file);

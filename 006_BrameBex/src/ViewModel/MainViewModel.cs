@@ -236,11 +236,14 @@ namespace BrameBex.ViewModel
                     sb.AppendLine($"• Release Date: loading...");
                     AddDeployInfo(sb);
                     InformationStr = sb.ToString();
-                    Task.Run(async () =>
+                    await Task.Run(async () =>
                     {
                         BiosDetails = _ccWebApiManager.GetBiosUpdateDetailResponses(SelectedModel.Name);
                         await Task.Delay(100);
-                        ShowInformation();
+                        if (BiosDetails != null)
+                        {
+                            await ShowInformation();
+                        }
                     });
                 }
             }
