@@ -137,6 +137,8 @@ namespace Security.Tests.Libraries
 
             Assert.Equal(abcHash, hashing.ComputeHash("abc"));
             Assert.Equal(new[] { 100 }, progress);
+            // Text beyond ASCII is hashed as its UTF-8 bytes.
+            Assert.Equal(Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("é"))).ToLower(), hashing.ComputeHash("é"));
 
             var done = new TaskCompletionSource<string>();
             hashing.ComputeHashDone += done.SetResult;
@@ -156,12 +158,13 @@ namespace Security.Tests.Libraries
 
                 Assert.True(verifier.Verify("model=X1;bios=1.02", signature));
                 Assert.False(verifier.Verify("model=X1;bios=1.03", signature));
+                Assert.False(verifier.Verify("model=Ä", signer.Sign("model=Ö")));
                 Assert.ThrowsAny<CryptographicException>(() => verifier.Sign("text"));
             }
         }
 
         [Fact]
-        public void StartProcess_ReturnsExitCodeAndBothOutputs()
+        public async Task StartProcess_ReturnsExitCodeAndBothOutputs()
         {
             var info = CommonProcessStartInfo.GetRedirectInfoProcessWithSilentMode("sh", "-c \"echo out; echo err >&2; exit 3\"");
 
@@ -169,6 +172,13 @@ namespace Security.Tests.Libraries
 
             Assert.Equal(3, exitCode);
             Assert.Equal("\nStandard Output: out\n\nStandard Error: err\n", result);
+
+            // A child that fills standard error before it writes standard output still ends.
+            var noisy = CommonProcessStartInfo.GetRedirectInfoProcessWithSilentMode("sh", "-c \"yes x | head -c 200000 >&2; echo out\"");
+            string noisyResult = null;
+            Assert.Equal(0, await Task.Run(() => new DotNetProcess().StartProcess(noisy, out noisyResult)).WaitAsync(TimeSpan.FromSeconds(10)));
+            Assert.StartsWith("\nStandard Output: out\n", noisyResult);
+            await Task.Run(() => new DotNetProcess().StartProcess(noisy, needWaiting: true)).WaitAsync(TimeSpan.FromSeconds(10));
         }
 
         [Fact]

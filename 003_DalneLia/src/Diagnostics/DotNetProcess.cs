@@ -28,15 +28,17 @@ namespace DalneLia.Diagnostics
         public int StartProcess(System.Diagnostics.ProcessStartInfo startInfo, out string result)
         {
             result = "";
-            var process = new System.Diagnostics.Process
+            using var process = new System.Diagnostics.Process
             {
                 StartInfo = startInfo
             };
 
             if (process.Start())
             {
+                // Standard error is read alongside, so a child that fills it first does not block.
+                var errorRead = process.StandardError.ReadToEndAsync();
                 var outputStr = process.StandardOutput.ReadToEnd();
-                var errorStr = process.StandardError.ReadToEnd();
+                var errorStr = errorRead.Result;
 
                 process.WaitForExit();
 
@@ -67,14 +69,16 @@ namespace DalneLia.Diagnostics
             var canWaitForExit = isProcessStart && needWaiting;
             if (canWaitForExit)
             {
+                //until EOF StandardError, read alongside StandardOutput, which prevents deadlocking through StandardError stream operation.
+                var errorRead = process.StandardError.ReadToEndAsync();
+
                 //until EOF StandardOutput, which prevents deadlocking through StandardOutput stream operation.
                 var outputString = process.StandardOutput.ReadToEnd();
+                var errorString = errorRead.Result;
 
-                //until EOF StandardOutput, which prevents deadlocking through StandardError stream operation.
-                var errorString = process.StandardError.ReadToEnd();
-
-                // after invoking ReadToEnd on each StandardOutput & StandardOutput, politely wait for the process to end
+                // after reading StandardOutput & StandardError to the end, politely wait for the process to end
                 process.WaitForExit();
+                process.Dispose();
             }
         }
     }

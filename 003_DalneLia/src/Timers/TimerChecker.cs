@@ -10,7 +10,7 @@ namespace DalneLia.Timers
         public TimerChecker(int checkInterval = 30 * 1000)
         {
             _checker = new Timer();
-            _checker.Enabled = true;
+            _checker.Enabled = false;
             _checker.Interval = checkInterval; // 30 * 1000 = 30 sec
             _checker.Elapsed += new ElapsedEventHandler(OnElapsed);
         }

@@ -27,8 +27,8 @@ namespace DalneLia.Security.Cryptography
 
         public string Sign(string plainText)
         {
-            // Create an ASCIIEncoder to encode the plain text string into a byte array.
-            var ByteConverter = new System.Text.ASCIIEncoding();
+            // Create a UTF8Encoding to encode the plain text string into a byte array.
+            var ByteConverter = new System.Text.UTF8Encoding();
             var dataToEncrypt = ByteConverter.GetBytes(plainText);
 
             SHA256 mySHA256 = SHA256Managed.Create();
@@ -39,8 +39,8 @@ namespace DalneLia.Security.Cryptography
 
         public bool Verify(string plainText, string cipher)
         {
-            // Create an ASCIIEncoder to encode the plain text string into a byte array.
-            var ByteConverter = new System.Text.ASCIIEncoding();
+            // Create a UTF8Encoding to encode the plain text string into a byte array.
+            var ByteConverter = new System.Text.UTF8Encoding();
             var dataToEncrypt = ByteConverter.GetBytes(plainText);
             
             var valueHash = Convert.FromBase64String(cipher);

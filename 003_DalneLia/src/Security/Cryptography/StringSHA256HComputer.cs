@@ -18,8 +18,8 @@ namespace DalneLia.Security.Cryptography
         public virtual string ComputeHash(string target)
         {
             var ret = "";
-            var targetSize = target.Length;
-            using (Stream inputStream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(target)))
+            var targetSize = System.Text.Encoding.UTF8.GetByteCount(target);
+            using (Stream inputStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(target)))
             {
                 var readLen = 0;
                 long totalSizeRead = 0;
@@ -36,7 +36,7 @@ namespace DalneLia.Security.Cryptography
                         totalSizeRead += readLen;
 
                         lastProgress = currentProgress;
-                        currentProgress = (int)(((double)totalSizeRead / targetSize) * 100); // Hashing Progress;
+                        currentProgress = targetSize == 0 ? 100 : (int)(((double)totalSizeRead / targetSize) * 100); // Hashing Progress;
 
                         if (lastProgress != currentProgress)
                         {
