@@ -16,13 +16,17 @@ namespace DalneLia.Infrastructure
         public string PublishName { get; private set; }
 
         /// <summary>
-        /// Two entries are equal when name and version match; PublishName is ignored, so entries
-        /// differing only in it count as duplicates.
+        /// Two entries are equal, with equal hash codes, when name and version match; PublishName is
+        /// ignored, so entries differing only in it count as duplicates.
         /// </summary>
         public override bool Equals(object obj)
         {
             var other = obj as DriverInformation;
             return other != null && DriverName == other.DriverName && Version == other.Version;
+        }
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(DriverName, Version);
         }
         public int CompareTo(DriverInformation other)
         {

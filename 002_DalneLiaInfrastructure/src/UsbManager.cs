@@ -38,10 +38,11 @@ namespace DalneLia.Infrastructure
         {
             var result = new List<UsbData>();
 
-            var rootDrive = new ManagementClass("Win32_Diskdrive");
+            using var rootDrive = new ManagementClass("Win32_Diskdrive");
+            using var drives = rootDrive.GetInstances();
             // Any exception skips just that drive, so one unreadable device does not stop the
             // listing.
-            foreach (ManagementObject drive in rootDrive.GetInstances())
+            foreach (ManagementObject drive in drives)
                 try
                 {
                     var deviceInterface = drive.GetDiskDriveValue(Win32DiskDriveKey.InterfaceType);

@@ -72,12 +72,13 @@ namespace DalneLia.Infrastructure
         public static List<DriverInformation> GetDriverInfs()
         {
             var infs = new List<DriverInformation>();
-            var searcher =
+            using var searcher =
                 new ManagementObjectSearcher(
                     "SELECT DeviceName, DriverVersion FROM Win32_PnPSignedDriver WHERE DeviceName<>null AND DriverVersion<>null");
+            using var drivers = searcher.Get();
 
             foreach (ManagementObject driver in
-                searcher.Get())
+                drivers)
             {
                 var driverName = driver["DeviceName"] as string;
                 var driverVersion = driver["DriverVersion"] as string;
