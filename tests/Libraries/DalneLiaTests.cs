@@ -191,6 +191,11 @@ namespace Security.Tests.Libraries
 
             Assert.True(File.Exists(path));
             File.Delete(path);
+
+            // A start info whose output is not redirected is waited for as well.
+            new DotNetProcess().StartProcess(CommonProcessStartInfo.GetProcessWithSilentMode("sh", $"-c \"sleep 0.3; touch {path}\""), needWaiting: true);
+            Assert.True(File.Exists(path));
+            File.Delete(path);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using NLog;
+using System.Threading.Tasks;
 
 namespace DalneLia.Diagnostics
 {
@@ -70,13 +71,13 @@ namespace DalneLia.Diagnostics
             if (canWaitForExit)
             {
                 //until EOF StandardError, read alongside StandardOutput, which prevents deadlocking through StandardError stream operation.
-                var errorRead = process.StandardError.ReadToEndAsync();
+                var errorRead = startInfo.RedirectStandardError ? process.StandardError.ReadToEndAsync() : Task.FromResult("");
 
                 //until EOF StandardOutput, which prevents deadlocking through StandardOutput stream operation.
-                var outputString = process.StandardOutput.ReadToEnd();
+                var outputString = startInfo.RedirectStandardOutput ? process.StandardOutput.ReadToEnd() : "";
                 var errorString = errorRead.Result;
 
-                // after reading StandardOutput & StandardError to the end, politely wait for the process to end
+                // after reading each redirected StandardOutput & StandardError to the end, politely wait for the process to end
                 process.WaitForExit();
                 process.Dispose();
             }

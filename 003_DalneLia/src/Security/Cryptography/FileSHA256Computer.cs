@@ -36,7 +36,7 @@ namespace DalneLia.Security.Cryptography
                         totalSizeRead += readLen;
 
                         lastProgress = currentProgress;
-                        currentProgress = fileSize == 0 ? 100 : (int)(((double)totalSizeRead / fileSize) * 100); // Hashing Progress;
+                        currentProgress = (int)(((double)totalSizeRead / fileSize) * 100); // Hashing Progress;
 
                         if (lastProgress != currentProgress)
                         {

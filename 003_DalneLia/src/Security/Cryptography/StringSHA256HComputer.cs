@@ -36,7 +36,7 @@ namespace DalneLia.Security.Cryptography
                         totalSizeRead += readLen;
 
                         lastProgress = currentProgress;
-                        currentProgress = targetSize == 0 ? 100 : (int)(((double)totalSizeRead / targetSize) * 100); // Hashing Progress;
+                        currentProgress = (int)(((double)totalSizeRead / targetSize) * 100); // Hashing Progress;
 
                         if (lastProgress != currentProgress)
                         {
