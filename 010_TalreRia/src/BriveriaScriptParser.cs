@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace TalreRia
 {
@@ -27,6 +28,18 @@ namespace TalreRia
         private string _variable_configString = "configString";
         private string _variable_sharedFilePath = "sharedFilePath";
         private string _variable_pubKey = "pubKey";
+
+        // Script variables that hold the BIOS passwords; their values are not written to the log.
+        public static readonly string[] PasswordVariables = { "biosOldPassword", "biosNewPassword", "biosCurrentPassword", "pwdBase64" };
+        private static readonly Regex _passwordLine = new Regex(@"^(\s*\$(" + string.Join("|", PasswordVariables) + @")\s*=\s*)""[^\r\n]*", RegexOptions.Multiline);
+
+        /// <summary>
+        /// The script's text with *** in place of the values of its password variables, for the log.
+        /// </summary>
+        public static string HidePasswords(string script)
+        {
+            return _passwordLine.Replace(script, "$1\"***\"");
+        }
 
 
         private string _trueValue = "$True";

@@ -10,17 +10,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 
 namespace MelnoLio.Managers
 {
     public class SccmFunctionManager : ISccmFunctionManager
     {
         private SnippetClass _basicSnippets;
-
-        // Script variables that hold the BIOS passwords; their values are not written to the log.
-        private static readonly string[] _secretVariables = { "biosOldPassword", "biosNewPassword", "biosCurrentPassword", "pwdBase64" };
-        private static readonly Regex _secretLine = new Regex(@"^(\s*\$(" + string.Join("|", _secretVariables) + @")\s*=\s*)"".*");
 
         public SccmFunctionManager()
         {
@@ -108,7 +103,7 @@ namespace MelnoLio.Managers
                         string[] lines = scriptSetting.DiscoveryScript.Script.Split(new string[] { "\n" }, StringSplitOptions.None);
                         for (int i = 0; i < lines.Length; i++)
                         {
-                            LogTool.Log($"line {i}:{_secretLine.Replace(lines[i], "$1\"***\"")}");
+                            LogTool.Log($"line {i}:{BriveriaScriptParser.HidePasswords(lines[i])}");
                         }
 
                         LogTool.Log("==========Script end===========");
@@ -116,7 +111,7 @@ namespace MelnoLio.Managers
                         Dictionary<string, string> aa = new BriveriaScriptParser().ParseVariables(lines);
                         foreach (var a in aa)
                         {
-                            LogTool.Log("variable:" + a.Key + ", value:" + (_secretVariables.Contains(a.Key) ? "***" : a.Value));
+                            LogTool.Log("variable:" + a.Key + ", value:" + (BriveriaScriptParser.PasswordVariables.Contains(a.Key) ? "***" : a.Value));
                         }
                     }
                 }

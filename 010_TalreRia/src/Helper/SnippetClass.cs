@@ -31,8 +31,6 @@ namespace TalreRia.Helper
     {
 
         private WqlConnectionManager _wmiConnection;
-        // Script lines that set the BIOS passwords; their values are not written to the log.
-        private static readonly Regex _passwordLine = new Regex(@"^(\s*\$(biosOldPassword|biosNewPassword|biosCurrentPassword|pwdBase64)\s*=\s*)""[^\r\n]*", RegexOptions.Multiline);
 
         public delegate void PackageGenerateProgressHandler(int progressFiles, int totalFiles);
 
@@ -1363,7 +1361,7 @@ namespace TalreRia.Helper
                         {
                             var script = (ScriptSetting)s;
                             LogTool.Log("==========origin Script===========");
-                            LogTool.Log(_passwordLine.Replace(script.DiscoveryScript.Script, "$1\"***\""));
+                            LogTool.Log(BriveriaScriptParser.HidePasswords(script.DiscoveryScript.Script));
 
 
                             List<string> scriptLines = new BriveriaScriptParser().CreateNewBaseLineScirpt(setBaselineInfo);
@@ -1377,7 +1375,7 @@ namespace TalreRia.Helper
 
                             script.DiscoveryScript.Script = discriptionScript;
                             LogTool.Log("==========new Script===========");
-                            LogTool.Log(_passwordLine.Replace(script.DiscoveryScript.Script, "$1\"***\""));
+                            LogTool.Log(BriveriaScriptParser.HidePasswords(script.DiscoveryScript.Script));
                             changeItem = configurationItem;
                             break;
                         }
