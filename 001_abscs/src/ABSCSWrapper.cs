@@ -62,7 +62,7 @@ namespace abscs
 
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        private delegate int getDvdLockStatus(ref int usblock_status);
+        private delegate int getDvdLockStatus(ref int dvdlock_status);
 
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -104,11 +104,11 @@ namespace abscs
 
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        private delegate int getBiosAdminPasswordStatus(ref int usblock_status);
+        private delegate int getBiosAdminPasswordStatus(ref int status);
 
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        private delegate int getBiosAdminPasswordSyncStatus([MarshalAs(UnmanagedType.LPWStr)] string password, ref int usblock_status);
+        private delegate int getBiosAdminPasswordSyncStatus([MarshalAs(UnmanagedType.LPWStr)] string password, ref int status);
 
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -160,7 +160,7 @@ namespace abscs
         [DllImport("kernel32.dll")]
         private static extern bool FreeLibrary(IntPtr hModule);
 
-        private static Delegate GetAddress(IntPtr instance, string functionName, Type t)
+        private static Delegate GetAddress(IntPtr instance, string functionName, Type delegateType)
         {
             IntPtr addr = GetProcAddress(instance, functionName);
 
@@ -172,7 +172,7 @@ namespace abscs
             }
             // The delegate type must match the native signature and the Cdecl convention declared
             // on it, or the stack is corrupted on the call.
-            return Marshal.GetDelegateForFunctionPointer(addr, t);
+            return Marshal.GetDelegateForFunctionPointer(addr, delegateType);
         }
 
         private static string GetActPath()
@@ -181,11 +181,11 @@ namespace abscs
             // contains this marker is returned.
             string[] pathEntries = Environment.GetEnvironmentVariables()["Path"].ToString().Split(';');
             string ACTPath = "";
-            foreach (var i in pathEntries)
+            foreach (var pathEntry in pathEntries)
             {
-                if (i.Contains("BriveriaConfigurationTool"))
+                if (pathEntry.Contains("BriveriaConfigurationTool"))
                 {
-                    ACTPath = i;
+                    ACTPath = pathEntry;
                     break;
                 }
             }
@@ -694,16 +694,16 @@ namespace abscs
             // cleared; if revoking fails, the password is left as it is and that error code is
             // returned.
             int ret = -1;
-            int status = -1;
+            int mode = -1;
             // A nonzero result from reading the mode stops the method before anything is changed.
-            ret = _GetActMode(ref status);
+            ret = _GetActMode(ref mode);
             if (ret != 0)
             {
                 return ret;
             }
             // Mode value 3 is the one the existing comment marks as client mode; other modes go
             // straight to clearing the password.
-            if (status == 3) // client mode
+            if (mode == 3) // client mode
             {
                 ret = _RevokeEnrollment(password);
                 if (ret != 0)
@@ -740,9 +740,9 @@ namespace abscs
                     // The pattern captures the whole value between the quotes after "@current" on
                     // the first line that contains it. If that line does not match,
                     // Groups[1].Value is an empty string.
-                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
-                    Match m = r.Match(lines[i]);
-                    current_setting = m.Groups[1].Value;
+                    Regex currentPattern = new Regex(@"\""@current\"" : \""([^\""]*)\""");
+                    Match match = currentPattern.Match(lines[i]);
+                    current_setting = match.Groups[1].Value;
                     break;
                 }
             }
@@ -766,10 +766,10 @@ namespace abscs
             {
                 if (lines[i].Contains("@current"))
                 {
-                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
+                    Regex currentPattern = new Regex(@"\""@current\"" : \""([^\""]*)\""");
                     // Only the first line containing "@current" is rewritten. If no line matches,
                     // the text is sent back unchanged.
-                    lines[i] = r.Replace(lines[i], current_setting);
+                    lines[i] = currentPattern.Replace(lines[i], current_setting);
                     break;
                 }
             }
@@ -792,9 +792,9 @@ namespace abscs
             {
                 if (lines[i].Contains("@current"))
                 {
-                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
-                    Match m = r.Match(lines[i]);
-                    current_setting = m.Groups[1].Value;
+                    Regex currentPattern = new Regex(@"\""@current\"" : \""([^\""]*)\""");
+                    Match match = currentPattern.Match(lines[i]);
+                    current_setting = match.Groups[1].Value;
                     break;
                 }
             }
@@ -817,8 +817,8 @@ namespace abscs
                 if (lines[i].Contains("@current"))
                 {
                     // Only the first "@current" line is replaced.
-                    Regex r = new Regex(@"\""@current\"" : \""([^\""]*)\""");
-                    lines[i] = r.Replace(lines[i], current_setting);
+                    Regex currentPattern = new Regex(@"\""@current\"" : \""([^\""]*)\""");
+                    lines[i] = currentPattern.Replace(lines[i], current_setting);
                     break;
                 }
             }
