@@ -32,15 +32,15 @@ namespace DalneLia.Infrastructure
         {
             // Orders by name first, then by parsed version; Version(string) throws if either
             // version string is not in dotted numeric form.
-            int ret = DriverName.CompareTo(other.DriverName);
-            if (ret == 0)
+            int nameComparison = DriverName.CompareTo(other.DriverName);
+            if (nameComparison == 0)
             {
                 var thisVersion = new Version(Version);
                 return thisVersion.CompareTo(new Version(other.Version));
             }
             else
             {
-                return ret;
+                return nameComparison;
             }
 
         }

@@ -11,22 +11,22 @@ namespace DalneLia.Infrastructure
         /// Throws rather than returning null, so callers can rely on a non-null string or catch per
         /// device.
         /// </summary>
-        public static string GetDiskDriveValue(this ManagementBaseObject obj, Win32DiskDriveKey key)
+        public static string GetDiskDriveValue(this ManagementBaseObject managementObject, Win32DiskDriveKey key)
         {
-            if (obj[key.ToString()] == null)
+            if (managementObject[key.ToString()] == null)
                 throw new ArgumentException("WmiObject Access Error => (" + key.ToString() + ") ," +
-                                            obj.ToString());
+                                            managementObject.ToString());
 
-            return obj[key.ToString()].ToString();
+            return managementObject[key.ToString()].ToString();
         }
 
         /// <summary>
         /// The enum name is passed as the related WMI class name, so enum members must match class
         /// names exactly.
         /// </summary>
-        public static ManagementObjectCollection WmiGetRelate(this ManagementObject obj, WmiQueryPath key)
+        public static ManagementObjectCollection WmiGetRelate(this ManagementObject managementObject, WmiQueryPath key)
         {
-            return obj.GetRelated(key.ToString());
+            return managementObject.GetRelated(key.ToString());
         }
 
     }

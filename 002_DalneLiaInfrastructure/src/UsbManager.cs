@@ -97,7 +97,7 @@ namespace DalneLia.Infrastructure
                         var deviceLabel = drive.GetDiskDriveValue(Win32DiskDriveKey.Model);
                         var deviceSize = drive.GetDiskDriveValue(Win32DiskDriveKey.Size);
                         _logger.Info("Start to list all USB device.");
-                        var dic = new Dictionary<string, string>();
+                        var volumesByDiskIndex = new Dictionary<string, string>();
                         foreach (ManagementObject part in drive.WmiGetRelate(WmiQueryPath.Win32_DiskPartition))
                         {
                             var partInfo = part.GetDiskDriveValue(Win32DiskDriveKey.DeviceID);
@@ -112,22 +112,22 @@ namespace DalneLia.Infrastructure
                                 // First volume on an index starts the label; later ones are
                                 // appended with " + ", e.g. "(E: 14.9 GB FAT32) + (F: 1.2 GB
                                 // NTFS)".
-                                if (!dic.ContainsKey(diskInfo[0]))
-                                    dic.Add(diskInfo[0],
+                                if (!volumesByDiskIndex.ContainsKey(diskInfo[0]))
+                                    volumesByDiskIndex.Add(diskInfo[0],
                                         "(" + diskLabel + " " +
                                         Math.Round(Convert.ToUInt64(diskSize) / _byteToGiga, 2) + " GB " +
                                         diskFileSystem + ")");
                                 else
-                                    dic[diskInfo[0]] = dic[diskInfo[0]] + " + (" + diskLabel + " " +
+                                    volumesByDiskIndex[diskInfo[0]] = volumesByDiskIndex[diskInfo[0]] + " + (" + diskLabel + " " +
                                                        Math.Round(Convert.ToUInt64(diskSize) / _byteToGiga, 2) +
                                                        " GB " + diskFileSystem + ")";
                             }
                         }
 
-                        foreach (var value in dic)
+                        foreach (var diskVolumes in volumesByDiskIndex)
                         {
-                            var usbData = new UsbData(Convert.ToUInt32(value.Key.ToString()), deviceLabel,
-                                Convert.ToUInt64(deviceSize), value.Value, deviceInterface);
+                            var usbData = new UsbData(Convert.ToUInt32(diskVolumes.Key), deviceLabel,
+                                Convert.ToUInt64(deviceSize), diskVolumes.Value, deviceInterface);
                             result.Add(usbData);
                         }
                     }
@@ -143,17 +143,17 @@ namespace DalneLia.Infrastructure
         /// <summary>
         /// Turns "Disk #1, Partition #0" into ["1", "0"]: disk index then partition index.
         /// </summary>
-        private string[] UsbDiskInfoSplit(string s)
+        private string[] UsbDiskInfoSplit(string partitionId)
         {
-            return s.Replace("Disk", "").Replace("Partition", "").Replace("#", "").Replace(" ", "").Split(',');
+            return partitionId.Replace("Disk", "").Replace("Partition", "").Replace("#", "").Replace(" ", "").Split(',');
         }
 
         private bool CheckDeviceType(string interfaceType)
         {
             // Interface names must parse to a DiskInterfaceType case-sensitively and also be in
             // the supported list.
-            return Enum.TryParse(interfaceType, out DiskInterfaceType check) &&
-                   _supported.Contains(check);
+            return Enum.TryParse(interfaceType, out DiskInterfaceType diskInterfaceType) &&
+                   _supported.Contains(diskInterfaceType);
         }
 
         /// <summary>
@@ -161,23 +161,23 @@ namespace DalneLia.Infrastructure
         /// </summary>
         private void SubscribeUsbAddAndRemoveEvents(bool isSingle)
         {
-            EventArrivedEventHandler _eventArrived;
+            EventArrivedEventHandler eventArrived;
 
             if (isSingle)
-                _eventArrived = (s, e) => { DeviceChanged?.Invoke(GetSingleDeviceList()); };
+                eventArrived = (s, e) => { DeviceChanged?.Invoke(GetSingleDeviceList()); };
             else
-                _eventArrived = (s, e) => { DeviceChanged?.Invoke(GetDeviceList()); };
+                eventArrived = (s, e) => { DeviceChanged?.Invoke(GetDeviceList()); };
 
 
             // EventType 2 is volume arrival; removals are caught by the hub and controller
             // deletion queries, polled every 2 seconds.
-            WmiHelper.SubscribeWqlEvent("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2", _eventArrived);
+            WmiHelper.SubscribeWqlEvent("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2", eventArrived);
             WmiHelper.SubscribeWqlEvent(
                 "SELECT * FROM __InstanceDeletionEvent WITHIN 2 WHERE TargetInstance ISA 'Win32_USBHub'",
-                _eventArrived);
+                eventArrived);
             WmiHelper.SubscribeWqlEvent(
                 "SELECT * FROM __InstanceDeletionEvent WITHIN 2 WHERE TargetInstance ISA 'Win32_SCSIController'",
-                _eventArrived);
+                eventArrived);
         }
     }
 }

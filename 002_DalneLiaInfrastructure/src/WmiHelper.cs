@@ -52,18 +52,18 @@ namespace DalneLia.Infrastructure
         public static IEnumerable<string> GetBiosInformation(string field)
         {
             var searcher = new ManagementClass("Win32_BIOS");
-            var system = searcher.GetInstances().OfType<ManagementObject>().FirstOrDefault();
+            var bios = searcher.GetInstances().OfType<ManagementObject>().FirstOrDefault();
             var resultList = new List<string>();
-            if (system[field] is string[] strings)
+            if (bios[field] is string[] strings)
             {
-                foreach (string modelName in strings)
+                foreach (string value in strings)
                 {
-                    resultList.Add(modelName);
+                    resultList.Add(value);
                 }
             }
             else
             {
-                resultList.Add(system[field].ToString());
+                resultList.Add(bios[field].ToString());
             }
 
             return resultList;
@@ -99,7 +99,7 @@ namespace DalneLia.Infrastructure
             // Watchers are started and never stopped or kept, so subscriptions last for the
             // process lifetime.
             var eventWatcher = new ManagementEventWatcher();
-            eventWatcher.EventArrived += new EventArrivedEventHandler(eventArrived);
+            eventWatcher.EventArrived += eventArrived;
             eventWatcher.Query = wqlEvent;
             eventWatcher.Start();
         }
