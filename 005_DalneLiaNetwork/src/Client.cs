@@ -28,8 +28,7 @@ namespace DalneLia.Network {
             httpReq.PreAuthenticate = true;
             using (HttpWebResponse httpResp = (HttpWebResponse)httpReq.GetResponse()) {
                 using (StreamReader streamRdr = new StreamReader(httpResp.GetResponseStream())) {
-                    string res = streamRdr.ReadToEnd();
-                    return res;
+                    return streamRdr.ReadToEnd();
                 }
             }
         }
@@ -86,8 +85,7 @@ namespace DalneLia.Network {
             httpReq.PreAuthenticate = true;
             using (HttpWebResponse httpResp = (HttpWebResponse)httpReq.GetResponse()) {
                 using (StreamReader streamRdr = new StreamReader(httpResp.GetResponseStream())) {
-                    string res = streamRdr.ReadToEnd();
-                    return res;
+                    return streamRdr.ReadToEnd();
                 }
             }
         }

@@ -157,26 +157,26 @@ namespace DalneLia.Network {
         {
             FileStream localFileStream = null;
             try {
-                HttpWebRequest hwreq = (HttpWebRequest)asyncResult.AsyncState;
-                using (HttpWebResponse hwrep = (HttpWebResponse)hwreq.EndGetResponse(asyncResult)) {
+                HttpWebRequest request = (HttpWebRequest)asyncResult.AsyncState;
+                using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asyncResult)) {
 
-                    long responseLength = hwrep.ContentLength;
+                    long responseLength = response.ContentLength;
                     long totalDownBytes = 0;
                     byte[] buffer = new byte[1024];
 
                     localFileStream = File.Create(destFileName);
                     if (File.Exists(destFileName)) {
-                        long fLenth = localFileStream.Length;
-                        hwreq.AddRange(fLenth);
-                        totalDownBytes = fLenth;
+                        long localFileLength = localFileStream.Length;
+                        request.AddRange(localFileLength);
+                        totalDownBytes = localFileLength;
                     }
 
                     bool isCompleted = false;
 
-                    using (Stream remoteStream = hwrep.GetResponseStream()) {
+                    using (Stream remoteStream = response.GetResponseStream()) {
 
-                        TimeEvaluatableStream ts = new TimeEvaluatableStream(remoteStream, TimeoutMillisecond, OnStreamExceptionRaised);
-                        int downByteSize = ts.Read(buffer, 0, buffer.Length);
+                        TimeEvaluatableStream timedStream = new TimeEvaluatableStream(remoteStream, TimeoutMillisecond, OnStreamExceptionRaised);
+                        int downByteSize = timedStream.Read(buffer, 0, buffer.Length);
                         _currentTryCount = 0;
                         while (downByteSize > 0) {
                             _retryEvent.Set();
@@ -191,7 +191,7 @@ namespace DalneLia.Network {
 
                             totalDownBytes += downByteSize;
                             localFileStream.Write(buffer, 0, downByteSize);
-                            downByteSize = ts.Read(buffer, 0, buffer.Length);
+                            downByteSize = timedStream.Read(buffer, 0, buffer.Length);
                             UpdateProgress(totalDownBytes, responseLength);
                         }
                     }

@@ -20,13 +20,13 @@ namespace DalneLia.Network {
 
         public int Read(byte[] buffer, int offset, int count)
         {
-            AutoResetEvent timer = new AutoResetEvent(false);
+            AutoResetEvent readDone = new AutoResetEvent(false);
             int read = 0;
 
             ThreadPool.QueueUserWorkItem(_ => {
                 try {
                     read = _stream.Read(buffer, offset, count);
-                    timer.Set();
+                    readDone.Set();
                 }
                 catch (IOException e) {
                     if (IOExceptionHelper.IsBlockOperation(e) == false) {
@@ -37,8 +37,8 @@ namespace DalneLia.Network {
                     _errorCallback(e);
                 }
             });
-            if (timer.WaitOne(_timeoutMilliSec)) {
-                timer.Dispose();
+            if (readDone.WaitOne(_timeoutMilliSec)) {
+                readDone.Dispose();
                 return read;
             }
 
