@@ -12,31 +12,31 @@ namespace DalneLia.Security.Cryptography
 
         public static string EncryptBase64(string source, string cryptoKey)
         {
-            var cpsd = "";
+            var cipherText = "";
 
             try
             {
                 var aesAlg = new AesCryptoServiceProvider();
                 var MD5Alg = new MD5CryptoServiceProvider();
                 var SHA256Alg = new SHA256CryptoServiceProvider();
-                var cpkb = SHA256Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
+                var keyBytes = SHA256Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
 
-                var ckb = MD5Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
-                aesAlg.Key = cpkb;
-                aesAlg.IV = ckb;
+                var ivBytes = MD5Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
+                aesAlg.Key = keyBytes;
+                aesAlg.IV = ivBytes;
                 var encryptor = aesAlg.CreateEncryptor();
 
-                var source_O_Byte = Encoding.UTF8.GetBytes(source);
+                var sourceBytes = Encoding.UTF8.GetBytes(source);
 
                 using (var memoryStream = new MemoryStream())
                 {
                     using (var cryptoStream = new
                        CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
                     {
-                        cryptoStream.Write(source_O_Byte, 0, source_O_Byte.Length);
+                        cryptoStream.Write(sourceBytes, 0, sourceBytes.Length);
                         cryptoStream.FlushFinalBlock();
 
-                        cpsd = Convert.ToBase64String(memoryStream.ToArray());
+                        cipherText = Convert.ToBase64String(memoryStream.ToArray());
                     }
 
                 }
@@ -46,12 +46,12 @@ namespace DalneLia.Security.Cryptography
                 _logger.Warn(ex, "Encryt failed.");
             }
 
-            return cpsd;
+            return cipherText;
         }
 
         public static string DecryptBase64(string source, string cryptoKey)
         {
-            var _O_S_String = "";
+            var plainText = "";
 
             try
             {
@@ -59,24 +59,24 @@ namespace DalneLia.Security.Cryptography
                 var MD5Alg = new MD5CryptoServiceProvider();
                 var SHA256Alg = new SHA256CryptoServiceProvider();
 
-                var cpkb = SHA256Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
-                var ckb = MD5Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
+                var keyBytes = SHA256Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
+                var ivBytes = MD5Alg.ComputeHash(Encoding.UTF8.GetBytes(cryptoKey));
 
-                aesAlg.Key = cpkb;
-                aesAlg.IV = ckb;
+                aesAlg.Key = keyBytes;
+                aesAlg.IV = ivBytes;
 
 
                 ICryptoTransform decryptor = aesAlg.CreateDecryptor();
-                byte[] source_O_Byte = Convert.FromBase64String(source);
+                byte[] sourceBytes = Convert.FromBase64String(source);
 
                 using (var memoryStream = new MemoryStream())
                 {
                     using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Write))
                     {
-                        cryptoStream.Write(source_O_Byte, 0, source_O_Byte.Length);
+                        cryptoStream.Write(sourceBytes, 0, sourceBytes.Length);
                         cryptoStream.FlushFinalBlock();
 
-                        _O_S_String = Encoding.UTF8.GetString(memoryStream.ToArray());
+                        plainText = Encoding.UTF8.GetString(memoryStream.ToArray());
                     }
 
 
@@ -87,7 +87,7 @@ namespace DalneLia.Security.Cryptography
                 _logger.Warn(ex, "Decrypt failed: " + source);
             }
 
-            return _O_S_String;
+            return plainText;
         }
     }
 }
