@@ -29,10 +29,10 @@ namespace DalneLia.Security.Cryptography
         {
             // Create a UTF8Encoding to encode the plain text string into a byte array.
             var ByteConverter = new System.Text.UTF8Encoding();
-            var dataToEncrypt = ByteConverter.GetBytes(plainText);
+            var plainBytes = ByteConverter.GetBytes(plainText);
 
             SHA256 mySHA256 = SHA256Managed.Create();
-            byte[] signedBuffer = RSA.SignData(dataToEncrypt, mySHA256);
+            byte[] signedBuffer = RSA.SignData(plainBytes, mySHA256);
 
             return Convert.ToBase64String(signedBuffer);
         }
@@ -41,12 +41,12 @@ namespace DalneLia.Security.Cryptography
         {
             // Create a UTF8Encoding to encode the plain text string into a byte array.
             var ByteConverter = new System.Text.UTF8Encoding();
-            var dataToEncrypt = ByteConverter.GetBytes(plainText);
+            var plainBytes = ByteConverter.GetBytes(plainText);
             
-            var valueHash = Convert.FromBase64String(cipher);
+            var signature = Convert.FromBase64String(cipher);
 
             SHA256 mySHA256 = SHA256Managed.Create();
-            return RSA.VerifyData(dataToEncrypt, mySHA256, valueHash);
+            return RSA.VerifyData(plainBytes, mySHA256, signature);
         }
         #endregion
     }

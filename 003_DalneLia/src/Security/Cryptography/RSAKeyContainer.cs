@@ -7,25 +7,25 @@ namespace DalneLia.Security.Cryptography
         #region Based Construtor 
         public RSAKeyContainer(string strContainerName)
         {
-            CspParameters _Parameters = new CspParameters
+            CspParameters parameters = new CspParameters
             {
                 KeyContainerName = strContainerName
             };
 
-            RSA = GetKeyFromContainer(parameters: _Parameters);
+            RSA = GetKeyFromContainer(parameters: parameters);
         }
 
 
         public RSAKeyContainer(string strContainerName, CspProviderFlags cspProviderFlags)
         {
-            CspParameters _Parameters = new CspParameters
+            CspParameters parameters = new CspParameters
             {
                 KeyContainerName = strContainerName,
                 Flags = cspProviderFlags,
             };
 
             // Create a new instance of RSACryptoServiceProvider that accesses the key container.
-            RSA = GetKeyFromContainer(parameters: _Parameters);
+            RSA = GetKeyFromContainer(parameters: parameters);
         }
         #endregion Based Construtor 
 
