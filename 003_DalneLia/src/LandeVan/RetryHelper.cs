@@ -38,8 +38,7 @@ namespace DalneLia.LandeVan
                 _logger.Info("DoAndRetry action times:" + attempted);
                 try
                 {
-                    T ret = action();
-                    return ret; // If no exception happened, then return the expected result.
+                    return action(); // If no exception happened, then return the expected result.
                 }
 
                 catch (Exception ex)
