@@ -20,7 +20,7 @@ namespace DalneLia.Win32.WindowMessage
                 var wndMsgAction = new WindowMessageAction
                 {
                     WndMsg = wm,
-                    WndMsgCallback = () => new IntPtr(0),
+                    WndMsgCallback = () => IntPtr.Zero,
                 };
 
                 ret.Add(wndMsgAction);
