@@ -14,9 +14,6 @@ namespace BrameBex
     /// </summary>
     public partial class App : Application
     {
-        /// <summary>
-        /// Kept in comments' place: no comment for this line.
-        /// </summary>
         private static string _sccmShareFolder = @"C:\BriveriaSccmShare";
         private static bool _isFake = false;
 

@@ -61,8 +61,8 @@ namespace BrameBex.View
         /// </summary>
         bool ShowPasswordInputDialog()
         {
-            PasswordInputDialog deployDialog = new PasswordInputDialog();
-            return deployDialog.ShowDialog(Application.Current.MainWindow) == true;
+            PasswordInputDialog passwordInputDialog = new PasswordInputDialog();
+            return passwordInputDialog.ShowDialog(Application.Current.MainWindow) == true;
         }
     }
 }
