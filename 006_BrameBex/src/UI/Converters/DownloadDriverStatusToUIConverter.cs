@@ -10,7 +10,7 @@ namespace BrameBex.UI.Converters
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             string param = (string)parameter;
-            DownloadDriverStatus src = (DownloadDriverStatus)value;
+            DownloadDriverStatus status = (DownloadDriverStatus)value;
             string titleString = "";
             string imageSource = "";
             Visibility imageVisibility = Visibility.Hidden;
@@ -19,7 +19,7 @@ namespace BrameBex.UI.Converters
             Visibility failedContentVisibility = Visibility.Hidden;
             string failedContentText = "Failed to download file.";
 
-            switch (src)
+            switch (status)
             {
                 case DownloadDriverStatus.Downloading:
                     titleString = "Downloading";

@@ -9,24 +9,24 @@ namespace BrameBex.UI.Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            ModelCategory eCatagory = (ModelCategory)value;
-            ModelCategory desc;
+            ModelCategory category = (ModelCategory)value;
+            ModelCategory parameterCategory;
 
-            Enum.TryParse((string)parameter, out desc);
-            return eCatagory.Equals(desc);
+            Enum.TryParse((string)parameter, out parameterCategory);
+            return category.Equals(parameterCategory);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool value2 = (bool)value;
-            ModelCategory desc;
+            bool isChecked = (bool)value;
+            ModelCategory parameterCategory;
 
-            Enum.TryParse((string)parameter, out desc);
-            if (value2.Equals(false))
+            Enum.TryParse((string)parameter, out parameterCategory);
+            if (isChecked.Equals(false))
             {
                 return Binding.DoNothing;
             }
-            return desc;
+            return parameterCategory;
         }
 
     }

@@ -12,20 +12,20 @@ namespace BrameBex.UI.Converters
             string param = (string)parameter;
             PageType pageValue = (PageType)value;
 
-            string paramString = "";
-            string visibilityList = "";
+            string pageName = "";
+            string itemKind = "";
             Visibility itemNotChecked = Visibility.Visible;
             Visibility itemChecked = Visibility.Hidden;
 
             if (!String.IsNullOrEmpty(param))
             {
                 string[] paramArray = param.Split('|');
-                paramString = paramArray[0];
-                visibilityList = paramArray[1];
+                pageName = paramArray[0];
+                itemKind = paramArray[1];
             }
 
             PageType targetPage;
-            Enum.TryParse(paramString, out targetPage);
+            Enum.TryParse(pageName, out targetPage);
 
             if (pageValue > targetPage)
             {
@@ -33,7 +33,7 @@ namespace BrameBex.UI.Converters
                 itemChecked = Visibility.Visible;
             }
 
-            return visibilityList == "Checked" ? itemChecked : itemNotChecked;
+            return itemKind == "Checked" ? itemChecked : itemNotChecked;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
