@@ -71,20 +71,19 @@ namespace BrameBex.ViewModel
         {
             get
             {
-                string ret = "";
-                StringBuilder sb = new StringBuilder();
+                string groupNames = "";
                 foreach (SMSCollection smsCollection in SelectDeployGroupList)
                 {
-                    if (!string.IsNullOrEmpty(ret))
+                    if (!string.IsNullOrEmpty(groupNames))
                     {
-                        ret = ret + ", " + smsCollection.Name;
+                        groupNames = groupNames + ", " + smsCollection.Name;
                     }
                     else
                     {
-                        ret += smsCollection.Name;
+                        groupNames += smsCollection.Name;
                     }
                 }
-                return ret;
+                return groupNames;
             }
         }
         private string? _settingPassword;
@@ -258,18 +257,18 @@ namespace BrameBex.ViewModel
             try
             {
                 DownloadDriverPageStatus = DownloadDriverStatus.Downloading;
-                string BiosDLRootFolderPath = _settingManager.GetBiosUpdateSourceFolderPath();
-                LogTool.Log($"BiosDLRootFolderPath : {BiosDLRootFolderPath}", nameof(StartDownloadProcess));
-                string biosDLDesFolderPath = Path.Combine(BiosDLRootFolderPath, SelectedModel.Name);
+                string biosDLRootFolderPath = _settingManager.GetBiosUpdateSourceFolderPath();
+                LogTool.Log($"BiosDLRootFolderPath : {biosDLRootFolderPath}", nameof(StartDownloadProcess));
+                string biosDLDesFolderPath = Path.Combine(biosDLRootFolderPath, SelectedModel.Name);
 
                 _cancellationTokenSource = new CancellationTokenSource();
                 CancellationToken cancellationToken = _cancellationTokenSource.Token;
 
                 if (!App.IsFake)
                 {
-                    if (!Directory.Exists(BiosDLRootFolderPath))
+                    if (!Directory.Exists(biosDLRootFolderPath))
                     {
-                        Directory.CreateDirectory(BiosDLRootFolderPath);
+                        Directory.CreateDirectory(biosDLRootFolderPath);
                     }
 
                     if (!Directory.Exists(biosDLDesFolderPath))
@@ -287,14 +286,14 @@ namespace BrameBex.ViewModel
                 List<Uri> urls = new List<Uri>();
                 string fileName = GetFileNameFromUrl(_biosDetails.Link);
 
-                string checkUniqueFile = Path.Combine(biosDLDesFolderPath, fileName);
-                if (!File.Exists(checkUniqueFile))
+                string biosFilePath = Path.Combine(biosDLDesFolderPath, fileName);
+                if (!File.Exists(biosFilePath))
                 {
                     urls.Add(new Uri(_biosDetails.Link));
                 }
                 else
                 {
-                    LogTool.Log($"{checkUniqueFile} already exist, {_biosDetails.Link} will not download", nameof(StartDownloadProcess));
+                    LogTool.Log($"{biosFilePath} already exist, {_biosDetails.Link} will not download", nameof(StartDownloadProcess));
                 }
 
                 if (cancellationToken.IsCancellationRequested)
@@ -330,8 +329,8 @@ namespace BrameBex.ViewModel
                 {
                     if (await _fileDownloader.DownloadUrlsAsync(urls, biosDLDesFolderPath, cancellationToken, false))
                     {
-                        biosInfo.Target.Hash = GetFileHash(checkUniqueFile);
-                        if (CreateBiosUpdateTaskSequenceFun(biosInfo,checkUniqueFile))
+                        biosInfo.Target.Hash = GetFileHash(biosFilePath);
+                        if (CreateBiosUpdateTaskSequenceFun(biosInfo,biosFilePath))
                         {
                             LogTool.Log("00000", nameof(StartDownloadProcess));
                             DownloadDriverPageStatus = DownloadDriverStatus.GeneratingPackageComplete;
@@ -401,11 +400,10 @@ namespace BrameBex.ViewModel
         #region Private function
         private string GetFileNameFromUrl(string url)
         {
-            var uri = url;
-            int lastIndex = uri.LastIndexOf('/');
+            int lastIndex = url.LastIndexOf('/');
             if (lastIndex != -1)
             {
-                return uri.Substring(lastIndex + 1);
+                return url.Substring(lastIndex + 1);
             }
 
             return string.Empty;
