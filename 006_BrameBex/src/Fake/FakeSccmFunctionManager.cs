@@ -15,9 +15,9 @@ namespace BrameBex.Fake
             return _fakeTaskSequence;
         }
 
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            if(ct == CollectionType.Device)
+            if(collectionType == CollectionType.Device)
             {
                 return new List<SMSCollection>()
                 {

@@ -10,7 +10,7 @@ namespace BrameBex.Interfaces
         List<string> GetTaskSequenceNameList();
         bool CreateCapsuleupdateTaskSequence(string taskSequenceName, string taskSequenceDescription, BiosUpdateInfo biosInfo, string biosPw, string biosUpdateFilePath, string actionSourceFolderPath, bool isAutoRestartPC);
         bool AddCapsuleupdateTaskActions2TaskSequence(string taskSequenceName, BiosUpdateInfo biosInfo, string biosPw, string biosUpdateFilePath, string actionSourceFolderPath, bool isAutoRestartPC);
-        List<SMSCollection> GetGroups(CollectionType ct);
+        List<SMSCollection> GetGroups(CollectionType collectionType);
         bool DeployTaskSequence(string taskSequencePackageName, string collectionId, bool isHideInstallProcess);
     }
 

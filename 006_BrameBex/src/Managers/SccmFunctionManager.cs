@@ -15,7 +15,7 @@ namespace BrameBex.Managers
         SnippetClass _basicSnippets;
         public SccmFunctionManager()
         {
-            _basicSnippets = new SnippetClass(Environment.MachineName, "", ""); ;
+            _basicSnippets = new SnippetClass(Environment.MachineName, "", "");
             Utility.HandleShareFolder();
         }
 
@@ -24,9 +24,9 @@ namespace BrameBex.Managers
             return _basicSnippets.GetTaskSequenceNameList();
         }
 
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            return _basicSnippets.GetGroups(ct);
+            return _basicSnippets.GetGroups(collectionType);
         }
 
         public bool DeployTaskSequence(string taskSequencePackageName, string collectionId, bool isHideInstallProcess)

@@ -63,10 +63,10 @@ namespace BrameBex.Managers
                         alternativeServerConnectionManager.Connect(mruServerName);
                         GlobalVariable.RemoteServerPath = mruServerName;
                     }
-                    catch (SmsException ex2)
+                    catch (SmsException mruEx)
                     {
-                        LogTool.Log("[MRU] Failed to connect. Error: " + ex2.Message);
-                        LogTool.Log("[MRU] Error detail: " + ex2.Details);
+                        LogTool.Log("[MRU] Failed to connect. Error: " + mruEx.Message);
+                        LogTool.Log("[MRU] Error detail: " + mruEx.Details);
                         continue;
                     }
 
@@ -140,8 +140,8 @@ namespace BrameBex.Managers
             IResultObject taskSequencePackage = null;
             try
             {
-                var taskSequency = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
-                foreach (IResultObject result in taskSequency)
+                var taskSequencePackages = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
+                foreach (IResultObject result in taskSequencePackages)
                 {
                     result.Get();
                     Console.WriteLine(result["Name"].StringValue);
@@ -205,8 +205,8 @@ namespace BrameBex.Managers
 
             try
             {
-                var taskSequency = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
-                foreach (IResultObject result in taskSequency)
+                var taskSequencePackages = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
+                foreach (IResultObject result in taskSequencePackages)
                 {
                     result.Get();
                     taskSequenceNameList.Add(result["Name"].StringValue);
@@ -325,23 +325,23 @@ namespace BrameBex.Managers
                 IResultObject taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 IResultObject taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var commandLineStep = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetVariableAction");
-                commandLineStep["Name"].StringValue = name;
-                commandLineStep["Description"].StringValue = description;
-                commandLineStep["Enabled"].BooleanValue = true;
-                commandLineStep["ContinueOnError"].BooleanValue = false;
-                commandLineStep["VariableName"].StringValue = variableName;
-                commandLineStep["VariableValue"].StringValue = variableValue;
+                var setVariableStep = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetVariableAction");
+                setVariableStep["Name"].StringValue = name;
+                setVariableStep["Description"].StringValue = description;
+                setVariableStep["Enabled"].BooleanValue = true;
+                setVariableStep["ContinueOnError"].BooleanValue = false;
+                setVariableStep["VariableName"].StringValue = variableName;
+                setVariableStep["VariableValue"].StringValue = variableValue;
 
-                var commandLineStepSteps = taskSequence.GetArrayItems("Steps");
-                commandLineStepSteps.Add(commandLineStep);
-                taskSequence.SetArrayItems("Steps", commandLineStepSteps);
+                var steps = taskSequence.GetArrayItems("Steps");
+                steps.Add(setVariableStep);
+                taskSequence.SetArrayItems("Steps", steps);
 
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
                 {
                     return null;
                 }
-                return commandLineStep;
+                return setVariableStep;
             }
             catch (SmsException ex)
             {
@@ -353,7 +353,7 @@ namespace BrameBex.Managers
 
         public bool AddVariableCondition2LastStep(
             string taskSequencePackageName, string variable,
-            SMSClass.VariableConditionOperator voperator, string value)
+            SMSClass.VariableConditionOperator conditionOperator, string value)
         {
             bool ret = false;
 
@@ -374,9 +374,9 @@ namespace BrameBex.Managers
                 LogTool.Log(ex.Details);
                 return ret;
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                LogTool.Log(x);
+                LogTool.Log(ex);
                 return ret;
             }
 
@@ -397,7 +397,7 @@ namespace BrameBex.Managers
                 var taskSequenceVariableCondition =
                     _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_VariableConditionExpression");
 
-                taskSequenceVariableCondition["Operator"].StringValue = voperator.GetDescriptionText();
+                taskSequenceVariableCondition["Operator"].StringValue = conditionOperator.GetDescriptionText();
                 taskSequenceVariableCondition["Value"].StringValue = value;
                 taskSequenceVariableCondition["Variable"].StringValue = variable;
                 var taskSequenceConditionOperands = taskSequenceCondition.GetArrayItems("Operands");
@@ -497,21 +497,21 @@ namespace BrameBex.Managers
             return currentDriverContentID;
         }
 
-        public List<SMSClass.SMSCollection> GetGroups(CollectionType cType)
+        public List<SMSClass.SMSCollection> GetGroups(CollectionType collectionType)
         {
-            List<SMSClass.SMSCollection> smsDeviceGroupsList = new List<SMSClass.SMSCollection>();
+            List<SMSClass.SMSCollection> smsCollectionList = new List<SMSClass.SMSCollection>();
             try
             {
                 string query;
-                query = $"SELECT * FROM SMS_Collection WHERE CollectionType = {(int)cType}";
-                var deviceGroups = _wmiConnection.QueryProcessor.ExecuteQuery(query);
+                query = $"SELECT * FROM SMS_Collection WHERE CollectionType = {(int)collectionType}";
+                var collections = _wmiConnection.QueryProcessor.ExecuteQuery(query);
 
-                foreach (IResultObject result in deviceGroups)
+                foreach (IResultObject result in collections)
                 {
                     var name = result["Name"].StringValue;
                     var collectionID = result["CollectionID"].StringValue;
                     var memberCount = result["MemberCount"].IntegerValue;
-                    smsDeviceGroupsList.Add(new SMSClass.SMSCollection()
+                    smsCollectionList.Add(new SMSClass.SMSCollection()
                     {
                         Name = name,
                         CollectionID = collectionID,
@@ -523,7 +523,7 @@ namespace BrameBex.Managers
             {
                 LogTool.Log("Error querying device groups: " + ex.Message);
             }
-            return smsDeviceGroupsList;
+            return smsCollectionList;
         }
 
         public bool DeployTaskSequence(string taskSequencePackageName, string collectionId, bool isHideInstallProcess)
@@ -533,14 +533,14 @@ namespace BrameBex.Managers
             {
                 string advertisementName = "";
                 string pkgId = "";
-                IResultObject advertPackage = GetTaskSequencePackage(taskSequencePackageName);
+                IResultObject taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
 
-                if (advertPackage == null)
+                if (taskSequencePackage == null)
                 {
                     return ret;
                 }
 
-                pkgId = advertPackage["PackageID"].StringValue;
+                pkgId = taskSequencePackage["PackageID"].StringValue;
                 advertisementName = "Deploy Task Sequence";
                 
                 IResultObject wmiAdvert = _wmiConnection.CreateInstance("SMS_Advertisement");
