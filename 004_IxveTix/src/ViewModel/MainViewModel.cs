@@ -261,7 +261,6 @@ namespace IxveTix.ViewModel
             get
             {
                 string Result = "";
-                StringBuilder sb = new StringBuilder();
                 foreach (SMSCollection item in SelectDeployGroupList)
                 {
                     if (!string.IsNullOrEmpty(Result))
@@ -282,7 +281,6 @@ namespace IxveTix.ViewModel
             get
             {
                 string Result = "";
-                StringBuilder sb = new StringBuilder();
                 foreach (DistributionPointInfo item in SelectDistributionPointListDP)
                 {
                     if (!string.IsNullOrEmpty(Result))
@@ -304,7 +302,6 @@ namespace IxveTix.ViewModel
             get
             {
                 string Result = "";
-                StringBuilder sb = new StringBuilder();
                 foreach (DistributionPointInfo item in SelectDistributionPointListSW)
                 {
                     if (!string.IsNullOrEmpty(Result))
@@ -585,7 +582,7 @@ namespace IxveTix.ViewModel
 
         private async Task UpdateSupportedOSItems()
         {
-            OSViewModel _supportedOs = null;
+            OSViewModel firstSupportedOS = null;
             Dictionary<SupportedOS, bool> supportedOs = _ccWebApiManager.GetSupportedOS(SelectedModel.Name);
             foreach (var item in SupportedOSItems)
             {
@@ -593,9 +590,9 @@ namespace IxveTix.ViewModel
                 if (supportedOs.TryGetValue(item.OS, out bool isEnabled) && isEnabled)
                 {
                     item.IsEnabled = isEnabled;
-                    if (_supportedOs == null)
+                    if (firstSupportedOS == null)
                     {
-                        _supportedOs = item;
+                        firstSupportedOS = item;
                     }
                 }
                 else
@@ -610,7 +607,7 @@ namespace IxveTix.ViewModel
             }
             if (SelectedOS == null)
             {
-                SelectedOS = _supportedOs;
+                SelectedOS = firstSupportedOS;
             }
         }
 
@@ -654,11 +651,11 @@ namespace IxveTix.ViewModel
                 await Task.Run(async () =>
                 {
 
-                    Dictionary<DriverCategory, int> hasDrivers = _ccWebApiManager.GetDriverCategoryCount(SelectedOS.OS, SelectedModel.Name);
+                    Dictionary<DriverCategory, int> driverCounts = _ccWebApiManager.GetDriverCategoryCount(SelectedOS.OS, SelectedModel.Name);
                     foreach (var item in AllDriverCategories)
                     {
                         int count = 0;
-                        if (hasDrivers.TryGetValue(item.Category, out count) && (count > 0))
+                        if (driverCounts.TryGetValue(item.Category, out count) && (count > 0))
                         {
                             item.HasAnyDriver = true;
                         }
@@ -739,8 +736,8 @@ namespace IxveTix.ViewModel
             _ = Task.Run(async () =>
              {
                  List<Uri> downloadUrls = new List<Uri>();
-                 string tmpFolderPath = _settingManager.GetDriverSourceFolderPath();
-                 LogTool.Log("DriverSourceFolderPath : " + tmpFolderPath, nameof(DownloadDriverLink));
+                 string driverSourceFolderPath = _settingManager.GetDriverSourceFolderPath();
+                 LogTool.Log("DriverSourceFolderPath : " + driverSourceFolderPath, nameof(DownloadDriverLink));
 
 
                  try
@@ -749,9 +746,9 @@ namespace IxveTix.ViewModel
 
                      if (!App.IsFake)
                      {
-                         if (!System.IO.Directory.Exists(tmpFolderPath))
+                         if (!System.IO.Directory.Exists(driverSourceFolderPath))
                          {
-                             System.IO.Directory.CreateDirectory(tmpFolderPath);
+                             System.IO.Directory.CreateDirectory(driverSourceFolderPath);
                          }
                      }
 
@@ -774,21 +771,21 @@ namespace IxveTix.ViewModel
                          if (string.IsNullOrEmpty(driverItemInfo.Internal_category) && string.IsNullOrEmpty(driverItemInfo.Vendor))
                          {
                              //都沒有值時
-                             targetFolderPath = tmpFolderPath;
+                             targetFolderPath = driverSourceFolderPath;
                          }
                          else if (!string.IsNullOrEmpty(driverItemInfo.Internal_category) && string.IsNullOrEmpty(driverItemInfo.Vendor))
                          {
                              //有Category時
-                             targetFolderPath = Path.Combine(tmpFolderPath, driverItemInfo.Internal_category);
+                             targetFolderPath = Path.Combine(driverSourceFolderPath, driverItemInfo.Internal_category);
                          }
                          else if (string.IsNullOrEmpty(driverItemInfo.Internal_category) && !string.IsNullOrEmpty(driverItemInfo.Vendor))
                          {
                              //只有 Vendor 時
-                             targetFolderPath = Path.Combine(tmpFolderPath, driverItemInfo.Vendor);
+                             targetFolderPath = Path.Combine(driverSourceFolderPath, driverItemInfo.Vendor);
                          }
                          else
                          {//都有值時
-                             targetFolderPath = Path.Combine(tmpFolderPath, driverItemInfo.Internal_category, driverItemInfo.Vendor);
+                             targetFolderPath = Path.Combine(driverSourceFolderPath, driverItemInfo.Internal_category, driverItemInfo.Vendor);
                          }
 
                          string targetDriverLocalFolderPath = Path.Combine(targetFolderPath, driverZipFileName);
@@ -815,7 +812,7 @@ namespace IxveTix.ViewModel
 
                  try
                  {
-                     bool downloadSuccess = await _fileDownloader.DownloadUrlsAsync(downloadUrls, tmpFolderPath, cancellationToken, true);
+                     bool downloadSuccess = await _fileDownloader.DownloadUrlsAsync(downloadUrls, driverSourceFolderPath, cancellationToken, true);
 
 
                      if (downloadSuccess)
@@ -868,8 +865,7 @@ namespace IxveTix.ViewModel
                 int underscoreIndex = url.LastIndexOf('_');
                 if (underscoreIndex != -1)
                 {
-                    string substring = url.Substring(lastSlashIndex + 1, underscoreIndex - lastSlashIndex - 1);
-                    return substring;
+                    return url.Substring(lastSlashIndex + 1, underscoreIndex - lastSlashIndex - 1);
                 }
             }
             return string.Empty;
@@ -893,11 +889,11 @@ namespace IxveTix.ViewModel
 
                 ModelListResult = new ObservableCollection<ModelItemViewModel>();
                 await Task.Delay(100);
-                List<ModelItemViewModel> _tempList = _ccWebApiManager.GetModelDetail().Select(x=>new ModelItemViewModel(x.Name,x.Category)).ToList();
+                List<ModelItemViewModel> modelItems = _ccWebApiManager.GetModelDetail().Select(x=>new ModelItemViewModel(x.Name,x.Category)).ToList();
 
-                OriginalModelList = new ObservableCollection<ModelItemViewModel>(_tempList);
-                CategorizedModelList = new ObservableCollection<ModelItemViewModel>(_tempList);
-                ModelListResult = new ObservableCollection<ModelItemViewModel>(_tempList);
+                OriginalModelList = new ObservableCollection<ModelItemViewModel>(modelItems);
+                CategorizedModelList = new ObservableCollection<ModelItemViewModel>(modelItems);
+                ModelListResult = new ObservableCollection<ModelItemViewModel>(modelItems);
                 IsModelListLoaded = true;
                 OnPropertyChanged(nameof(this.ModelListResult));
                 OnPropertyChanged(nameof(this.SelectedModel));
@@ -1146,14 +1142,14 @@ namespace IxveTix.ViewModel
                     default:
                         LogTool.Log("Create InstallPackage only", nameof(CreateSoftwarePackageFun));
                         string packageId = "";
-                        string installDescription = "";
+                        string programName = "";
                         createSuccess = _sccmFunctionManager.CreateInstallPackage(this.SwPackageName,
                                                                                  packageDescription,
                                                                                  packageFolderPath,
                                                                                  cmdFileName,
                                                                                  distributionPoints,
-                                                                                 out installDescription,
-                                                                                 out packageId);
+                                                                                 out packageId,
+                                                                                 out programName);
                         break;
                 }
 
