@@ -85,9 +85,9 @@ namespace IxveTix.Fake
             "TaskSequenceTest3",
         };
 
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            if (ct == CollectionType.Device)
+            if (collectionType == CollectionType.Device)
             {
                 return new List<SMSCollection>()
                 {

@@ -27,7 +27,7 @@ namespace IxveTix.Interfaces
             string packageSourcePath, string taskSequenceName, string taskSequenceDescription, string programCommentLine, List<DistributionPointInfo> distributionPointInfos, bool isAutoRestartPC);
         bool AddInstallPackageAction2TaskSequence(string packageName, string packageDescription,
             string packageSourcePath, string taskSequenceName, string programCommentLine, List<DistributionPointInfo> distributionPointInfos, bool isAutoRestartPC);
-        List<SMSCollection> GetGroups(CollectionType ct);
+        List<SMSCollection> GetGroups(CollectionType collectionType);
         List<DistributionPointInfo> GetDistributionPoints();
         bool DeployTaskSequence(string taskSequencePackageName,
             string collectionId, bool isHideInstallProcess);

@@ -313,11 +313,11 @@ namespace IxveTix.Managers
         /// <summary>
         /// Get Specific type collections
         /// </summary>
-        /// <param name="ct"></param>
+        /// <param name="collectionType"></param>
         /// <returns></returns>
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            return _basicSnippets.GetGroups(ct);
+            return _basicSnippets.GetGroups(collectionType);
         }
         #endregion
 
