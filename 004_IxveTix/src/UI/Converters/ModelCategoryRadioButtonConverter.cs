@@ -11,20 +11,20 @@ namespace IxveTix.UI.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var c = (ModelCategory) value;
+            var category = (ModelCategory) value;
 
             Enum.TryParse((string)parameter, out ModelCategory target);
 
-            return c.Equals(target);
+            return category.Equals(target);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var check = (bool) value;
 
-            Enum.TryParse((string)parameter, out ModelCategory c);
+            Enum.TryParse((string)parameter, out ModelCategory category);
 
-            return check == false ? Binding.DoNothing : c;
+            return check == false ? Binding.DoNothing : category;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace IxveTix.UI.Converters
             var returnVisibilityString = "";
 
             var returnVisibility = Visibility.Visible;
-            var failedVisibility = Visibility.Collapsed;            
+            var checkedVisibility = Visibility.Collapsed;            
 
             if (string.IsNullOrEmpty(returnUIString) == false)
             {
@@ -34,10 +34,10 @@ namespace IxveTix.UI.Converters
             if (pageType > targetPageType)
             {
                 returnVisibility = Visibility.Collapsed;
-                failedVisibility = Visibility.Visible;
+                checkedVisibility = Visibility.Visible;
             }
 
-            return returnVisibilityString == "Checked" ? failedVisibility : returnVisibility;
+            return returnVisibilityString == "Checked" ? checkedVisibility : returnVisibility;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
