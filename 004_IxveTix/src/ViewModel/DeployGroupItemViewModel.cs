@@ -6,9 +6,9 @@ namespace IxveTix.ViewModel
     {
         private bool _isSelected;
 
-        public DeployGroupItemViewModel(SMSCollection dg)
+        public DeployGroupItemViewModel(SMSCollection deployGroupInfo)
         {
-            DeployGroupInfo = dg;
+            DeployGroupInfo = deployGroupInfo;
         }
 
         public SMSCollection DeployGroupInfo { get; set; }

@@ -42,38 +42,38 @@ namespace IxveTix.ViewModel
             UserCollections.Clear();
             foreach (var item in _sccmManager.GetGroups(CollectionType.User))
             {
-                var check = false;
-                foreach (var _confirm in ConfirmSelectDeployUserGroupList)
+                var isConfirmed = false;
+                foreach (var confirmedGroup in ConfirmSelectDeployUserGroupList)
                 {
-                    if (_confirm.CollectionID == item.CollectionID)
+                    if (confirmedGroup.CollectionID == item.CollectionID)
                     {
-                        check = true;
+                        isConfirmed = true;
                         break;
                     }
                 }
 
                 UserCollections.Add(new DeployGroupItemViewModel(item)
                 {
-                    IsSelected = check
+                    IsSelected = isConfirmed
                 });
             }
 
             DeviceCollections.Clear();
             foreach (var item in _sccmManager.GetGroups(CollectionType.Device))
             {
-                var check = false;
-                foreach (var _confirm in ConfirmSelectDeployDeviceGroupList)
+                var isConfirmed = false;
+                foreach (var confirmedGroup in ConfirmSelectDeployDeviceGroupList)
                 {
-                    if (_confirm.CollectionID == item.CollectionID)
+                    if (confirmedGroup.CollectionID == item.CollectionID)
                     {
-                        check = true;
+                        isConfirmed = true;
                         break;
                     }
                 }
 
                 DeviceCollections.Add(new DeployGroupItemViewModel(item)
                 {
-                    IsSelected = check
+                    IsSelected = isConfirmed
                 });
             }
 

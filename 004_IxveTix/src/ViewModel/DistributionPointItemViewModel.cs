@@ -6,9 +6,9 @@ namespace IxveTix.ViewModel
     {
         private static readonly ViewModelLocator _viewModelLocator = ViewModelLocatorHelper.GetViewModelLocator();
         private bool _isSelected;
-        public DistributionPointItemViewModel(DistributionPointInfo di)
+        public DistributionPointItemViewModel(DistributionPointInfo distributionPointInfo)
         {
-            DistributionPointInfo = di;
+            DistributionPointInfo = distributionPointInfo;
         }
 
         public DistributionPointInfo DistributionPointInfo { get; set; }

@@ -51,16 +51,16 @@ namespace IxveTix.ViewModel
             DistributionPointCollections.Clear();
             foreach (var item in _sccmManager.GetDistributionPoints())
             {
-                var check = false;
-                foreach (var _confirm in ConfirmSelectDistributionPointList)
+                var isConfirmed = false;
+                foreach (var confirmedPoint in ConfirmSelectDistributionPointList)
                 {
-                    if(_confirm.ServerName == item.ServerName)
+                    if(confirmedPoint.ServerName == item.ServerName)
                     {
-                        check = true;
+                        isConfirmed = true;
                         break;
                     }
                 }
-                DistributionPointCollections.Add(new DistributionPointItemViewModel(item) { IsSelected = check });
+                DistributionPointCollections.Add(new DistributionPointItemViewModel(item) { IsSelected = isConfirmed });
             }
             DistributionPointResult = DistributionPointCollections;
             OnPropertyChanged(nameof(DistributionPointResult));
