@@ -25,9 +25,9 @@ namespace ValneTo.Fake
 
         #region -- Fake SMSCollection --
         
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            if (ct == CollectionType.Device)
+            if (collectionType == CollectionType.Device)
                 return new List<SMSCollection>() { new SMSCollection() { Name = "Device Group1", MemberCount = 10 , CollectionID="1" }, new SMSCollection() { Name = "Device Group2", MemberCount = 20 , CollectionID="2" }, new SMSCollection() { Name = "Device Group3", MemberCount = 30 , CollectionID="3" } };
 
             return new List<SMSCollection>() { new SMSCollection() { Name = "User Group1", MemberCount = 10 , CollectionID="1" }, new SMSCollection() { Name = "User Group2", MemberCount = 20 , CollectionID="2" }, new SMSCollection() { Name = "User Group3", MemberCount = 30 , CollectionID="3" } };
@@ -68,13 +68,13 @@ namespace ValneTo.Fake
             
         }
 
-        public bool CreateBriveriaEnrollBaseline(string baselineName , BaselineInfo setBaselineInfo, bool isDeploy,List<SMSCollection> collectionId)
+        public bool CreateBriveriaEnrollBaseline(string baselineName , BaselineInfo setBaselineInfo, bool isDeploy,List<SMSCollection> collections)
         {
             Thread.Sleep(1000);
             return true;
         }
 
-        public bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+        public bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections)
         {
             Thread.Sleep(1000);
             return true;

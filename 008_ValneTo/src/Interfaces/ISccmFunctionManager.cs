@@ -14,7 +14,7 @@ namespace ValneTo.Interfaces
         #endregion
 
         #region -- Group --
-        List<SMSCollection> GetGroups(CollectionType ct);
+        List<SMSCollection> GetGroups(CollectionType collectionType);
         #endregion
 
         #region -- Deploy Task Sequence --
@@ -27,9 +27,9 @@ namespace ValneTo.Interfaces
 
         void PrintConfigItemScript(BaselineConfigurationItem baseline);
 
-        bool CreateBriveriaEnrollBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId);
+        bool CreateBriveriaEnrollBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections);
 
-        bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId);
+        bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections);
 
         BaselineInfo GetEnrollBaseLineInfo(BaselineConfigurationItem baseline);
 

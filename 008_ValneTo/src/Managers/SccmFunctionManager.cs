@@ -35,9 +35,9 @@ namespace ValneTo.Managers
             return _basicSnippets.GetTaskSequenceNameList();
         }
 
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            return _basicSnippets.GetGroups(ct);
+            return _basicSnippets.GetGroups(collectionType);
         }
 
         public bool DeployTaskSequence(string taskSequencePackageName, string collectionId)
@@ -56,15 +56,15 @@ namespace ValneTo.Managers
         }
 
         // create an enroll biosSetting baseline with biosSetting json file.
-        public bool CreateBriveriaEnrollBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+        public bool CreateBriveriaEnrollBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections)
         {
-            return _basicSnippets.CreateBriveriaEnrollBaseline(baselineName, setBaselineInfo, isDeploy, collectionId);
+            return _basicSnippets.CreateBriveriaEnrollBaseline(baselineName, setBaselineInfo, isDeploy, collections);
         }
 
         // change an enroll bios baselines.
-        public bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+        public bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections)
         {
-            return _basicSnippets.ChangeBriveriaEnrollBaseline(baseline, setBaselineInfo, isDeploy, collectionId);
+            return _basicSnippets.ChangeBriveriaEnrollBaseline(baseline, setBaselineInfo, isDeploy, collections);
         }
 
         // get an enroll baseline and parse the script from it.
@@ -73,16 +73,14 @@ namespace ValneTo.Managers
             BaselineInfo baselineInfo = new BaselineInfo();
             try
             {
-                List<ConfigurationItem> configItemList = new List<ConfigurationItem>();
-                _basicSnippets.GetConfigurationItemListFromBaseline(baseline, out configItemList);
+                _basicSnippets.GetConfigurationItemListFromBaseline(baseline, out List<ConfigurationItem> configItemList);
 
-                foreach (ConfigurationItem item in configItemList)
+                foreach (ConfigurationItem configItem in configItemList)
                 {
-                    foreach (SimpleSetting item2 in item.Settings.ChildSimpleSettings)
+                    foreach (SimpleSetting setting in configItem.Settings.ChildSimpleSettings)
                     {
-                        if (item2 is ScriptSetting)
+                        if (setting is ScriptSetting scriptSetting)
                         {
-                            ScriptSetting scriptSetting = (ScriptSetting)item2;
                             string[] lines = scriptSetting.DiscoveryScript.Script.Split(new string[] { "\n" }, StringSplitOptions.None);
                             return new BriveriaScriptParser().GetEnrollBaseLineInfo(lines);
                         }
@@ -100,16 +98,14 @@ namespace ValneTo.Managers
         // print config item script
         public void PrintConfigItemScript(BaselineConfigurationItem baseline)
         {
-            List<ConfigurationItem> configItemList = new List<ConfigurationItem>();
-            _basicSnippets.GetConfigurationItemListFromBaseline(baseline, out configItemList);
+            _basicSnippets.GetConfigurationItemListFromBaseline(baseline, out List<ConfigurationItem> configItemList);
 
-            foreach (ConfigurationItem item in configItemList)
+            foreach (ConfigurationItem configItem in configItemList)
             {
-                foreach (SimpleSetting item2 in item.Settings.ChildSimpleSettings)
+                foreach (SimpleSetting setting in configItem.Settings.ChildSimpleSettings)
                 {
-                    if (item2 is ScriptSetting)
+                    if (setting is ScriptSetting scriptSetting)
                     {
-                        ScriptSetting scriptSetting = (ScriptSetting)item2;
                         LogTool.Log("==========Script start===========");
 
                         string[] lines = scriptSetting.DiscoveryScript.Script.Split(new string[] { "\n" }, StringSplitOptions.None);
@@ -120,10 +116,10 @@ namespace ValneTo.Managers
 
                         LogTool.Log("==========Script end===========");
 
-                        Dictionary<string, string> aa = new BriveriaScriptParser().ParseVariables(lines);
-                        foreach (var a in aa)
+                        Dictionary<string, string> variables = new BriveriaScriptParser().ParseVariables(lines);
+                        foreach (var variable in variables)
                         {
-                            LogTool.Log("variable:" + a.Key + ", value:" + (BriveriaScriptParser.PasswordVariables.Contains(a.Key) ? "***" : a.Value));
+                            LogTool.Log("variable:" + variable.Key + ", value:" + (BriveriaScriptParser.PasswordVariables.Contains(variable.Key) ? "***" : variable.Value));
                         }
                     }
                 }
