@@ -106,7 +106,7 @@ namespace ValneTo.ViewModel
                 OnPropertyChanged(nameof(SelectedPasswordType));
                 OnPropertyChanged(nameof(IsSelectedPwEdit));
                 OnPropertyChanged(nameof(IsSelectedClearBios));
-                OnPropertyChanged(nameof(InfoCreateTypeStr));
+                OnPropertyChanged(nameof(InfoPasswordTypeStr));
                 OnPropertyChanged(nameof(IsEditPasswordNextEnabled));
                 OnPropertyChanged(nameof(IsInformationNextEnabled));
                 RaiseSingingKeyStatus();
@@ -352,7 +352,7 @@ namespace ValneTo.ViewModel
             }
         }
         public string InfoBaseline => SelectedCreateBaselineType == CreateType.New ? NewBaselineName : SelectedBaseline?.Content;
-        public string InfoCreateTypeStr
+        public string InfoPasswordTypeStr
         {
             get
             {
@@ -483,14 +483,14 @@ namespace ValneTo.ViewModel
                 await Task.Delay(100);
                 foreach (var item in newList)
                 {
-                    var tmpItem = new BaselineViewModel(item);
+                    var baselineViewModel = new BaselineViewModel(item);
                     _dispatcherService.Dispatch(() =>
                     {
-                        BaselineList.Add(tmpItem);
+                        BaselineList.Add(baselineViewModel);
                     });
                     if (!string.IsNullOrEmpty(oriSelectID) && oriSelectID == item.LogicalName)
                     {
-                        SelectedBaseline = tmpItem;
+                        SelectedBaseline = baselineViewModel;
                     }
                 }
                 SetFilterOfBaselineSearchResult();
@@ -706,15 +706,15 @@ namespace ValneTo.ViewModel
         {
             try
             {
-                var tmp = _sccmFunctionManager.GetEnrollBaseLineInfo(baselineItem);
-                _selectedPasswordType = tmp.SelectedPasswordType;
-                _currBiosPassword = tmp.CurrentPassword;
-                _newBiosPassword = _confirmBiosPassword = tmp.NewPassword;
-                _selectedSigningKeyType = tmp.SelectedSignKeyType;
-                _signingKeyBiosPassword = tmp.SignPassword;
-                _signingKeyFilePath = tmp.SignKeyFile;
+                var baselineInfo = _sccmFunctionManager.GetEnrollBaseLineInfo(baselineItem);
+                _selectedPasswordType = baselineInfo.SelectedPasswordType;
+                _currBiosPassword = baselineInfo.CurrentPassword;
+                _newBiosPassword = _confirmBiosPassword = baselineInfo.NewPassword;
+                _selectedSigningKeyType = baselineInfo.SelectedSignKeyType;
+                _signingKeyBiosPassword = baselineInfo.SignPassword;
+                _signingKeyFilePath = baselineInfo.SignKeyFile;
                 _keyFilePassword = "";
-                _setBaselineInfo = tmp;
+                _setBaselineInfo = baselineInfo;
             }
             catch (Exception ex)
             {
