@@ -31,7 +31,7 @@ namespace ValneTo.View
 
             // Generation runs on a thread-pool thread and is not awaited, so Loaded returns at
             // once and the UI thread is not blocked.
-            var task = Task.Run(async () =>
+            Task.Run(async () =>
             {
                 await _viewModelLocator.MainPresentation.StartGenerateProcess();
 

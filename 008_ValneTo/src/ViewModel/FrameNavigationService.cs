@@ -45,7 +45,7 @@ namespace ValneTo.ViewModel
 
         public void NavigateTo(Uri navigateTargetUri, CultureInfo cultureInfo, object parameter)
         {
-            Frame mFrame = ((Application.Current.MainWindow as MainWindow).ContentFrame as Frame);
+            Frame mFrame = (Application.Current.MainWindow as MainWindow).ContentFrame;
 
             if (navigateTargetUri == null)
             {
