@@ -47,10 +47,10 @@ namespace ValneTo
             LogTool.Log("fullName: " + fullName, "OnStartup");
             LogTool.Log("domainName: " + domainName, "OnStartup");
 
-            var f = System.Environment.GetEnvironmentVariable("SCCMFake");
+            var fakeSetting = System.Environment.GetEnvironmentVariable("SCCMFake");
             // Only "true" in any letter case turns fake mode on; an unset variable or any other
             // value leaves it off.
-            _isFake = (f?.ToUpperInvariant() == "TRUE");
+            _isFake = (fakeSetting?.ToUpperInvariant() == "TRUE");
 
             // This process's own executable path supplies AppFolder.
             string ExecPath = System.Environment.ProcessPath;

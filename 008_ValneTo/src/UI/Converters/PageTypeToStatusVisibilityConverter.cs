@@ -12,31 +12,30 @@ namespace ValneTo.UI.Converters
         {
             string para = (string)parameter;
             PageType pageType = (PageType)value;
-            string pageTypeName = ((PageType)value).ToString();
 
-            string returnPageTypeName = "";
-            string returnPageTypeKind = "";
+            string stepPageTypeName = "";
+            string markKind = "";
 
             Visibility arrowVisibility = Visibility.Visible;
             Visibility checkedVisibility = Visibility.Hidden;
 
             if (!string.IsNullOrEmpty(para))
             {
-                string[] returnArrayString = para.Split('|');
-                returnPageTypeName = returnArrayString[0];
-                returnPageTypeKind = returnArrayString[1];
+                string[] parameterParts = para.Split('|');
+                stepPageTypeName = parameterParts[0];
+                markKind = parameterParts[1];
             }
 
-            PageType returnPageType;
-            Enum.TryParse(returnPageTypeName, out returnPageType);
+            PageType stepPageType;
+            Enum.TryParse(stepPageTypeName, out stepPageType);
 
-            if (pageType > returnPageType)
+            if (pageType > stepPageType)
             {
                 arrowVisibility = Visibility.Hidden;
                 checkedVisibility = Visibility.Visible;
             }
 
-            if (returnPageTypeKind == "Checked")
+            if (markKind == "Checked")
                 return checkedVisibility;
             else
                 return arrowVisibility;
