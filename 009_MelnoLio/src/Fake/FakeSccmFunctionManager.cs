@@ -42,9 +42,9 @@ namespace MelnoLio.Fake
         /// Device and user groups reuse the collection IDs "1" to "3", so an ID alone does not tell
         /// the two kinds apart.
         /// </summary>
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            if (ct == CollectionType.Device)
+            if (collectionType == CollectionType.Device)
             {
                 return new List<SMSCollection>
                 {
@@ -148,7 +148,7 @@ namespace MelnoLio.Fake
         /// arguments.
         /// </summary>
         public bool CreateBriveriaBiosSettingBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy,
-            List<SMSCollection> collectionId)
+            List<SMSCollection> collections)
         {
             Thread.Sleep(1000);
             return true;
@@ -159,7 +159,7 @@ namespace MelnoLio.Fake
         /// arguments.
         /// </summary>
         public bool ChangeBriveriaBiosSettingBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy,
-            List<SMSCollection> collectionId)
+            List<SMSCollection> collections)
         {
             Thread.Sleep(1000);
             return true;

@@ -13,7 +13,7 @@ namespace MelnoLio.Interfaces
     public interface ISccmFunctionManager
     {
         List<string> GetTaskSequenceNameList();
-        List<SMSCollection> GetGroups(CollectionType ct);
+        List<SMSCollection> GetGroups(CollectionType collectionType);
         bool DeployTaskSequence(string taskSequencePackageName, string collectionId);
         List<BaselineConfigurationItem> GetAllConfigurationBaselines();
         void PrintConfigItemScript(BaselineConfigurationItem baseline);
@@ -21,12 +21,12 @@ namespace MelnoLio.Interfaces
         /// isDeploy selects whether the new baseline is also deployed to the given collections.
         /// </summary>
         bool CreateBriveriaBiosSettingBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy,
-            List<SMSCollection> collectionId);
+            List<SMSCollection> collections);
         /// <summary>
         /// Same as create but updates an existing baseline instead of naming a new one.
         /// </summary>
         bool ChangeBriveriaBiosSettingBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy,
-            List<SMSCollection> collectionId);
+            List<SMSCollection> collections);
         BaselineInfo GetEnrollBaseLineInfo(BaselineConfigurationItem baseline);
 
     }

@@ -28,9 +28,9 @@ namespace MelnoLio.Managers
             return _basicSnippets.GetTaskSequenceNameList();
         }
 
-        public List<SMSCollection> GetGroups(CollectionType ct)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
-            return _basicSnippets.GetGroups(ct);
+            return _basicSnippets.GetGroups(collectionType);
         }
 
         public bool DeployTaskSequence(string taskSequencePackageName, string collectionId)
@@ -44,15 +44,15 @@ namespace MelnoLio.Managers
         }
 
         // create a biosSetting baseline with biosSetting json file.
-        public bool CreateBriveriaBiosSettingBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+        public bool CreateBriveriaBiosSettingBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections)
         {
-            return _basicSnippets.CreateBriveriaEnrollBaseline(baselineName, setBaselineInfo, isDeploy, collectionId);
+            return _basicSnippets.CreateBriveriaEnrollBaseline(baselineName, setBaselineInfo, isDeploy, collections);
         }
 
         // change a biosSetting baseline.
-        public bool ChangeBriveriaBiosSettingBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+        public bool ChangeBriveriaBiosSettingBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections)
         {
-            return _basicSnippets.ChangeBriveriaEnrollBaseline(baseline, setBaselineInfo, isDeploy, collectionId);
+            return _basicSnippets.ChangeBriveriaEnrollBaseline(baseline, setBaselineInfo, isDeploy, collections);
         }
 
         // get an enroll baseline and parse the script from it.
@@ -66,11 +66,10 @@ namespace MelnoLio.Managers
 
                 foreach (ConfigurationItem item in configItemList)
                 {
-                    foreach (SimpleSetting item2 in item.Settings.ChildSimpleSettings)
+                    foreach (SimpleSetting setting in item.Settings.ChildSimpleSettings)
                     {
-                        if (item2 is ScriptSetting)
+                        if (setting is ScriptSetting scriptSetting)
                         {
-                            ScriptSetting scriptSetting = (ScriptSetting)item2;
                             string[] lines = scriptSetting.DiscoveryScript.Script.Split(new string[] { "\n" }, StringSplitOptions.None);
                             return new BriveriaScriptParser().GetEnrollBaseLineInfo(lines);
                         }
@@ -93,11 +92,10 @@ namespace MelnoLio.Managers
 
             foreach (ConfigurationItem item in configItemList)
             {
-                foreach (SimpleSetting item2 in item.Settings.ChildSimpleSettings)
+                foreach (SimpleSetting setting in item.Settings.ChildSimpleSettings)
                 {
-                    if (item2 is ScriptSetting)
+                    if (setting is ScriptSetting scriptSetting)
                     {
-                        ScriptSetting scriptSetting = (ScriptSetting)item2;
                         LogTool.Log("==========Script start===========");
 
                         string[] lines = scriptSetting.DiscoveryScript.Script.Split(new string[] { "\n" }, StringSplitOptions.None);
@@ -108,10 +106,10 @@ namespace MelnoLio.Managers
 
                         LogTool.Log("==========Script end===========");
 
-                        Dictionary<string, string> aa = new BriveriaScriptParser().ParseVariables(lines);
-                        foreach (var a in aa)
+                        Dictionary<string, string> variables = new BriveriaScriptParser().ParseVariables(lines);
+                        foreach (var variable in variables)
                         {
-                            LogTool.Log("variable:" + a.Key + ", value:" + (BriveriaScriptParser.PasswordVariables.Contains(a.Key) ? "***" : a.Value));
+                            LogTool.Log("variable:" + variable.Key + ", value:" + (BriveriaScriptParser.PasswordVariables.Contains(variable.Key) ? "***" : variable.Value));
                         }
                     }
                 }
