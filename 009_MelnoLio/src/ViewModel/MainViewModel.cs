@@ -93,17 +93,15 @@ namespace MelnoLio.ViewModel
             {
                 LogTool.Log("set SelectedBaseline", "SelectedBaseline");
                 _selectedBaseline = value;
-                string str = "";
+                string logicalName = "";
                 if (value != null && value.BaselineItem != null)
                 {
-                    // The cast assumes every BaselineItem is a ConfigurationItem; any other type
-                    // throws here, inside the setter.
-                    str = ((ConfigurationItem)_selectedBaseline.BaselineItem).LogicalName;
-                    LogTool.Log("SelectedBaseline logicName:" + str, "SelectedBaseline");
-                    if (_selectBaselineLogicName != str)
+                    logicalName = _selectedBaseline.BaselineItem.LogicalName;
+                    LogTool.Log("SelectedBaseline logicName:" + logicalName, "SelectedBaseline");
+                    if (_selectBaselineLogicName != logicalName)
                     {
                         ReloadBaselineInfo(_selectedBaseline.BaselineItem);
-                        _selectBaselineLogicName = str;
+                        _selectBaselineLogicName = logicalName;
                     }
                 }
                 OnPropertyChanged("SelectedBaseline");
@@ -339,20 +337,19 @@ namespace MelnoLio.ViewModel
             {
                 // Joins the group names with ", ", e.g. "Sales, Lab PCs". A group whose name is
                 // empty adds no separator while nothing precedes it.
-                string str = "";
-                StringBuilder sb = new StringBuilder();
+                string groupNames = "";
                 foreach (SMSCollection collection in SelectDeployGroupList)
                 {
-                    if (!string.IsNullOrEmpty(str))
+                    if (!string.IsNullOrEmpty(groupNames))
                     {
-                        str = str + ", " + collection.Name;
+                        groupNames = groupNames + ", " + collection.Name;
                     }
                     else
                     {
-                        str = str + collection.Name;
+                        groupNames = groupNames + collection.Name;
                     }
                 }
-                return str;
+                return groupNames;
             }
         }
         public bool IsDeployNextEnabled
@@ -464,7 +461,7 @@ namespace MelnoLio.ViewModel
             {
                 // The logical name is taken before the list is cleared, so the same baseline can
                 // be selected again once the refreshed items are added.
-                string oriSelectID = SelectedBaseline==null?"": ((ConfigurationItem)SelectedBaseline.BaselineItem).LogicalName;
+                string oriSelectLogicalName = SelectedBaseline==null?"": SelectedBaseline.BaselineItem.LogicalName;
 
                 _dispatcherService.Dispatch(() =>
                 {
@@ -477,19 +474,19 @@ namespace MelnoLio.ViewModel
 
                 foreach (var item in newList)
                 {
-                    BaselineViewModel iv = new BaselineViewModel(item);
+                    BaselineViewModel baselineViewModel = new BaselineViewModel(item);
 
                     _dispatcherService.Dispatch(() => {
-                        BaselineList.Add(iv);
+                        BaselineList.Add(baselineViewModel);
                     }
                     );
-                    if (!string.IsNullOrEmpty(oriSelectID))
+                    if (!string.IsNullOrEmpty(oriSelectLogicalName))
                     {
-                        if (oriSelectID == item.LogicalName)
+                        if (oriSelectLogicalName == item.LogicalName)
                         {
                             // Reselecting goes through the setter; because the logical name
                             // matches the cached one, saved info is not reloaded.
-                            SelectedBaseline = iv;
+                            SelectedBaseline = baselineViewModel;
                         }
                     }
                 }
@@ -632,11 +629,11 @@ namespace MelnoLio.ViewModel
                         try
                         {
                             byte[] binaryData = Convert.FromBase64String(item.value);
-                            BitmapImage bi = new BitmapImage();
-                            bi.BeginInit();
-                            bi.StreamSource = new MemoryStream(binaryData);
-                            bi.EndInit();
-                            LogoBitmapImage = bi;
+                            BitmapImage logoImage = new BitmapImage();
+                            logoImage.BeginInit();
+                            logoImage.StreamSource = new MemoryStream(binaryData);
+                            logoImage.EndInit();
+                            LogoBitmapImage = logoImage;
                             OnPropertyChanged("LogoBitmapImage");
                             IsShowChangLogo = true;
                         }
