@@ -125,7 +125,7 @@ namespace MelnoLio.Fake
         /// </summary>
         public BaselineInfo GetEnrollBaseLineInfo(BaselineConfigurationItem baseline)
         {
-            BaselineInfo info = new BaselineInfo()
+            return new BaselineInfo()
             {
                 SelectedPasswordType = PasswordType.Skip,
                 CurrentPassword = "2222222",
@@ -139,8 +139,6 @@ namespace MelnoLio.Fake
                 BiosSettingModel = "B9403CVA",
                 ShareFolderPath = @"C:\FakeShareFolder"
             };
-            
-            return info;
         }
 
         /// <summary>
