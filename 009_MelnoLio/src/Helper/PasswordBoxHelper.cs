@@ -12,8 +12,7 @@ namespace MelnoLio.Helper
             new PropertyMetadata(null, OnBoundPasswordChanged));
         public static string GetBoundPassword(DependencyObject d)
         {
-            var value = d.GetValue(BoundPasswordProperty);
-            return (string)value;
+            return (string)d.GetValue(BoundPasswordProperty);
         }
         public static void SetBoundPassword(DependencyObject d, string value)
         {

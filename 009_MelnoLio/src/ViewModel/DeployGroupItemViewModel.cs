@@ -6,9 +6,9 @@ namespace MelnoLio.ViewModel
     {
         private bool _isSelected;
 
-        public DeployGroupItemViewModel(SMSCollection dg)
+        public DeployGroupItemViewModel(SMSCollection deployGroup)
         {
-            DeployGroupInfo = dg;
+            DeployGroupInfo = deployGroup;
         }
 
         public SMSCollection DeployGroupInfo { get; set; }

@@ -32,7 +32,7 @@ namespace MelnoLio.ViewModel
             set
             {
                 _searchText = value;
-                SetFilterOfAppSearchResult();
+                SetFilterOfGroupSearchResult();
             }
         }
         public CommunityToolkit.Mvvm.Input.RelayCommand CmdConfirm { get; set; }
@@ -42,38 +42,38 @@ namespace MelnoLio.ViewModel
             UserCollections.Clear();
             foreach (var item in _sccmManager.GetGroups(CollectionType.User))
             {
-                var check = false;
-                foreach (var _confirm in ConfirmSelectDeployUserGroupList)
+                var isConfirmed = false;
+                foreach (var confirmedGroup in ConfirmSelectDeployUserGroupList)
                 {
-                    if (_confirm.CollectionID == item.CollectionID)
+                    if (confirmedGroup.CollectionID == item.CollectionID)
                     {
-                        check = true;
+                        isConfirmed = true;
                         break;
                     }
                 }
 
                 UserCollections.Add(new DeployGroupItemViewModel(item)
                 {
-                    IsSelected = check
+                    IsSelected = isConfirmed
                 });
             }
 
             DeviceCollections.Clear();
             foreach (var item in _sccmManager.GetGroups(CollectionType.Device))
             {
-                var check = false;
-                foreach (var _confirm in ConfirmSelectDeployDeviceGroupList)
+                var isConfirmed = false;
+                foreach (var confirmedGroup in ConfirmSelectDeployDeviceGroupList)
                 {
-                    if (_confirm.CollectionID == item.CollectionID)
+                    if (confirmedGroup.CollectionID == item.CollectionID)
                     {
-                        check = true;
+                        isConfirmed = true;
                         break;
                     }
                 }
 
                 DeviceCollections.Add(new DeployGroupItemViewModel(item)
                 {
-                    IsSelected = check
+                    IsSelected = isConfirmed
                 });
             }
 
@@ -106,7 +106,7 @@ namespace MelnoLio.ViewModel
             ActConfirm.Invoke();
         }
 
-        private void SetFilterOfAppSearchResult()
+        private void SetFilterOfGroupSearchResult()
         {
             IEnumerable<DeployGroupItemViewModel> userItems = UserCollections;
             IEnumerable<DeployGroupItemViewModel> deviceItems = DeviceCollections;

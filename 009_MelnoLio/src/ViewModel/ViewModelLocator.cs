@@ -57,8 +57,7 @@ namespace MelnoLio.ViewModel
         public static ViewModelLocator GetViewModelLocator()
         {
             var resources = Application.Current.Resources;
-            ViewModelLocator locator = resources["Locator"] as ViewModelLocator;
-            return locator;
+            return resources["Locator"] as ViewModelLocator;
         }
     }
 }
