@@ -6,9 +6,9 @@ namespace IxveTix.ViewModel
     {
         private bool _isSelected;
 
-        public DeployGroupItemViewModel(SMSCollection deployGroupInfo)
+        public DeployGroupItemViewModel(SMSCollection deployGroup)
         {
-            DeployGroupInfo = deployGroupInfo;
+            DeployGroupInfo = deployGroup;
         }
 
         public SMSCollection DeployGroupInfo { get; set; }

@@ -40,7 +40,7 @@ namespace IxveTix.ViewModel
             set
             {
                 _searchText = value;
-                SetFilterOfAppSearchResult();
+                SetFilterOfDistributionPointSearchResult();
                 OnPropertyChanged(nameof(SearchText));
             }
         }
@@ -113,7 +113,7 @@ namespace IxveTix.ViewModel
             }
         }
 
-        private void SetFilterOfAppSearchResult()
+        private void SetFilterOfDistributionPointSearchResult()
         {
             IEnumerable<DistributionPointItemViewModel> filteredItems = DistributionPointCollections;
             if (!string.IsNullOrEmpty(SearchText))

@@ -32,7 +32,7 @@ namespace BrameBex.ViewModel
             set
             {
                 _searchText = value;
-                SetFilterOfAppSearchResult();
+                SetFilterOfGroupSearchResult();
             }
         }
         public CommunityToolkit.Mvvm.Input.RelayCommand CmdConfirm { get; set; }
@@ -106,7 +106,7 @@ namespace BrameBex.ViewModel
             ActConfirm.Invoke();
         }
 
-        private void SetFilterOfAppSearchResult()
+        private void SetFilterOfGroupSearchResult()
         {
             IEnumerable<DeployGroupItemViewModel> userItems = UserCollections;
             IEnumerable<DeployGroupItemViewModel> deviceItems = DeviceCollections;

@@ -42,38 +42,38 @@ namespace ValneTo.ViewModel
             UserCollections.Clear();
             foreach (var item in _sccmManager.GetGroups(CollectionType.User))
             {
-                var isSelected = false;
+                var isConfirmed = false;
                 foreach (var confirmedGroup in ConfirmSelectDeployUserGroupList)
                 {
                     if (confirmedGroup.CollectionID == item.CollectionID)
                     {
-                        isSelected = true;
+                        isConfirmed = true;
                         break;
                     }
                 }
 
                 UserCollections.Add(new DeployGroupItemViewModel(item)
                 {
-                    IsSelected = isSelected
+                    IsSelected = isConfirmed
                 });
             }
 
             DeviceCollections.Clear();
             foreach (var item in _sccmManager.GetGroups(CollectionType.Device))
             {
-                var isSelected = false;
+                var isConfirmed = false;
                 foreach (var confirmedGroup in ConfirmSelectDeployDeviceGroupList)
                 {
                     if (confirmedGroup.CollectionID == item.CollectionID)
                     {
-                        isSelected = true;
+                        isConfirmed = true;
                         break;
                     }
                 }
 
                 DeviceCollections.Add(new DeployGroupItemViewModel(item)
                 {
-                    IsSelected = isSelected
+                    IsSelected = isConfirmed
                 });
             }
 

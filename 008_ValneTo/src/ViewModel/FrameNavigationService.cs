@@ -45,24 +45,24 @@ namespace ValneTo.ViewModel
 
         public void NavigateTo(Uri navigateTargetUri, CultureInfo cultureInfo, object parameter)
         {
-            Frame mFrame = (Application.Current.MainWindow as MainWindow).ContentFrame;
+            Frame frame = (Application.Current.MainWindow as MainWindow).ContentFrame;
 
             if (navigateTargetUri == null)
             {
-                navigateTargetUri = mFrame.CurrentSource;
+                navigateTargetUri = frame.CurrentSource;
             }
 
-            ClearHistory(mFrame);
+            ClearHistory(frame);
 
-            mFrame.FlowDirection = cultureInfo.TwoLetterISOLanguageName.Equals("he", StringComparison.OrdinalIgnoreCase) ||
+            frame.FlowDirection = cultureInfo.TwoLetterISOLanguageName.Equals("he", StringComparison.OrdinalIgnoreCase) ||
                                    cultureInfo.TwoLetterISOLanguageName.Equals("ar", StringComparison.OrdinalIgnoreCase)
                                        ? FlowDirection.RightToLeft
                                        : FlowDirection.LeftToRight;
 
-            if (mFrame != null)
+            if (frame != null)
             {
                 CurrentPage = PageUriToPageType(navigateTargetUri);
-                mFrame.Navigate(navigateTargetUri, parameter);
+                frame.Navigate(navigateTargetUri, parameter);
             }
         }
         private void ClearHistory(Frame frame)

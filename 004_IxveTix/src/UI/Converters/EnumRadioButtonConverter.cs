@@ -17,9 +17,9 @@ namespace IxveTix.UI.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var check = (bool) value;
+            var isChecked = (bool) value;
 
-            return check == false ? Binding.DoNothing : Enum.Parse(targetType, (string)parameter);
+            return isChecked == false ? Binding.DoNothing : Enum.Parse(targetType, (string)parameter);
         }
     }
 }

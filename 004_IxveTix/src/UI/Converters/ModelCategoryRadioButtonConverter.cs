@@ -20,11 +20,11 @@ namespace IxveTix.UI.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var check = (bool) value;
+            var isChecked = (bool) value;
 
             Enum.TryParse((string)parameter, out ModelCategory category);
 
-            return check == false ? Binding.DoNothing : category;
+            return isChecked == false ? Binding.DoNothing : category;
         }
     }
 }
