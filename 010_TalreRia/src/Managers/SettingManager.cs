@@ -16,10 +16,10 @@ namespace TalreRia.Managers
 
         public string GetDriverSourceFolderPath()
         {
-            string driverSourceFolder = "BriveriaSccmShare\\DriverSource";
+            string driverSourceFolder = ConfigINI.valueDefaultDriverSourceFolder;
             try
             {
-                driverSourceFolder = ConfigINIFile.IniReadStringValue("BRIVERIASccmPlugin", "DriverSourceFolder");
+                driverSourceFolder = ConfigINIFile.IniReadStringValue(ConfigINI.SectionTool, ConfigINI.KeyDriverSourceFolder);
             }
             catch (Exception ex)
             {
@@ -31,10 +31,10 @@ namespace TalreRia.Managers
 
         public string GetDriverPackageSourceFolderPath()
         {
-            string driverSourceFolder = "BriveriaSccmShare\\PackageSource";
+            string driverSourceFolder = ConfigINI.valueDefaultDriverPackageSourceForder;
             try
             {
-                driverSourceFolder = ConfigINIFile.IniReadStringValue("BRIVERIASccmPlugin", "DriverPackageSourceForder");
+                driverSourceFolder = ConfigINIFile.IniReadStringValue(ConfigINI.SectionTool, ConfigINI.KeyDriverPackageSourceForder);
             }
             catch (Exception ex)
             {
@@ -46,47 +46,47 @@ namespace TalreRia.Managers
 
         public string GetSoftwarePackageSourceFolderPath()
         {
-            string driverSourceFolder = "BriveriaSccmShare\\SoftwarePackageSource";
+            string sourceFolder = ConfigINI.valueDefaultSoftwarePackageSourceForder;
             try
             {
-                driverSourceFolder = ConfigINIFile.IniReadStringValue("BRIVERIASccmPlugin", "SoftwarePackageSourceForder");
+                sourceFolder = ConfigINIFile.IniReadStringValue(ConfigINI.SectionTool, ConfigINI.KeySoftwarePackageSourceForder);
             }
             catch (Exception ex)
             {
                 LogTool.Log(ex.Message, "GetSoftwarePackageSourceFolderPath");
             }
 
-            return Path.Combine(GlobalVariable.SccmServerShareRoot, driverSourceFolder);
+            return Path.Combine(GlobalVariable.SccmServerShareRoot, sourceFolder);
         }
 
         public string GetBiosUpdateSourceFolderPath()
         {
-            string driverSourceFolder = "BriveriaSccmShare\\BiosUpdateSource";
+            string sourceFolder = ConfigINI.valueDefaultBiosUpdateSourceFolder;
             try
             {
-                driverSourceFolder = ConfigINIFile.IniReadStringValue("BRIVERIASccmPlugin", "BiosUpdateSourceFolder");
+                sourceFolder = ConfigINIFile.IniReadStringValue(ConfigINI.SectionTool, ConfigINI.KeyBiosUpdateSourceFolder);
             }
             catch (Exception ex)
             {
                 LogTool.Log(ex.Message, "GetBiosUpdateSourceFolderPath");
             }
 
-            return Path.Combine(GlobalVariable.SccmServerShareRoot, driverSourceFolder);
+            return Path.Combine(GlobalVariable.SccmServerShareRoot, sourceFolder);
         }
 
         public string GetBiosSettingSourceFolderPath()
         {
-            string driverSourceFolder = "BriveriaSccmShare\\BiosSetting";
+            string sourceFolder = ConfigINI.valueDefaultBiosSettingSourceFolder;
             try
             {
-                driverSourceFolder = ConfigINIFile.IniReadStringValue("BRIVERIASccmPlugin", "BiosSettingSourceFolder");
+                sourceFolder = ConfigINIFile.IniReadStringValue(ConfigINI.SectionTool, ConfigINI.KeyBiosSettingSourceFolder);
             }
             catch (Exception ex)
             {
                 LogTool.Log(ex.Message, "GetBiosSettingSourceFolderPath");
             }
 
-            return Path.Combine(GlobalVariable.SccmServerShareRoot, driverSourceFolder);
+            return Path.Combine(GlobalVariable.SccmServerShareRoot, sourceFolder);
         }
 
         private void CreateIni()
@@ -94,24 +94,24 @@ namespace TalreRia.Managers
             try
             {
                 // Create Config.ini
-                var configp = new FileInfo(Path.Combine(GlobalVariable.AppFolder, "Config.ini"));
-                LogTool.Log("config path:" + configp.FullName, "CreateIni");
+                var configFile = new FileInfo(Path.Combine(GlobalVariable.AppFolder, "Config.ini"));
+                LogTool.Log("config path:" + configFile.FullName, "CreateIni");
                 try //這邊加 TRY 是為了開啟新版本應用程式不要進來判斷，運行舊版本應用程式時，因會刪除新版本用的新key，造成不正常，先用TRY CATCH 解掉
                 {
-                    ConfigINIFile = new IniControl(configp.FullName);
-                    int confVersion = ConfigINIFile.IniReadIntValue("BRIVERIASccmPlugin", "Version");
+                    ConfigINIFile = new IniControl(configFile.FullName);
+                    int confVersion = ConfigINIFile.IniReadIntValue(ConfigINI.SectionTool, ConfigINI.KeyVer);
 
                     int version = 0;
-                    if (Int32.TryParse("6", out version))
+                    if (Int32.TryParse(ConfigINI.valueDefaultVer, out version))
                     {
                         if (version > confVersion)  //版本號碼有變動時，按需求把所記錄位置更改，因為讀時並未加上未讀取到ini時應有預設值，所以先以此來寫入
                         {
-                            ConfigINIFile.IniWriteValue("BRIVERIASccmPlugin", "DriverSourceFolder", "BriveriaSccmShare\\DriverSource");
-                            ConfigINIFile.IniWriteValue("BRIVERIASccmPlugin", "DriverPackageSourceForder", "BriveriaSccmShare\\PackageSource");
-                            ConfigINIFile.IniWriteValue("BRIVERIASccmPlugin", "SoftwarePackageSourceForder", "BriveriaSccmShare\\SoftwarePackageSource");
-                            ConfigINIFile.IniWriteValue("BRIVERIASccmPlugin", "BiosUpdateSourceFolder", "BriveriaSccmShare\\BiosUpdateSource");
-                            ConfigINIFile.IniWriteValue("BRIVERIASccmPlugin", "BiosSettingSourceFolder", "BriveriaSccmShare\\BiosSetting");
-                            ConfigINIFile.IniWriteValue("BRIVERIASccmPlugin", "Version", "6");
+                            ConfigINIFile.IniWriteValue(ConfigINI.SectionTool, ConfigINI.KeyDriverSourceFolder, ConfigINI.valueDefaultDriverSourceFolder);
+                            ConfigINIFile.IniWriteValue(ConfigINI.SectionTool, ConfigINI.KeyDriverPackageSourceForder, ConfigINI.valueDefaultDriverPackageSourceForder);
+                            ConfigINIFile.IniWriteValue(ConfigINI.SectionTool, ConfigINI.KeySoftwarePackageSourceForder, ConfigINI.valueDefaultSoftwarePackageSourceForder);
+                            ConfigINIFile.IniWriteValue(ConfigINI.SectionTool, ConfigINI.KeyBiosUpdateSourceFolder, ConfigINI.valueDefaultBiosUpdateSourceFolder);
+                            ConfigINIFile.IniWriteValue(ConfigINI.SectionTool, ConfigINI.KeyBiosSettingSourceFolder, ConfigINI.valueDefaultBiosSettingSourceFolder);
+                            ConfigINIFile.IniWriteValue(ConfigINI.SectionTool, ConfigINI.KeyVer, ConfigINI.valueDefaultVer);
                         }
                     }
                 }
