@@ -297,11 +297,11 @@ namespace TalreRia.Managers
                 }
             }
 
-            foreach (DriverCategory useCase in Enum.GetValues(typeof(DriverCategory)))
+            foreach (DriverCategory category in Enum.GetValues(typeof(DriverCategory)))
             {
-                if (!response.ContainsKey(useCase))
+                if (!response.ContainsKey(category))
                 {
-                    response.Add(useCase, 0);
+                    response.Add(category, 0);
                 }
             }
 
@@ -321,8 +321,8 @@ namespace TalreRia.Managers
 
             string token = response.Access;
 
-            string body2 = client.Get(GetSupportedOSListUrl, Query, token);
-            List<string> supportList = JsonConvert.DeserializeObject<List<string>>(body2);
+            string supportListBody = client.Get(GetSupportedOSListUrl, Query, token);
+            List<string> supportList = JsonConvert.DeserializeObject<List<string>>(supportListBody);
 
             foreach (SupportedOS os in Enum.GetValues(typeof(SupportedOS)))
             {
@@ -455,9 +455,9 @@ namespace TalreRia.Managers
         private string ConcatAllCategory()
         {
             string detail = "";
-            foreach (DriverCategory unit in Enum.GetValues(typeof(DriverCategory)))
+            foreach (DriverCategory driverCategory in Enum.GetValues(typeof(DriverCategory)))
             {
-                detail = detail + "&category=" + unit.GetDescriptionText();
+                detail = detail + "&category=" + driverCategory.GetDescriptionText();
             }
 
             return detail;
@@ -485,9 +485,9 @@ namespace TalreRia.Managers
         private string ConcatCategory(List<DriverCategory> category)
         {
             string detail = "";
-            foreach (DriverCategory unit in category)
+            foreach (DriverCategory driverCategory in category)
             {
-                detail = detail + "&category=" + unit.GetDescriptionText();
+                detail = detail + "&category=" + driverCategory.GetDescriptionText();
             }
 
             return detail;
@@ -543,8 +543,8 @@ namespace TalreRia.Managers
 
             string token = response.Access;
 
-            string body2 = client.Get(GetSupportedOSListUrl, Query, token);
-            List<string> supportList = JsonConvert.DeserializeObject<List<string>>(body2);
+            string supportListBody = client.Get(GetSupportedOSListUrl, Query, token);
+            List<string> supportList = JsonConvert.DeserializeObject<List<string>>(supportListBody);
 
             return supportList;
         }
@@ -592,9 +592,9 @@ namespace TalreRia.Managers
         {
             try
             {
-                if (keyToCategoryMap.TryGetValue(key, out ModelCategory model))
+                if (keyToCategoryMap.TryGetValue(key, out ModelCategory category))
                 {
-                    return model;
+                    return category;
                 }
 
                 return ModelCategory.All;
@@ -611,9 +611,9 @@ namespace TalreRia.Managers
         {
             try
             {
-                if (keyActToCategoryMap.TryGetValue(key, out ModelCategory model))
+                if (keyActToCategoryMap.TryGetValue(key, out ModelCategory category))
                 {
-                    return model;
+                    return category;
                 }
 
                 return ModelCategory.All;
