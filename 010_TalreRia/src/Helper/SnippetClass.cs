@@ -745,15 +745,15 @@ namespace TalreRia.Helper
             try
             {
                 var collection = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
-                foreach (IResultObject  r in collection)
+                foreach (IResultObject  package in collection)
                 {
-                    r.Get();
-                    Console.WriteLine(r["Name"].StringValue);
-                    Console.WriteLine(r["Sequence"].StringValue);
+                    package.Get();
+                    Console.WriteLine(package["Name"].StringValue);
+                    Console.WriteLine(package["Sequence"].StringValue);
                     Console.WriteLine();
-                    if (r["Name"].StringValue == name)
+                    if (package["Name"].StringValue == name)
                     {
-                        result = r;
+                        result = package;
                         break;
                     }
 
@@ -812,10 +812,10 @@ namespace TalreRia.Helper
             try
             {
                 var collection = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
-                foreach (IResultObject r in collection)
+                foreach (IResultObject package in collection)
                 {
-                    r.Get();
-                    result.Add(r["Name"].StringValue);
+                    package.Get();
+                    result.Add(package["Name"].StringValue);
 
                 }
             }
@@ -1130,13 +1130,13 @@ namespace TalreRia.Helper
                 {
                     string name = group["Name"].StringValue;
                     string collectionId = group["CollectionID"].StringValue;
-                    int col = group["MemberCount"].IntegerValue;
+                    int memberCount = group["MemberCount"].IntegerValue;
 
                     Groups.Add(new SMSCollection
                     {
                         Name = name,
                         CollectionID = collectionId,
-                        MemberCount = col
+                        MemberCount = memberCount
                     });
                }
                
@@ -1167,12 +1167,12 @@ namespace TalreRia.Helper
 
                 try
                 {
-                    foreach (IResultObject instanceName in queryResults)
+                    foreach (IResultObject distributionPoint in queryResults)
                     {
                         DistributionPointInfo instance = new DistributionPointInfo
                         {
-                            ServerName = instanceName["ServerName"].StringValue,
-                            SiteCode = instanceName["SiteCode"].StringValue
+                            ServerName = distributionPoint["ServerName"].StringValue,
+                            SiteCode = distributionPoint["SiteCode"].StringValue
                         };
                         dps.Add(instance);
                     }
@@ -1255,11 +1255,11 @@ namespace TalreRia.Helper
 
                 // Output the properties. Note that the results contain 
                 // objects that represent the WMI class that was requested 
-                foreach (IResultObject instanceName in queryResults)
+                foreach (IResultObject distributionPoint in queryResults)
                 {
-                    Console.WriteLine(instanceName["SiteCode"].StringValue);
-                    distpoint["ServerNALPath"].StringValue = instanceName["NALPath"].StringValue;
-                    distpoint["SiteCode"].StringValue = instanceName["SiteCode"].StringValue;
+                    Console.WriteLine(distributionPoint["SiteCode"].StringValue);
+                    distpoint["ServerNALPath"].StringValue = distributionPoint["NALPath"].StringValue;
+                    distpoint["SiteCode"].StringValue = distributionPoint["SiteCode"].StringValue;
                     distpoint["RefreshNow"].BooleanValue = true;
                 }
 
@@ -1298,9 +1298,9 @@ namespace TalreRia.Helper
             {
                 List<string> scriptLines = new BriveriaScriptParser().CreateNewBaseLineScirpt(setBaselineInfo);
                 StringBuilder sb = new StringBuilder();
-                foreach (string lin in scriptLines)
+                foreach (string line in scriptLines)
                 {
-                    sb.AppendLine(lin);
+                    sb.AppendLine(line);
                 }
 
                 BaselineConfigurationItem configurationBaseline = null;
@@ -1355,25 +1355,22 @@ namespace TalreRia.Helper
                 ConfigurationItem changeItem = null;
                 foreach (ConfigurationItem configurationItem in items)
                 {
-                    foreach (var s in configurationItem.Settings.ChildSimpleSettings)
+                    foreach (var setting in configurationItem.Settings.ChildSimpleSettings)
                     {
-                        if (s is ScriptSetting)
+                        if (setting is ScriptSetting script)
                         {
-                            var script = (ScriptSetting)s;
                             LogTool.Log("==========origin Script===========");
                             LogTool.Log(BriveriaScriptParser.HidePasswords(script.DiscoveryScript.Script));
 
 
                             List<string> scriptLines = new BriveriaScriptParser().CreateNewBaseLineScirpt(setBaselineInfo);
                             StringBuilder sb = new StringBuilder();
-                            foreach (string lin in scriptLines)
+                            foreach (string line in scriptLines)
                             {
-                                sb.AppendLine(lin);
+                                sb.AppendLine(line);
                             }
 
-                            string discriptionScript = sb.ToString();
-
-                            script.DiscoveryScript.Script = discriptionScript;
+                            script.DiscoveryScript.Script = sb.ToString();
                             LogTool.Log("==========new Script===========");
                             LogTool.Log(BriveriaScriptParser.HidePasswords(script.DiscoveryScript.Script));
                             changeItem = configurationItem;
@@ -1395,9 +1392,9 @@ namespace TalreRia.Helper
 
                 LogTool.Log("Configuration Item and Baseline changed successfully.");
 
-                foreach (SMSCollection col in isDeploy ? collectionId : new List<SMSCollection>())
+                foreach (SMSCollection collection in isDeploy ? collectionId : new List<SMSCollection>())
                 {
-                    if (!DeployPolicy(baseline, col.CollectionID))
+                    if (!DeployPolicy(baseline, collection.CollectionID))
                     {
                         bSucc = false;
                         return bSucc;
@@ -1556,11 +1553,11 @@ namespace TalreRia.Helper
 
                 configurationItem.Name = configurationItemName;
 
-                var temSetting = "BIOS Authentication";
+                var settingName = "BIOS Authentication";
                 var scriptSetting = new ScriptSetting(configurationItem);
 
                 scriptSetting.SettingDataType = Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.DataType.String;
-                scriptSetting.Name = temSetting; 
+                scriptSetting.Name = settingName; 
 
 
                 var scriptDefinition = new ScriptDefinition();
@@ -1579,9 +1576,9 @@ namespace TalreRia.Helper
                 list.Add(constantValue);
                 var expression = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.Expression(ExpressionOperator.IsEquals, list);
 
-                var annotation = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.Annotation(temSetting, "ID-" + Guid.NewGuid().ToString(), null, null);
+                var annotation = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.Annotation(settingName, "ID-" + Guid.NewGuid().ToString(), null, null);
                 var rule = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.Rule("Rule_" + Guid.NewGuid().ToString(), Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.NoncomplianceSeverity.Warning, annotation, expression);
-                rule.Name = temSetting;
+                rule.Name = settingName;
                 rule.MarkRuleNonCompliantWhenSettingIsMissing = true;
                 configurationItem.Rules.Add(rule);
 
@@ -1612,10 +1609,10 @@ namespace TalreRia.Helper
             else if (configurationBaseline.GetType().Name.Equals("ConfigurationBaselineProperties"))
             {
                 configurationBaselineName = configurationBaseline.Name;
-                string[] str = configurationBaseline.UniqueID.Split('/');
-                var authoringScopeID =str[0];
+                string[] uniqueIDs = configurationBaseline.UniqueID.Split('/');
+                var authoringScopeID =uniqueIDs[0];
                 
-                var logicalName = str[1];
+                var logicalName = uniqueIDs[1];
                 var packageVersion = 0;
                 configurationBaseline = GetConfigurationItem(authoringScopeID, logicalName, packageVersion);
             }
@@ -1811,7 +1808,7 @@ namespace TalreRia.Helper
             catch (Exception ex)
             {
                 LogTool.Log(ex);
-                return configurationBaselines; ;
+                return configurationBaselines;
             }
 
 
@@ -1879,11 +1876,10 @@ namespace TalreRia.Helper
         {
             ExpressionOperator operatorType = ExpressionOperator.OneOf;
             var ruleExpressions = new CustomCollection<RuleExpression>();
-            var re = new RuleExpression("Windows/All_Windows_Client_Server");
-            ruleExpressions.Add(re);
+            var ruleExpression = new RuleExpression("Windows/All_Windows_Client_Server");
+            ruleExpressions.Add(ruleExpression);
             var fullexpr = new OperatingSystemExpression(operatorType, ruleExpressions);
-            var par = new PlatformApplicabilityConditionRule(fullexpr);
-            return par;
+            return new PlatformApplicabilityConditionRule(fullexpr);
         }
         #endregion
     }
