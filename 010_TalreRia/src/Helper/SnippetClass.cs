@@ -834,16 +834,16 @@ namespace TalreRia.Helper
 
                 var parameters = new Dictionary<string, object>();
                 
-                var response = _wmiConnection.CreateInstance("SMS_TaskSequencePackage");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Category"].StringValue = "A custom category";
+                var taskSequencePackage = _wmiConnection.CreateInstance("SMS_TaskSequencePackage");
+                taskSequencePackage["Name"].StringValue = name;
+                taskSequencePackage["Description"].StringValue = description;
+                taskSequencePackage["Category"].StringValue = "A custom category";
  
-                if (SetTaskSequence(response, sequence) == null)
+                if (SetTaskSequence(taskSequencePackage, sequence) == null)
                 {
                     return null;
                 }
-                return response;
+                return taskSequencePackage;
             }
             catch (SmsException ex)
             {
@@ -862,14 +862,14 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_ApplyDriverPackageAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["DriverPackageID"].StringValue = driverPackageID;
-                response["ContinueOnError"].BooleanValue = false;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_ApplyDriverPackageAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["DriverPackageID"].StringValue = driverPackageID;
+                action["ContinueOnError"].BooleanValue = false;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 bSucc = SetTaskSequence(taskSequencePackage, taskSequence) != null;
@@ -895,22 +895,22 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_InstallSoftwareAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["ProgramName"].StringValue = programName;
-                response["PackageID"].StringValue = packageID;
-                response["ContinueOnError"].BooleanValue = false;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_InstallSoftwareAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["ProgramName"].StringValue = programName;
+                action["PackageID"].StringValue = packageID;
+                action["ContinueOnError"].BooleanValue = false;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
                 {
                     return null;
                 }
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -931,15 +931,15 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RebootAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Enabled"].BooleanValue = true;
-                response["ContinueOnError"].BooleanValue = false;
-                response["Target"].StringValue = "HD";
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RebootAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["Enabled"].BooleanValue = true;
+                action["ContinueOnError"].BooleanValue = false;
+                action["Target"].StringValue = "HD";
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
@@ -947,7 +947,7 @@ namespace TalreRia.Helper
                     return null;
                 }
 
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -967,16 +967,16 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RunCommandLineAction");
-                response["CommandLine"].StringValue = commandLine;
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Enabled"].BooleanValue = true;
-                response["ContinueOnError"].BooleanValue = false;
-                response["OutputVariableName"].StringValue = outputVariableName;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RunCommandLineAction");
+                action["CommandLine"].StringValue = commandLine;
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["Enabled"].BooleanValue = true;
+                action["ContinueOnError"].BooleanValue = false;
+                action["OutputVariableName"].StringValue = outputVariableName;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
@@ -984,7 +984,7 @@ namespace TalreRia.Helper
                     return null;
                 }
 
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -1000,16 +1000,16 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetVariableAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Enabled"].BooleanValue = true;
-                response["ContinueOnError"].BooleanValue = false;
-                response["VariableName"].StringValue = variableName;
-                response["VariableValue"].StringValue = variableValue;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetVariableAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["Enabled"].BooleanValue = true;
+                action["ContinueOnError"].BooleanValue = false;
+                action["VariableName"].StringValue = variableName;
+                action["VariableValue"].StringValue = variableValue;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
@@ -1017,7 +1017,7 @@ namespace TalreRia.Helper
                     return null;
                 }
 
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -1202,13 +1202,13 @@ namespace TalreRia.Helper
             try
             {
                 var packageID = "";
-                var response = GetTaskSequencePackage(taskSequencePackageName);
-                if (response == null)
+                var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
+                if (taskSequencePackage == null)
                 {
                     return bSucc;
                 }
 
-                packageID = response["PackageID"].StringValue;
+                packageID = taskSequencePackage["PackageID"].StringValue;
                 var advertisement = _wmiConnection.CreateInstance("SMS_Advertisement");
                 advertisement["PackageID"].StringValue = packageID;
                 advertisement["AdvertisementName"].StringValue = "Deploy Task Sequence";
