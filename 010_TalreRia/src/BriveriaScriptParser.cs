@@ -198,7 +198,7 @@ namespace TalreRia
             {
                 if (variables.TryGetValue(_variable_passwordOption, out string passwordOption))
                 {
-                    baselineInfo.SelectedPasswordType = (Enums.PasswordType)(passwordOption == "0" ? 0 : passwordOption == "1" ? 1 : passwordOption == "2" ? 2 : 3);
+                    baselineInfo.SelectedPasswordType = passwordOption == "0" ? Enums.PasswordType.New : passwordOption == "1" ? Enums.PasswordType.Change : passwordOption == "2" ? Enums.PasswordType.Clear : Enums.PasswordType.Skip;
                 }
             }
             else

@@ -7,10 +7,10 @@ namespace TalreRia.Extentions
     {
         public static string GetDescriptionText(this Enum source)
         {
-            object[] attr = source.GetType().GetField(source.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false) as DescriptionAttribute[];
+            DescriptionAttribute[] attr = source.GetType().GetField(source.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false) as DescriptionAttribute[];
             if (attr.Length > 0)
             {
-                return ((DescriptionAttribute)attr[0]).Description;
+                return attr[0].Description;
             }
             return source.ToString();
         }
