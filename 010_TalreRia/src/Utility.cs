@@ -579,8 +579,8 @@ namespace TalreRia
                 return ret;
             }
 
-            var text = File.ReadAllLines(keyFilePath);
-            if (text.Take(2).Any(line => line.Contains("ENCRYPTED")))
+            var lines = File.ReadAllLines(keyFilePath);
+            if (lines.Take(2).Any(line => line.Contains("ENCRYPTED")))
             {
                 ret = true;
             }

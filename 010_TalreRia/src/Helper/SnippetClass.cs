@@ -1679,13 +1679,13 @@ namespace TalreRia.Helper
             // Assign the configuration baseline and deploy it
             //
             
-            bool bAssConfigurtionBasline =  AssignConfigurationBaseline(configurationBaseline, sCollectionID);
-            if (!bAssConfigurtionBasline)
+            bool assigned =  AssignConfigurationBaseline(configurationBaseline, sCollectionID);
+            if (!assigned)
             { 
                 LogTool.Log("Error occurred while assigning Configuration Baseline");
             }
 
-            return bAssConfigurtionBasline;
+            return assigned;
         }
         private bool AssignConfigurationBaseline(dynamic configurationBaseline, string sCollectionID)
         {

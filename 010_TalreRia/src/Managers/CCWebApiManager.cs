@@ -387,19 +387,19 @@ namespace TalreRia.Managers
             return JsonConvert.DeserializeObject<Dictionary<string, List<int>>>(latestDrivers);
         }
 
-        private List<DriverDetailResponse> GetDriverLinksFromDetails(Dictionary<string, List<int>> keyValuePairs)
+        private List<DriverDetailResponse> GetDriverLinksFromDetails(Dictionary<string, List<int>> idsByCategory)
         {
             List<DriverDetailResponse> wantedResponses = new List<DriverDetailResponse>();
             List<DriverDetailResponse> finalResponses = new List<DriverDetailResponse>();
 
-            if (keyValuePairs != null)
+            if (idsByCategory != null)
             {
-                foreach (string key in keyValuePairs.Keys)
+                foreach (string key in idsByCategory.Keys)
                 {
                     string category = key.Replace(' ', '_');
                     if (Enum.TryParse(category, out DriverCategory result))
                     {
-                        int[] ids = keyValuePairs[key].ToArray();
+                        int[] ids = idsByCategory[key].ToArray();
                         CertainIdsQuery certainIdsQuery = new CertainIdsQuery();
                         if (ids.Length > 0)
                         {

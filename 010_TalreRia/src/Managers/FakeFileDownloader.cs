@@ -75,12 +75,12 @@ namespace TalreRia.Managers
             return true;
         }
 
-        private void SetDownloadProgress(long[] setValue, long totalBytes)
+        private void SetDownloadProgress(long[] receivedBytes, long totalBytes)
         {
-            if (DownloadProgress != null && setValue != null && setValue.Length > 0 && totalBytes > 0)
+            if (DownloadProgress != null && receivedBytes != null && receivedBytes.Length > 0 && totalBytes > 0)
             {
                 long receiveTotalBytes = 0;
-                foreach (long value in setValue)
+                foreach (long value in receivedBytes)
                 {
                     receiveTotalBytes += value;
                 }

@@ -167,9 +167,9 @@ namespace TalreRia.Managers
         /// <summary>
         /// set download progress
         /// </summary>
-        /// <param name="setValue">each donwload value</param>
+        /// <param name="receivedBytes">each donwload value</param>
         /// <param name="totalBytes">total value</param>
-        private void SetDownloadProgress(long[] setValue, long totalBytes)
+        private void SetDownloadProgress(long[] receivedBytes, long totalBytes)
         {
             if (totalBytes == 0)
             {
@@ -177,10 +177,10 @@ namespace TalreRia.Managers
                 DownloadProgress?.Invoke(DownloadProgressStr, 100);
                 return;
             }
-            if (DownloadProgress != null && setValue != null && setValue.Length > 0 && totalBytes > 0)
+            if (DownloadProgress != null && receivedBytes != null && receivedBytes.Length > 0 && totalBytes > 0)
             {
                 long totalReceivedBytes = 0;
-                foreach (var value in setValue)
+                foreach (var value in receivedBytes)
                 {
                     totalReceivedBytes += value;
                 }
