@@ -745,15 +745,15 @@ namespace TalreRia.Helper
             try
             {
                 var collection = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
-                foreach (IResultObject  r in collection)
+                foreach (IResultObject  package in collection)
                 {
-                    r.Get();
-                    Console.WriteLine(r["Name"].StringValue);
-                    Console.WriteLine(r["Sequence"].StringValue);
+                    package.Get();
+                    Console.WriteLine(package["Name"].StringValue);
+                    Console.WriteLine(package["Sequence"].StringValue);
                     Console.WriteLine();
-                    if (r["Name"].StringValue == name)
+                    if (package["Name"].StringValue == name)
                     {
-                        result = r;
+                        result = package;
                         break;
                     }
 
@@ -812,10 +812,10 @@ namespace TalreRia.Helper
             try
             {
                 var collection = _wmiConnection.QueryProcessor.ExecuteQuery("select * from SMS_TaskSequencePackage");
-                foreach (IResultObject r in collection)
+                foreach (IResultObject package in collection)
                 {
-                    r.Get();
-                    result.Add(r["Name"].StringValue);
+                    package.Get();
+                    result.Add(package["Name"].StringValue);
 
                 }
             }
@@ -834,16 +834,16 @@ namespace TalreRia.Helper
 
                 var parameters = new Dictionary<string, object>();
                 
-                var response = _wmiConnection.CreateInstance("SMS_TaskSequencePackage");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Category"].StringValue = "A custom category";
+                var taskSequencePackage = _wmiConnection.CreateInstance("SMS_TaskSequencePackage");
+                taskSequencePackage["Name"].StringValue = name;
+                taskSequencePackage["Description"].StringValue = description;
+                taskSequencePackage["Category"].StringValue = "A custom category";
  
-                if (SetTaskSequence(response, sequence) == null)
+                if (SetTaskSequence(taskSequencePackage, sequence) == null)
                 {
                     return null;
                 }
-                return response;
+                return taskSequencePackage;
             }
             catch (SmsException ex)
             {
@@ -862,14 +862,14 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_ApplyDriverPackageAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["DriverPackageID"].StringValue = driverPackageID;
-                response["ContinueOnError"].BooleanValue = false;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_ApplyDriverPackageAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["DriverPackageID"].StringValue = driverPackageID;
+                action["ContinueOnError"].BooleanValue = false;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 bSucc = SetTaskSequence(taskSequencePackage, taskSequence) != null;
@@ -895,22 +895,22 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_InstallSoftwareAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["ProgramName"].StringValue = programName;
-                response["PackageID"].StringValue = packageID;
-                response["ContinueOnError"].BooleanValue = false;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_InstallSoftwareAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["ProgramName"].StringValue = programName;
+                action["PackageID"].StringValue = packageID;
+                action["ContinueOnError"].BooleanValue = false;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
                 {
                     return null;
                 }
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -931,15 +931,15 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RebootAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Enabled"].BooleanValue = true;
-                response["ContinueOnError"].BooleanValue = false;
-                response["Target"].StringValue = "HD";
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RebootAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["Enabled"].BooleanValue = true;
+                action["ContinueOnError"].BooleanValue = false;
+                action["Target"].StringValue = "HD";
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
@@ -947,7 +947,7 @@ namespace TalreRia.Helper
                     return null;
                 }
 
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -967,16 +967,16 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RunCommandLineAction");
-                response["CommandLine"].StringValue = commandLine;
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Enabled"].BooleanValue = true;
-                response["ContinueOnError"].BooleanValue = false;
-                response["OutputVariableName"].StringValue = outputVariableName;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RunCommandLineAction");
+                action["CommandLine"].StringValue = commandLine;
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["Enabled"].BooleanValue = true;
+                action["ContinueOnError"].BooleanValue = false;
+                action["OutputVariableName"].StringValue = outputVariableName;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
@@ -984,7 +984,7 @@ namespace TalreRia.Helper
                     return null;
                 }
 
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -1000,16 +1000,16 @@ namespace TalreRia.Helper
                 var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
                 var taskSequence = ReadTaskSequence(taskSequencePackage);
 
-                var response = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetVariableAction");
-                response["Name"].StringValue = name;
-                response["Description"].StringValue = description;
-                response["Enabled"].BooleanValue = true;
-                response["ContinueOnError"].BooleanValue = false;
-                response["VariableName"].StringValue = variableName;
-                response["VariableValue"].StringValue = variableValue;
+                var action = _wmiConnection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetVariableAction");
+                action["Name"].StringValue = name;
+                action["Description"].StringValue = description;
+                action["Enabled"].BooleanValue = true;
+                action["ContinueOnError"].BooleanValue = false;
+                action["VariableName"].StringValue = variableName;
+                action["VariableValue"].StringValue = variableValue;
 
                 var steps = taskSequence.GetArrayItems("Steps");
-                steps.Add(response);
+                steps.Add(action);
 
                 taskSequence.SetArrayItems("Steps", steps);
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
@@ -1017,7 +1017,7 @@ namespace TalreRia.Helper
                     return null;
                 }
 
-                return response;
+                return action;
             }
             catch (SmsException ex)
             {
@@ -1130,13 +1130,13 @@ namespace TalreRia.Helper
                 {
                     string name = group["Name"].StringValue;
                     string collectionId = group["CollectionID"].StringValue;
-                    int col = group["MemberCount"].IntegerValue;
+                    int memberCount = group["MemberCount"].IntegerValue;
 
                     Groups.Add(new SMSCollection
                     {
                         Name = name,
                         CollectionID = collectionId,
-                        MemberCount = col
+                        MemberCount = memberCount
                     });
                }
                
@@ -1167,12 +1167,12 @@ namespace TalreRia.Helper
 
                 try
                 {
-                    foreach (IResultObject instanceName in queryResults)
+                    foreach (IResultObject distributionPoint in queryResults)
                     {
                         DistributionPointInfo instance = new DistributionPointInfo
                         {
-                            ServerName = instanceName["ServerName"].StringValue,
-                            SiteCode = instanceName["SiteCode"].StringValue
+                            ServerName = distributionPoint["ServerName"].StringValue,
+                            SiteCode = distributionPoint["SiteCode"].StringValue
                         };
                         dps.Add(instance);
                     }
@@ -1202,13 +1202,13 @@ namespace TalreRia.Helper
             try
             {
                 var packageID = "";
-                var response = GetTaskSequencePackage(taskSequencePackageName);
-                if (response == null)
+                var taskSequencePackage = GetTaskSequencePackage(taskSequencePackageName);
+                if (taskSequencePackage == null)
                 {
                     return bSucc;
                 }
 
-                packageID = response["PackageID"].StringValue;
+                packageID = taskSequencePackage["PackageID"].StringValue;
                 var advertisement = _wmiConnection.CreateInstance("SMS_Advertisement");
                 advertisement["PackageID"].StringValue = packageID;
                 advertisement["AdvertisementName"].StringValue = "Deploy Task Sequence";
@@ -1255,11 +1255,11 @@ namespace TalreRia.Helper
 
                 // Output the properties. Note that the results contain 
                 // objects that represent the WMI class that was requested 
-                foreach (IResultObject instanceName in queryResults)
+                foreach (IResultObject distributionPoint in queryResults)
                 {
-                    Console.WriteLine(instanceName["SiteCode"].StringValue);
-                    distpoint["ServerNALPath"].StringValue = instanceName["NALPath"].StringValue;
-                    distpoint["SiteCode"].StringValue = instanceName["SiteCode"].StringValue;
+                    Console.WriteLine(distributionPoint["SiteCode"].StringValue);
+                    distpoint["ServerNALPath"].StringValue = distributionPoint["NALPath"].StringValue;
+                    distpoint["SiteCode"].StringValue = distributionPoint["SiteCode"].StringValue;
                     distpoint["RefreshNow"].BooleanValue = true;
                 }
 
@@ -1298,9 +1298,9 @@ namespace TalreRia.Helper
             {
                 List<string> scriptLines = new BriveriaScriptParser().CreateNewBaseLineScirpt(setBaselineInfo);
                 StringBuilder sb = new StringBuilder();
-                foreach (string lin in scriptLines)
+                foreach (string line in scriptLines)
                 {
-                    sb.AppendLine(lin);
+                    sb.AppendLine(line);
                 }
 
                 BaselineConfigurationItem configurationBaseline = null;
@@ -1355,25 +1355,22 @@ namespace TalreRia.Helper
                 ConfigurationItem changeItem = null;
                 foreach (ConfigurationItem configurationItem in items)
                 {
-                    foreach (var s in configurationItem.Settings.ChildSimpleSettings)
+                    foreach (var setting in configurationItem.Settings.ChildSimpleSettings)
                     {
-                        if (s is ScriptSetting)
+                        if (setting is ScriptSetting script)
                         {
-                            var script = (ScriptSetting)s;
                             LogTool.Log("==========origin Script===========");
                             LogTool.Log(BriveriaScriptParser.HidePasswords(script.DiscoveryScript.Script));
 
 
                             List<string> scriptLines = new BriveriaScriptParser().CreateNewBaseLineScirpt(setBaselineInfo);
                             StringBuilder sb = new StringBuilder();
-                            foreach (string lin in scriptLines)
+                            foreach (string line in scriptLines)
                             {
-                                sb.AppendLine(lin);
+                                sb.AppendLine(line);
                             }
 
-                            string discriptionScript = sb.ToString();
-
-                            script.DiscoveryScript.Script = discriptionScript;
+                            script.DiscoveryScript.Script = sb.ToString();
                             LogTool.Log("==========new Script===========");
                             LogTool.Log(BriveriaScriptParser.HidePasswords(script.DiscoveryScript.Script));
                             changeItem = configurationItem;
@@ -1395,9 +1392,9 @@ namespace TalreRia.Helper
 
                 LogTool.Log("Configuration Item and Baseline changed successfully.");
 
-                foreach (SMSCollection col in isDeploy ? collectionId : new List<SMSCollection>())
+                foreach (SMSCollection collection in isDeploy ? collectionId : new List<SMSCollection>())
                 {
-                    if (!DeployPolicy(baseline, col.CollectionID))
+                    if (!DeployPolicy(baseline, collection.CollectionID))
                     {
                         bSucc = false;
                         return bSucc;
@@ -1556,11 +1553,11 @@ namespace TalreRia.Helper
 
                 configurationItem.Name = configurationItemName;
 
-                var temSetting = "BIOS Authentication";
+                var settingName = "BIOS Authentication";
                 var scriptSetting = new ScriptSetting(configurationItem);
 
                 scriptSetting.SettingDataType = Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.DataType.String;
-                scriptSetting.Name = temSetting; 
+                scriptSetting.Name = settingName; 
 
 
                 var scriptDefinition = new ScriptDefinition();
@@ -1579,9 +1576,9 @@ namespace TalreRia.Helper
                 list.Add(constantValue);
                 var expression = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.Expression(ExpressionOperator.IsEquals, list);
 
-                var annotation = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.Annotation(temSetting, "ID-" + Guid.NewGuid().ToString(), null, null);
+                var annotation = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.Annotation(settingName, "ID-" + Guid.NewGuid().ToString(), null, null);
                 var rule = new Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.Rule("Rule_" + Guid.NewGuid().ToString(), Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules.NoncomplianceSeverity.Warning, annotation, expression);
-                rule.Name = temSetting;
+                rule.Name = settingName;
                 rule.MarkRuleNonCompliantWhenSettingIsMissing = true;
                 configurationItem.Rules.Add(rule);
 
@@ -1612,10 +1609,10 @@ namespace TalreRia.Helper
             else if (configurationBaseline.GetType().Name.Equals("ConfigurationBaselineProperties"))
             {
                 configurationBaselineName = configurationBaseline.Name;
-                string[] str = configurationBaseline.UniqueID.Split('/');
-                var authoringScopeID =str[0];
+                string[] uniqueIDs = configurationBaseline.UniqueID.Split('/');
+                var authoringScopeID =uniqueIDs[0];
                 
-                var logicalName = str[1];
+                var logicalName = uniqueIDs[1];
                 var packageVersion = 0;
                 configurationBaseline = GetConfigurationItem(authoringScopeID, logicalName, packageVersion);
             }
@@ -1682,13 +1679,13 @@ namespace TalreRia.Helper
             // Assign the configuration baseline and deploy it
             //
             
-            bool bAssConfigurtionBasline =  AssignConfigurationBaseline(configurationBaseline, sCollectionID);
-            if (!bAssConfigurtionBasline)
+            bool assigned =  AssignConfigurationBaseline(configurationBaseline, sCollectionID);
+            if (!assigned)
             { 
                 LogTool.Log("Error occurred while assigning Configuration Baseline");
             }
 
-            return bAssConfigurtionBasline;
+            return assigned;
         }
         private bool AssignConfigurationBaseline(dynamic configurationBaseline, string sCollectionID)
         {
@@ -1811,7 +1808,7 @@ namespace TalreRia.Helper
             catch (Exception ex)
             {
                 LogTool.Log(ex);
-                return configurationBaselines; ;
+                return configurationBaselines;
             }
 
 
@@ -1879,11 +1876,10 @@ namespace TalreRia.Helper
         {
             ExpressionOperator operatorType = ExpressionOperator.OneOf;
             var ruleExpressions = new CustomCollection<RuleExpression>();
-            var re = new RuleExpression("Windows/All_Windows_Client_Server");
-            ruleExpressions.Add(re);
+            var ruleExpression = new RuleExpression("Windows/All_Windows_Client_Server");
+            ruleExpressions.Add(ruleExpression);
             var fullexpr = new OperatingSystemExpression(operatorType, ruleExpressions);
-            var par = new PlatformApplicabilityConditionRule(fullexpr);
-            return par;
+            return new PlatformApplicabilityConditionRule(fullexpr);
         }
         #endregion
     }
