@@ -1112,13 +1112,13 @@ namespace TalreRia.Helper
 
         }
 
-        public List<SMSCollection> GetGroups(CollectionType cType)
+        public List<SMSCollection> GetGroups(CollectionType collectionType)
         {
             List<SMSCollection> Groups = new List<SMSCollection>();
 
             try
             {
-                var query = $"SELECT * FROM SMS_Collection WHERE CollectionType = {(int)cType}";
+                var query = $"SELECT * FROM SMS_Collection WHERE CollectionType = {(int)collectionType}";
 
                 // execute the query and obtain the results into object collection
                 var queryResults =
@@ -1287,9 +1287,9 @@ namespace TalreRia.Helper
         /// <param name="baselineName"></param> The name need to input by user
         /// <param name="setBaselineInfo"></param>
         /// <param name="isDeploy"></param>
-        /// <param name="collectionId"></param>
+        /// <param name="collections"></param>
         /// <returns></returns>
-        public bool CreateBriveriaEnrollBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collectionId)
+        public bool CreateBriveriaEnrollBaseline(string baselineName, BaselineInfo setBaselineInfo, bool isDeploy, List<SMSCollection> collections)
         {
             bool bSucc = false;
             string configurationItemName = $"Authentication for Baseline - {baselineName}";
@@ -1316,7 +1316,7 @@ namespace TalreRia.Helper
 
                         LogTool.Log("Configuration Item and Baseline created successfully.");
 
-                        foreach (SMSCollection collection in isDeploy ? collectionId : new List<SMSCollection>())
+                        foreach (SMSCollection collection in isDeploy ? collections : new List<SMSCollection>())
                         {
                             // 部署
                             if (!DeployPolicy(configurationBaseline, collection.CollectionID))
@@ -1343,9 +1343,9 @@ namespace TalreRia.Helper
         /// <param name="baseline"></param>
         /// <param name="setBaselineInfo"></param>
         /// <param name="isDeploy"></param>
-        /// <param name="collectionId"></param>
+        /// <param name="collections"></param>
         /// <returns></returns>
-        public bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo,bool isDeploy, List<SMSCollection> collectionId)
+        public bool ChangeBriveriaEnrollBaseline(BaselineConfigurationItem baseline, BaselineInfo setBaselineInfo,bool isDeploy, List<SMSCollection> collections)
         {
             bool bSucc = false;
             try
@@ -1392,7 +1392,7 @@ namespace TalreRia.Helper
 
                 LogTool.Log("Configuration Item and Baseline changed successfully.");
 
-                foreach (SMSCollection collection in isDeploy ? collectionId : new List<SMSCollection>())
+                foreach (SMSCollection collection in isDeploy ? collections : new List<SMSCollection>())
                 {
                     if (!DeployPolicy(baseline, collection.CollectionID))
                     {
