@@ -299,9 +299,9 @@ namespace BrameBex.Managers
                 commandLineStep["OutputVariableName"].StringValue = outputVariableName;
                 commandLineStep["WorkingDirectory"].StringValue = workingDirectory;
 
-                var commandLineStepSteps = taskSequence.GetArrayItems("Steps");
-                commandLineStepSteps.Add(commandLineStep);
-                taskSequence.SetArrayItems("Steps", commandLineStepSteps);
+                var steps = taskSequence.GetArrayItems("Steps");
+                steps.Add(commandLineStep);
+                taskSequence.SetArrayItems("Steps", steps);
 
                 if (SetTaskSequence(taskSequencePackage, taskSequence) == null)
                 {
